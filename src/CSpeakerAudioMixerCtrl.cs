@@ -35,7 +35,7 @@ namespace Controllayer
                 }
                 catch (Exception)
                 {
-                    CalvaVanDebug.Log("MixerCtrl is No AudioIn.");
+                    CAVerDebug.Log("MixerCtrl is No AudioIn.");
                 }
             }
 
@@ -78,14 +78,14 @@ namespace Controllayer
                 bRet = Uninit();
                 if (!bRet)
                 {
-                    CalvaVanDebug.Log("Uninit is Fail.");
+                    CAVerDebug.Log("Uninit is Fail.");
                 }
 
                 // 2. MixerInit 呼び出し
                 bRet = Init();
                 if (!bRet)
                 {
-                    CalvaVanDebug.Log("Init is Fail.");
+                    CAVerDebug.Log("Init is Fail.");
                 }
 
                 // 3. スピーカー音量取得
@@ -113,7 +113,7 @@ namespace Controllayer
 
                                     nVolume = line.Volume;
                                 }
-                                CalvaVanDebug.Log("nVolume: {0}", nVolume);
+                                CAVerDebug.Log("nVolume: {0}", nVolume);
 
                                 // 正常
                                 ret = true;
@@ -122,7 +122,7 @@ namespace Controllayer
                     }
                     catch (MixerException e)
                     {
-                        CalvaVanDebug.Log("MixerException: {0}", e);
+                        CAVerDebug.Log("MixerException: {0}", e);
                         // 異常
                         ret = false;
                     }

@@ -1,11 +1,7 @@
 using CefSharp;
 using CefSharp.OffScreen;
 using InfoTracker;
-using InfoTracker.AddCode;
-using InfoTracker.AddCode.JsonClass;
 using Microsoft.VisualBasic;
-using NAudio.CoreAudioApi;
-using NAudio.Wave;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Concurrent;
@@ -50,6 +46,18 @@ namespace Controllayer.EMBWEB
     namespace CefSharp
     {
         public delegate void OnLoadEndEventHandler(IBrowser browser, IFrame frame, int httpStatusCode);
+
+        // AV_VIDEO_STREAM.dwPixelFormat / nColorSpace of a web overlay (2:NV12 / 3:BGRA, 6:RGB)
+        public enum PixelFormat : uint
+        {
+            kPixelFormat_Opaque = 2,
+            kPixelFormat_AlphaNoninverted = 3,
+        }
+
+        public enum ColorSpace : uint
+        {
+            kMCSpace_RGB = 6,
+        }
     }
 }
 
@@ -63,7 +71,7 @@ namespace Controllayer.DTV_LIB
         public IntPtr pWindowsHandler;
         public string strWIndowsProcessName;
         public bool bIsCurrentActiveWindows;
-        public WindowsProcessController.Rect rRectInAllScreen;
+        public InfoTracker.RECT rRectInAllScreen;
     }
 
     public struct DtvVideoSetting
@@ -86,6 +94,7 @@ namespace Controllayer.DTV_LIB
     {
         YUY2,
         ARGB,
+        GARVIDEX_NV12,
     }
 
     internal enum ResultCode

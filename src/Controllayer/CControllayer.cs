@@ -11,8 +11,6 @@ namespace Controllayer
     public sealed unsafe partial class CControllayer
     {
         #region Singleton
-        private static volatile CControllayer m_objInstance = null;
-        private static object m_objInstanceLock = new object();
         #endregion
 
 

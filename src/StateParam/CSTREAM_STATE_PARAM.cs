@@ -6,7 +6,7 @@ namespace Controllayer.StateParam
 {
     public class CSTREAM_STATE_PARAM
     {
-        public STREAM_PARAM objStreamParam;
+        public GraphManagerLib.STREAM_PARAM objStreamParam;
         public SOURCE_PARAM objSourceParam;
         public DESKTOP_CAP_PARAM objScreenCaptureParam;
 

@@ -83,7 +83,7 @@ namespace RECentralServiceLib
         [DispId(2)]
         void GetDeviceInfoCount(out int pnCount);
         [DispId(3)]
-        void GetDeviceInfoByIndex([In] int nIndex, out AVERUCTRL.AVER_DEVICE_CONTROL_INFO pDeviceCtrl);
+        void GetDeviceInfoByIndex([In] int nIndex, out RECentralServiceLib.AVER_DEVICE_CONTROL_INFO pDeviceCtrl);
         [DispId(4)]
         void isDeviceOccupiedByProcess([In, MarshalAs(UnmanagedType.BStr)] string strDisplayName, out int pbIsDeviceOccupied, [MarshalAs(UnmanagedType.BStr)] out string strProcessName, [MarshalAs(UnmanagedType.BStr)] out string strPackagedProcessList);
     }
@@ -248,7 +248,7 @@ namespace RECentralServiceLib
     [StructLayout(LayoutKind.Sequential, Pack=8), Guid("14FF7105-C8F3-4EE1-9E4D-3115993DE0C3"), TypeIdentifier("1c5bc9cc-7490-42dc-b360-c133f736f35e", "RECentralServiceLib.SBE_MP4REC_PARAM")]
     public struct SBE_MP4REC_PARAM
     {
-        public AVMSBE.AVMSBE_MP4FILE_INFO mp4Info;
+        public RECentralServiceLib.AVMSBE_MP4FILE_INFO mp4Info;
         public System.IntPtr pMergeSegmentsList;
         public uint nMergeSegmentSize;
         [MarshalAs(UnmanagedType.BStr)]

@@ -12,14 +12,10 @@ using System.ComponentModel;
 
 using InfoTracker;
 
-using Json;
 using Conv = InfoTracker.EnumHelper;
 using COM = Controllayer.ComInterop;
 using StreamLib = Controllayer.StreamPlug;
 using REG = Controllayer.REGISTRY;
-using CEF = Controllayer.CefNetInterop;
-using DorteRo27 = Controllayer.DorteRo27.COMHelp;
-using Controllayer.Globalization;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 
@@ -27,6 +23,12 @@ namespace Controllayer
 {
     public sealed class ControllayerConstance
     {
+        public enum CONST_SIGNAL_STATUS
+        {
+            NO_SIGNAL = 0,
+            FORMAT_CHANGE = 1,
+        }
+
         public static uint WM_TIMESHIFT_MP4RECORD = CPlusHelp.RegisterWindowMessage("WM_TIMESHIFT_MP4RECORD");
         public static uint WM_TIMESHIFT_DISPLAYCHANGE = CPlusHelp.RegisterWindowMessage("WM_TIMESHIFT_DISPLAYCHANGE");
 
@@ -234,7 +236,7 @@ namespace Controllayer
         public string strTagName = null;
         public bool bIsTimeShiftMode = false;
         public bool bIsTimeShiftLive = false;
-        public LIVE_EDIT_PARAM objLiveEditParam = null;
+        public LIVE_EDIT_PARAM objLiveEditParam;
         public bool bDesktopAudio = false;
         public bool bIsRecordMP3 = false;
         public REG.STRUCTURE.CREG_USER_PROFILE objUserProfile = null;
@@ -337,6 +339,28 @@ namespace Controllayer
                 return string.Concat(unHeight, "x", unWidth);
             }
         }
+    }
+
+    public class SUPPORT_PARAM
+    {
+        public string strDisplayName = null;
+        public bool bIsScreenCapture = false;
+        public bool bIsFullRangeFrameRate = false;
+
+        public Dictionary<string, int> dicFormatSupport = new Dictionary<string, int>();
+        public Dictionary<string, int> dicVideoBitRateSupport = new Dictionary<string, int>();
+        public Dictionary<string, int> dicAudioBitRateSupport = new Dictionary<string, int>();
+        public Dictionary<string, int> dicAudioChannelSupport = new Dictionary<string, int>();
+        public Dictionary<string, int> dicH264ProfileSupport = new Dictionary<string, int>();
+        public Dictionary<string, int> dicH264LevelSupport = new Dictionary<string, int>();
+        public Dictionary<string, int> dicGOPSupport = new Dictionary<string, int>();
+        public Dictionary<string, int> dicAudioFormatSupport = new Dictionary<string, int>();
+        public Dictionary<string, int> dicH264Quality = new Dictionary<string, int>();
+        public Dictionary<string, int> dicNvidiaQuality = new Dictionary<string, int>();
+        public Dictionary<string, uint> dicHwEncodeSupport = new Dictionary<string, uint>();
+
+        public List<sResolutionFps> ResolutionFpsSupportList = new List<sResolutionFps>();
+        public List<sResolutionFps> ProfileResolutionFpsSupportList = new List<sResolutionFps>();
     }
 
     public class STREAM_SUPPORT_PARAM
@@ -500,6 +524,14 @@ namespace Controllayer
         public string strTitle = "";
     }
 
+    public class AV_AUDIO_VOLUME_RANGE
+    {
+        public string strDisplayName = null;
+        public int lMax = 0;
+        public int lMin = 0;
+        public int lRange = 0;
+    }
+
     public class COLOR_CTRL_PARAM
     {
         /// <summary>
@@ -523,5 +555,16 @@ namespace Controllayer
         public bool bIsAudioCapDevice = false;
         public bool bIsInListWebcam = false;
         public bool bNotSupportSingle = false;
+    }
+
+    public class DTVCAP_PRCSINFO
+    {
+        public uint unVersion = 0;
+        public uint unProcessId = 0;
+        public string strProcessName = null;
+        public uint unWidth = 0;
+        public uint unHeight = 0;
+        public uint unProcessType = 0;
+        public int nWindowHandle = 0;
     }
 }

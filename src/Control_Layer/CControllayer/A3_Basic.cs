@@ -5,17 +5,12 @@ using System.Management;
 using GraphManagerLib;
 using System.Windows.Interop;
 using Microsoft.Win32;
-using Json;
 using Controllayer.CapDevice;
-using DesktopWindowCapture;
 using CefSharp;
-using CEF;
 using System.Runtime.Serialization.Json;
 
-using WaveLibMixer = AFFECT.WaveLib.Mixer;
 using AVER_VIDEO_FORMAT = Controllayer.GraphManagerParam.AVER_VIDEO_FORMAT;
 using InfoTracker;
-using static Controllayer.AverBroadCast;
 
 namespace Controllayer
 {
@@ -166,6 +161,56 @@ namespace Controllayer
                 AV_VIDEO_STREAM videoStream = ControllayerHelp.SlaveInfo2VideoStream(device.PIPInfo);
                 bRetCode = (pipDevice as CCapPIPDevice).SetFaceBeautyParamByAVerVMR12(videoStream.dwStreamID, bEnable, unMode, nLevel);
             }
+            return bRetCode;
+        }
+
+        public bool EnableChromaKeyEffectForAVerVMR(string strDisplayName, uint unTransparency, uint unKeyColor, uint unOffset, uint unSmoothRange = 20, uint unSpill = 10)
+        {
+            bool bRetCode = false;
+            CCapDevice device = null;
+            bRetCode = GetActiveDevice(strDisplayName, out device);
+            if (!bRetCode)
+            {
+                return bRetCode;
+            }
+
+            CCapDevice pipDevice = null;
+            bRetCode = GetPIPMainDevice(out pipDevice);
+            if (!bRetCode)
+            {
+                return bRetCode;
+            }
+
+            bRetCode = pipDevice.SetChromaKeyParam(device.PIPInfo.unStreamID, unTransparency, unKeyColor, unOffset, unSmoothRange, unSpill);
+            return bRetCode;
+        }
+
+        public bool SetCropVideoRectByAVerVMR12(string strDisplayName, RECT rect, int nMirrorStatus)
+        {
+            bool bRetCode = false;
+            CCapDevice device = null;
+            bRetCode = GetActiveDevice(strDisplayName, out device);
+            if (!bRetCode)
+            {
+                return bRetCode;
+            }
+
+            CCapDevice pipDevice = null;
+            bRetCode = GetPIPMainDevice(out pipDevice);
+            if (!bRetCode)
+            {
+                return bRetCode;
+            }
+
+            // the crop rect is in the pixels of the source video
+            uint unPixelFormat = 0, unColorSpace = 0, unWidth = 0, unHeight = 0, unStride = 0, unMaxMetadataLuminance = 0;
+            int bUpdown = 0;
+            device.GetMergeVideoInfo(ref unPixelFormat, ref unColorSpace, ref unWidth, ref unHeight, ref unStride, ref bUpdown, ref unMaxMetadataLuminance);
+
+            CAVerDebug.Log("DisplayName = {0}, MirrorStatus = {1}, Crop = ({2}, {3}, {4}, {5}), Source = {6}x{7}",
+                strDisplayName, nMirrorStatus, rect.Left, rect.Top, rect.Right, rect.Bottom, unWidth, unHeight);
+
+            bRetCode = (pipDevice as CCapPIPDevice).SetCropVideoRectByAVerVMR12(device.PIPInfo.unStreamID, rect, (int)unWidth, (int)unHeight);
             return bRetCode;
         }
         #endregion

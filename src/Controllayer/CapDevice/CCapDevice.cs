@@ -13,8 +13,6 @@ using Controllayer.ComInterop;
 using Controllayer.StateParam;
 using Controllayer.REGISTRY;
 using Controllayer.REGISTRY.STRUCTURE;
-using CapDevice;
-using DorteRoStreaming.TranscodeAndUploadHelpers;
 using Controllayer.REGISTRY.CONSTANCES;
 using System.Security.Cryptography;
 
@@ -358,6 +356,93 @@ namespace Controllayer.CapDevice
             }
         }
 
+        #region SBE (Timeshift, Live Editing)
+
+        public bool IsUseSbeGraph()
+        {
+            return (m_objState is CDStateTimeshift) || (m_objState is CDStateLiveEditing);
+        }
+
+        public bool GetDuration(ref long lDuration)
+        {
+            bool bRet = false;
+            if (m_objState != null && m_objState.PipeSourceCtrl != null)
+            {
+                GraphManagerLib.AVSourceManagerParam objSrcParam = new GraphManagerLib.AVSourceManagerParam();
+                bRet = m_objState.PipeSourceCtrl.GetSourceManagerParam((uint)GraphManagerParam.AVER_SOURCE_PARAM.AVSRM_SBE_DUR, ref objSrcParam);
+                if (bRet)
+                {
+                    lDuration = objSrcParam.llDuration;
+                }
+            }
+            return bRet;
+        }
+
+        public bool GetCurrentPosition(ref long lCurrentPos)
+        {
+            bool bRet = false;
+            if (m_objState != null && m_objState.PipeSourceCtrl != null)
+            {
+                GraphManagerLib.AVSourceManagerParam objSrcParam = new GraphManagerLib.AVSourceManagerParam();
+                bRet = m_objState.PipeSourceCtrl.GetSourceManagerParam((uint)GraphManagerParam.AVER_SOURCE_PARAM.AVSRM_SBE_CURPOS, ref objSrcParam);
+                if (bRet)
+                {
+                    lCurrentPos = objSrcParam.llCurrentPos;
+                }
+            }
+            return bRet;
+        }
+
+        public bool SetCurrentPosition(long lCurrentPos, bool bKeepPos)
+        {
+            bool bRet = false;
+            if (m_objState != null && m_objState.PipeSourceCtrl != null)
+            {
+                GraphManagerLib.AVSourceManagerParam objSrcParam = new GraphManagerLib.AVSourceManagerParam();
+                objSrcParam.llCurrentPos = lCurrentPos;
+                bRet = m_objState.PipeSourceCtrl.SetSourceManagerParam((uint)GraphManagerParam.AVER_SOURCE_PARAM.AVSRM_SBE_CURPOS, objSrcParam);
+                if (bRet && bKeepPos && m_objState is CDStateTimeshift)
+                {
+                    ((CDStateTimeshift)m_objState).CurrentPos = lCurrentPos;
+                }
+            }
+            return bRet;
+        }
+
+        public bool GetSbeRemainingTime(ref int nRemainingTime)
+        {
+            bool bRet = false;
+            if (m_objSinkCtrl != null)
+            {
+                UInt32 unRemainingTime = 0;
+                bRet = m_objSinkCtrl.GetSbeRemainingTime(ref unRemainingTime);
+                if (bRet)
+                {
+                    nRemainingTime = (int)unRemainingTime;
+                }
+            }
+            return bRet;
+        }
+
+        public bool SetSbeCallback(bool bIsRingBuffer, long lDuration)
+        {
+            CDStateLiveEditing objState = m_objState as CDStateLiveEditing;
+            if (objState == null)
+            {
+                return false;
+            }
+
+            objState.RingBuffer = bIsRingBuffer;
+            if (bIsRingBuffer)
+            {
+                objState.Duration = lDuration;
+            }
+            CAVerDebug.Log("DisplayName = {0}, RingBuffer = {1}, Duration = {2}", DisplayName, bIsRingBuffer, lDuration);
+            return true;
+        }
+
+        #endregion SBE (Timeshift, Live Editing)
+
         public void StopTimer()
         {
             if (m_timerCheckGraph != null)
@@ -372,6 +457,142 @@ namespace Controllayer.CapDevice
                 m_timerCheckSbeGraph = null;
             }
         }
+
+        #region Stream status
+
+        public bool IsNetWorkUp()
+        {
+            return m_bNetWorkUp;
+        }
+
+        protected virtual bool GetTransportInfo(ref GraphManagerLib.STREAM_TRANSPORT_INFO_AP objTransportInfo, bool bIsFtlMode = false, uint GraphId = 0, uint SenderId = 0)
+        {
+            if (m_objSinkCtrl == null)
+            {
+                return false;
+            }
+
+            if (!bIsFtlMode)
+            {
+                return m_objSinkCtrl.GetTransportInfo(ref objTransportInfo, GraphId, SenderId);
+            }
+            else
+            {
+                return m_objSinkCtrl.GetTransportInfoFtl(ref objTransportInfo, GraphId, SenderId);
+            }
+        }
+
+        public void FiredNetStatusTimer(bool bFired)
+        {
+            if (m_timerCheckNetWorkUp != null)
+            {
+                m_timerCheckNetWorkUp.Dispose();
+                m_timerCheckNetWorkUp = null;
+            }
+            if (m_timerCheckStreamStatus != null)
+            {
+                m_timerCheckStreamStatus.Dispose();
+                m_timerCheckStreamStatus = null;
+            }
+
+            if (!bFired)
+            {
+                m_bNetWorkUp = true;
+                return;
+            }
+
+            m_timerCheckNetWorkUp = new Timer(TimerCallback_Check_NetWorkUp, null, 0, 1000);
+            m_timerCheckStreamStatus = new Timer(TimerCallback_Check_StreamStatus, null, 0, 1000);
+        }
+
+        public void FiredMultiStreamStatusTimer(bool bFired, object objGraphParam = null)
+        {
+            if (m_timerCheckMultiStreamState != null)
+            {
+                m_timerCheckMultiStreamState.Dispose();
+                m_timerCheckMultiStreamState = null;
+            }
+
+            if (!bFired)
+            {
+                return;
+            }
+
+            int nStreamCount = 0;
+            if (objGraphParam is List<CSTREAM_STATE_PARAM>)
+            {
+                nStreamCount = ((List<CSTREAM_STATE_PARAM>)objGraphParam).Count;
+            }
+            else if (objGraphParam is CPREVIEW_STATE_PARAM)
+            {
+                nStreamCount = ((CPREVIEW_STATE_PARAM)objGraphParam).nMultiStreamEncoderCount;
+            }
+
+            if (nStreamCount <= 0)
+            {
+                return;
+            }
+
+            m_timerCheckMultiStreamState = new Timer(TimerCallback_Check_MultiStreamState, nStreamCount, 0, 1000);
+        }
+
+        private void TimerCallback_Check_NetWorkUp(Object State)
+        {
+            try
+            {
+                bool bNetWorkUp = System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable();
+                if (bNetWorkUp != m_bNetWorkUp)
+                {
+                    CAVerDebug.Log("DisplayName = {0}, NetWorkUp = {1}", DisplayName, bNetWorkUp);
+                }
+                m_bNetWorkUp = bNetWorkUp;
+            }
+            catch (Exception ex)
+            {
+                CAVerDebug.Log("Exception = {0}", ex);
+            }
+        }
+
+        private void TimerCallback_Check_StreamStatus(Object State)
+        {
+            try
+            {
+                GraphManagerLib.STREAM_TRANSPORT_INFO_AP objTransportInfo = new GraphManagerLib.STREAM_TRANSPORT_INFO_AP();
+                bool bRet = GetTransportInfo(ref objTransportInfo, m_bIsFtlMode);
+                if (!bRet)
+                {
+                    return;
+                }
+
+                Dictionary<string, GraphManagerLib.STREAM_TRANSPORT_INFO_AP> dicData = new Dictionary<string, GraphManagerLib.STREAM_TRANSPORT_INFO_AP>();
+                dicData.Add(DisplayName, objTransportInfo);
+                CGraphEventManager.Singleton.PostEvent(CTRL_EVENT_ID.STREAM_INFO, dicData);
+            }
+            catch (Exception ex)
+            {
+                CAVerDebug.Log("Exception = {0}", ex);
+            }
+        }
+
+        private void TimerCallback_Check_MultiStreamState(Object State)
+        {
+            try
+            {
+                int nStreamCount = (int)State;
+                bool bIsDrop = false;
+                CheckMultiStreamFrameState(nStreamCount, out bIsDrop);
+
+                Dictionary<string, bool> dicData = new Dictionary<string, bool>();
+                dicData.Add(DisplayName, bIsDrop);
+                CGraphEventManager.Singleton.PostEvent(CTRL_EVENT_ID.MULTI_STREAM_INFO, dicData);
+            }
+            catch (Exception ex)
+            {
+                CAVerDebug.Log("Exception = {0}", ex);
+            }
+        }
+
+        #endregion Stream status
 
         public bool StartStreamMode(STREAM_PARAM objStreamParam)
         {
@@ -594,6 +815,19 @@ namespace Controllayer.CapDevice
 
                 return true;
             }
+        }
+
+        virtual public bool StopStreamBackUp()
+        {
+            if (m_objState == null || m_objState.State != DeviceState.STREAM_STATE || m_objSinkCtrl == null)
+            {
+                return false;
+            }
+
+            bool bRet = m_objSinkCtrl.CloseSubGraphRecord((int)GraphManagerLib.AVER_GRAPH_TYPE.AV_STREAM_BUP, 1);
+            ChangeRecordPath("");
+
+            return bRet;
         }
 
         #region Cut Video, Record Trancode for Export Video

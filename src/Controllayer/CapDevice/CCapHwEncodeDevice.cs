@@ -8,7 +8,7 @@ namespace Controllayer.CapDevice
         {
             return "CCapHwEncodeDevice";
         }
-        public CCapHwEncodeDevice(DORVITEC_DEVICE_INFO info)
+        public CCapHwEncodeDevice(AVER_DEVICE_INFO info)
         {
             CAVerDebug.Log("+");
             m_objDeviceInfo = info;

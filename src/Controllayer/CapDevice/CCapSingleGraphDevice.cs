@@ -16,6 +16,7 @@ using Controllayer.ComInterop;
 using Controllayer.GraphManagerParam;
 using Controllayer.StateParam;
 using Controllayer.REGISTRY;
+using CONSTANCES = Controllayer.REGISTRY.CONSTANCES;
 using Controllayer.REGISTRY.STRUCTURE;
 
 namespace Controllayer.CapDevice
@@ -1042,7 +1043,7 @@ namespace Controllayer.CapDevice
 
             eRet = m_objSingleCtrl.SetSmartCamParam(bEnable, eQuality, eMode, nSmoothLevel, bAutoDetect);
 
-            if (eRet != DDD_ERROR_CODE.SUCCESS)
+            if (eRet != DDD_ERROR_CODE.COMPLETE_NO_ERROR)
             {
                 CAVerDebug.Log("SetSmartCamParam Failed!, Error: {0}", eRet);
             }
@@ -1102,7 +1103,7 @@ namespace Controllayer.CapDevice
                 DDD_ERROR_CODE eRet = SetSmartCamParam(false, unStreamID,
                     DDD_BKREMOVE_QUALITY.QUALITY_NORMAL, DDD_BKREMOVE_ALGORITHM.ALGORITHM_NORMAL, 0, false);
 
-                if (eRet != DDD_ERROR_CODE.SUCCESS)
+                if (eRet != DDD_ERROR_CODE.COMPLETE_NO_ERROR)
                 {
                     CAVerDebug.Log("SetSmartCamParam Failed!");
                 }

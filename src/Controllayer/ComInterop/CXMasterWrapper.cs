@@ -9,6 +9,11 @@ namespace Controllayer.ComInterop
 {
     public sealed class CSingleMaster
     {
+        public enum LED_STATE : uint
+        {
+            STREAM_PREVIEW = 0x400,
+        }
+
         protected ISingleDeviceControl m_iDeviceCtrl;
         protected ISingleFilterControl m_iFilterCtrl;
         protected ISingleGraphControl m_iGraphCtrl;
@@ -60,7 +65,7 @@ namespace Controllayer.ComInterop
                 objDeviceDesc.bstrDeviceName = m_strDeviceName;
                 objDeviceDesc.bstrDisplayName = m_strDisplayName;
                 objDeviceDesc.bstrPnpID =m_strPnpID;
-                m_iGraphCtrl = (SingleControl)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("CD81C4F7-849F-4C2C-AC10-B6E483AD610F")));
+                m_iGraphCtrl = new SingleControl();
                 if (m_iGraphCtrl == null)
                 {
                     CAVerDebug.Log("Create Interface ISingleGraph is Fail.");

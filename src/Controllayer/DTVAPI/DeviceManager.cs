@@ -7,7 +7,6 @@ using Newtonsoft.Json.Linq;
 using Microsoft.Win32;
 using System.Windows;
 using System.Diagnostics.CodeAnalysis;
-using ReactiveUI;
 using System.Windows.Media.TextFormatting;
 
 namespace DTVLIB

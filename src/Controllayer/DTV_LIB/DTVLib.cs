@@ -72,6 +72,11 @@ namespace DTVLIB
         /// <param name="lLength">data length</param>
         /// <param name="tRefTime">presentation timestamp</param>
         public delegate int VideoCallback(VideoCaptureCallback VideoInfo, IntPtr nHandle, int lLength, Int64 tRefTime, int nId);
+
+        public enum SetVideoOutputInfo_ErrorCode
+        {
+            OK = 0,
+        }
         
     }
 

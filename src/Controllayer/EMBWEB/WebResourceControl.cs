@@ -1,9 +1,4 @@
 using Controllayer.EMBWEB.CefSharp;
-using Controllayer.EMBWEB.CefSharp.Model;
-using Controllayer.EMBWEB.CefSharp.ResourceHandler;
-using EMBPlayer;
-using EMBPlayer.Models;
-using EMBPlayer.ViewModels;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;

@@ -185,6 +185,36 @@ namespace Controllayer.GraphManagerParam
         AVLED_BRIGHTNESS_100 = 32,
         AVLED_STATUS_CHANGE_AP_MODE = 33,
     }
+    public enum AVGRAPHSTYLE : uint
+    {
+        AVGRAPH_H264 = 1,
+        AVGRAPH_H264_STREAM = 3,
+    }
+
+    // masks of the graph info word (see CALLBACK_BIT_FLAG)
+    public enum AVGRAPH_RUNTIMEINFO : uint
+    {
+        AVGRAPH_RUNTIMEINFO_STREAM_STOP = 1 << (int)CALLBACK_BIT_FLAG.BIT_FLAG_IS_NOT_NETWORK,
+        AVGRAPH_RUNTIMEINFO_NO_SIGNAL = 1 << (int)CALLBACK_BIT_FLAG.BIT_FLAG_NO_SIGNAL,
+    }
+
+    public enum AVSUBGRAPH_TYPE
+    {
+        ASG_EXPORT_VIDEO = (int)AVGraphMode.GRAPH_EXPORT,
+        ASG_TRANSCODE_VIDEO,
+    }
+
+    public enum AVSUBGRAPH_SOURCE_TYPE
+    {
+        ASST_DEVICE = 0,
+    }
+
+    public enum START_GRAPH_RESULT : uint
+    {
+        CReturnRecordPlugIn = 0x100,
+        CReturnStreamPlugin = 0x200,
+    }
+
     /// <summary>
     /// for Message
     /// </summary>

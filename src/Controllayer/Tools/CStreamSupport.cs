@@ -1,9 +1,8 @@
-using DorteRo.STREAM;
 using InfoTracker;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static Controllayer.REGISTRY.CONSTANCES;
+using Controllayer.REGISTRY.CONSTANCES;
 
 namespace Controllayer
 {
@@ -76,7 +75,7 @@ namespace Controllayer
                         resolutionFps.unWidth = System.UInt32.Parse(strWidthHeight[0]);
                         resolutionFps.unHeight = System.UInt32.Parse(strWidthHeight[1]);
 
-                        foreach (FRAME_RATE eFrameRate in Enum.GetValues(typeof(FRAME_RATE)))
+                        foreach (REGISTRY.CONSTANCES.FRAME_RATE eFrameRate in Enum.GetValues(typeof(REGISTRY.CONSTANCES.FRAME_RATE)))
                         {
                             try
                             {

@@ -1,7 +1,6 @@
 using System.Security.Cryptography.X509Certificates;
 using System.Windows;
 using System.Windows.Controls;
-using static Controllayer.SystemInformation;
 
 namespace Controllayer.USER_COLLECT_API.CybeRa
 {

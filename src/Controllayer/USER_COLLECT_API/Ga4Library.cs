@@ -12,7 +12,6 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
 using AverSystemInformation;
-using Controllayer.RECENTRAL_UTIL;
 using Controllayer.REGISTRY.STRUCTURE;
 using Controllayer.StreamPlug;
 using InfoTracker;

@@ -3,12 +3,10 @@ using InfoTracker;
 using System;
 using System.Collections.Generic;
 using System.IO;
-using Controllayer.REGISTRY.INTERFACE;
 using Controllayer.REGISTRY.STRUCTURE;
 using Controllayer.StateParam;
 using Controllayer.GraphManagerParam;
 using Controllayer.CapDevice.State;
-using WaveLibMixer;
 
 namespace Controllayer.CapDevice
 {

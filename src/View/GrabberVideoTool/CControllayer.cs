@@ -1,8 +1,5 @@
-using CaptureLayer;
-using DirectShowLib;
 using GraphManagerLib;
 using InfoTracker;
-using Logitech.CAVerScopeAdapter;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,10 +11,8 @@ using Controllayer.StateParam;
 using Controllayer.REGISTRY;
 using Controllayer.REGISTRY.CONSTANCES;
 using Controllayer.REGISTRY.STRUCTURE;
-using Controllayer.DDConsole;
 using System.ComponentModel;
 using System.Drawing;
-using Controllayer.VideoServer;
 using Newtonsoft.Json;
 using System.Linq.Expressions;
 using Controllayer.VideoParam;
@@ -691,7 +686,7 @@ namespace Controllayer
 
             if (this.GetWindowsVersion() >= WindowsVersion.Win_1703)
             {
-                RECT rcCrop;
+                InfoTracker.RECT rcCrop;
                 rcCrop.Top = objSelectDevice.PIPInfo.stImmediateVideoMirrorStatus.nClipTop;
                 rcCrop.Left = objSelectDevice.PIPInfo.stImmediateVideoMirrorStatus.nClipLeft;
                 rcCrop.Right = (int)dwWidth - objSelectDevice.PIPInfo.stImmediateVideoMirrorStatus.nClipRight;

@@ -2,7 +2,6 @@ namespace Controllayer
 {
     using GraphManagerLib;
     using InfoTracker;
-    using Json;
     using System;
     using System.Collections.Generic;
     using System.Linq;

@@ -8,7 +8,6 @@ using System.Threading;
 using System.Linq;
 using Controllayer.ComInterop;
 using Controllayer.GraphManagerParam;
-using Controllayer.CaptureAudio;
 using CefSharp;
 using InfoTracker;
 using Controllayer.REGISTRY.STRUCTURE;
@@ -702,7 +701,7 @@ namespace Controllayer
                                     break;
                             }
 
-                            if (HasAudioMixer(strKey))
+                            if (CCardSupport.HasAudioMixer(strKey))
                             {
                                 AVER_AUDIOMIX_EXTERNAL_SOURCE eExternalSource = AVER_AUDIOMIX_EXTERNAL_SOURCE.AUDIO_MIXER_NONE;
                                 bRetVal = objDevice.GetAudioMixerExternalSource(ref eExternalSource);
@@ -1369,6 +1368,136 @@ namespace Controllayer
             return bRetVal;
         }
         #endregion Mutual Function (parameter を利用した Get Command)
+
+        #region Mutual Function (Set Command)
+        public bool SetCommand(CTRL_CMD eCmd, object objParam)
+        {
+            CAVerDebug.Log("+ SetCommand {0}", eCmd);
+            bool bRetVal = false;
+
+            switch (eCmd)
+            {
+                #region CTRL_CMD.REFLASH_DEVICE
+                case CTRL_CMD.REFLASH_DEVICE:
+                    if (objParam is string)
+                    {
+                        string strPnpID = (string)objParam;
+
+                        List<CCapDevice> listDetectDevice = new List<CCapDevice>();
+                        Controllayer.DeviceFactory.CDeviceFactory deviceFactory = new Controllayer.DeviceFactory.CDeviceFactory();
+                        bRetVal = deviceFactory.DetectDevices(ref listDetectDevice, 0u);
+                        if (!bRetVal)
+                        {
+                            CAVerDebug.Log("DetectDevices return false.");
+                            break;
+                        }
+
+                        // unplugged
+                        foreach (CCapDevice objItem in m_listDevice.ToList())
+                        {
+                            if (objItem == null || !string.Equals(objItem.PnpID, strPnpID, StringComparison.OrdinalIgnoreCase))
+                                continue;
+
+                            if (!listDetectDevice.Exists(x => x.DisplayName == objItem.DisplayName))
+                            {
+                                AVER_DEVICE_INFO objInfo = new AVER_DEVICE_INFO();
+                                objInfo.strDisplayName = objItem.DisplayName;
+                                RefreshDeviceList(objInfo, false);
+                            }
+                        }
+
+                        // plugged
+                        foreach (CCapDevice objItem in listDetectDevice)
+                        {
+                            if (!string.Equals(objItem.PnpID, strPnpID, StringComparison.OrdinalIgnoreCase))
+                                continue;
+
+                            if (!m_listDevice.Exists(x => x != null && x.DisplayName == objItem.DisplayName))
+                            {
+                                AVER_DEVICE_INFO objInfo = new AVER_DEVICE_INFO();
+                                objInfo.strDisplayName = objItem.DisplayName;
+                                objInfo.strDeviceName = objItem.DeviceName;
+                                objInfo.strDriverName = objItem.DriverName;
+                                objInfo.strPnpID = objItem.PnpID;
+                                objInfo.unHWInfo = objItem.HWInfo;
+                                objInfo.bIsAVerCapDevice = objItem.IsAVerCapDevice;
+                                objInfo.bIsAudioCapDevice = objItem.IsAudioCapDevice;
+                                objInfo.bIsInListWebcam = objItem.bIsInListWebcam;
+                                objInfo.bNotSupportSingle = objItem.bNotSupportSingle;
+                                RefreshDeviceList(objInfo, true);
+                            }
+                        }
+
+                        CGraphEventManager.Singleton.PostEvent(CTRL_EVENT_ID.REFLASH_DEVICE, strPnpID);
+                    }
+                    break;
+                #endregion CTRL_CMD.REFLASH_DEVICE
+
+                #region CTRL_CMD.SET_SBE_CALLBACK
+                case CTRL_CMD.SET_SBE_CALLBACK:
+                    if (objParam is Dictionary<bool, long>)
+                    {
+                        Dictionary<bool, long> dicData = (Dictionary<bool, long>)objParam;
+                        foreach (KeyValuePair<bool, long> objData in dicData)
+                        {
+                            foreach (CCapDevice objItem in m_listDevice)
+                            {
+                                if (objItem != null && objItem.SetSbeCallback(objData.Key, objData.Value))
+                                {
+                                    bRetVal = true;
+                                }
+                            }
+                        }
+                    }
+                    break;
+                #endregion CTRL_CMD.SET_SBE_CALLBACK
+
+                #region CTRL_CMD.COMMAND_START_MP3_RECORD
+                case CTRL_CMD.COMMAND_START_MP3_RECORD:
+                    if (objParam is REC_MP3_PARAM)
+                    {
+                        REC_MP3_PARAM objMP3Param = (REC_MP3_PARAM)objParam;
+
+                        if (string.IsNullOrEmpty(m_strActiveMicphone))
+                        {
+                            CAVerDebug.Log("No active micphone.");
+                            break;
+                        }
+
+                        if (m_iMicphoneSampleGraph == null)
+                        {
+                            m_iMicphoneSampleGraph = new CSourceMaster();
+
+                            bRetVal = m_iMicphoneSampleGraph.InitSampleGraph();
+                            if (!bRetVal)
+                            {
+                                CAVerDebug.Log("InitSampleGraph is Fail");
+                                break;
+                            }
+                        }
+
+                        bRetVal = m_iMicphoneSampleGraph.StartRecordMp3(m_strActiveMicphone, objMP3Param.strFileName, objMP3Param.unAudioBitRate, objMP3Param.unAuidoChannel);
+                    }
+                    break;
+                #endregion CTRL_CMD.COMMAND_START_MP3_RECORD
+
+                #region CTRL_CMD.COMMAND_STOP_MP3_RECORD
+                case CTRL_CMD.COMMAND_STOP_MP3_RECORD:
+                    if (m_iMicphoneSampleGraph != null)
+                    {
+                        bRetVal = m_iMicphoneSampleGraph.StopRecordMp3(m_strActiveMicphone);
+                    }
+                    break;
+                #endregion CTRL_CMD.COMMAND_STOP_MP3_RECORD
+
+                default:
+                    break;
+            }
+
+            CAVerDebug.Log("- SetCommand return={0}", bRetVal);
+            return bRetVal;
+        }
+        #endregion Mutual Function (Set Command)
     }
 
 }

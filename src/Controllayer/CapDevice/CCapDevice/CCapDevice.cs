@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
 using Controllayer.CapDevice.State;
@@ -271,6 +272,162 @@ namespace Controllayer.CapDevice
             return bReturn;
         }
         #endregion GetSerialNumber
+
+        #region GetFWVersion
+        public virtual bool GetFWVersion(ref int nVersion)
+        {
+            return false;
+        }
+        #endregion GetFWVersion
+
+        #region GetWaveSampleStrength
+        public virtual bool GetWaveSampleStrength(ref int nSampleStrength)
+        {
+            bool bReturn = false;
+            if (null != m_objSrcCtrl)
+            {
+                bReturn = m_objSrcCtrl.GetSampleStrength(ref nSampleStrength);
+            }
+            return bReturn;
+        }
+        #endregion GetWaveSampleStrength
+
+        #region CaptureImagePath
+        public virtual bool CaptureImagePath(string strPath)
+        {
+            bool bReturn = false;
+            if (null != m_objSinkCtrl)
+            {
+                bReturn = m_objSinkCtrl.CaptureImage(strPath);
+            }
+            return bReturn;
+        }
+        #endregion CaptureImagePath
+
+        #region GetPipVideoMixrInstance
+        public virtual bool GetPipVideoMixrInstance(ref IntPtr nPipInstance)
+        {
+            bool bReturn = false;
+            if (null != m_objSinkCtrl)
+            {
+                bReturn = m_objSinkCtrl.GetPipVideoMixrInstance(ref nPipInstance);
+            }
+            return bReturn;
+        }
+        #endregion GetPipVideoMixrInstance
+
+        #region GetPipAudioMixrInstance
+        public virtual bool GetPipAudioMixrInstance(ref IntPtr nPipInstance)
+        {
+            bool bReturn = false;
+            if (null != m_objSinkCtrl)
+            {
+                bReturn = m_objSinkCtrl.GetPipAudioMixrInstance(ref nPipInstance);
+            }
+            return bReturn;
+        }
+        #endregion GetPipAudioMixrInstance
+
+        #region GetMergeVideoInfo
+        public virtual bool GetMergeVideoInfo(ref uint nPixelFormat, ref uint nColorSpace, ref uint nWidth, ref uint nHeight, ref uint nStride, ref int bUpdown, ref uint nMaxMetadataLuminance)
+        {
+            return false;
+        }
+        #endregion GetMergeVideoInfo
+
+        #region SetNewVideoOverlayInfo
+        public virtual bool SetNewVideoOverlayInfo(long lNewWidth, long lNewHeight)
+        {
+            return false;
+        }
+        #endregion SetNewVideoOverlayInfo
+
+        #region bIsPtzAvailable
+        public virtual bool bIsPtzAvailable()
+        {
+            return false;
+        }
+        #endregion bIsPtzAvailable
+
+        #region HasIndividualAudio
+        public virtual bool HasIndividualAudio()
+        {
+            return false;
+        }
+        #endregion HasIndividualAudio
+
+        #region RefreshParameter
+        public virtual void RefreshParameter()
+        {
+        }
+        #endregion RefreshParameter
+
+        #region IsDiskBufferFullWhenRecording
+        public virtual bool IsDiskBufferFullWhenRecording(ref bool bIsBufferFull)
+        {
+            bool bReturn = false;
+            if (null != m_objSinkCtrl)
+            {
+                bool bIsFull = false;
+                bReturn = m_objSinkCtrl.IsDiskBufferFullWhenRecording(out bIsFull);
+                if (bReturn)
+                {
+                    bIsBufferFull = bIsFull;
+                }
+            }
+            return bReturn;
+        }
+        #endregion IsDiskBufferFullWhenRecording
+
+        #region ReRunSubAudioPreviewGraph
+        public virtual bool ReRunSubAudioPreviewGraph()
+        {
+            bool bReturn = false;
+            if (null != m_objSinkCtrl)
+            {
+                bReturn = m_objSinkCtrl.ReRunSubAudioPreviewGraph();
+            }
+            return bReturn;
+        }
+        #endregion ReRunSubAudioPreviewGraph
+
+        #region StopVideoRenderPresent
+        public virtual bool StopVideoRenderPresent(bool bStop)
+        {
+            bool bReturn = false;
+            if (null != m_objSinkCtrl)
+            {
+                bReturn = m_objSinkCtrl.StopVideoRenderPresent(bStop);
+            }
+            return bReturn;
+        }
+        #endregion StopVideoRenderPresent
+
+        #region IsDesktopAudioUsed
+        public virtual bool IsDesktopAudioUsed(ref bool bUsed)
+        {
+            bool bReturn = false;
+            if (null != m_objSinkCtrl)
+            {
+                bReturn = m_objSinkCtrl.IsDesktopAudioUsed(ref bUsed);
+            }
+            return bReturn;
+        }
+        #endregion IsDesktopAudioUsed
+
+        #region GetScreenCaptureProcessInfo
+        public virtual bool GetScreenCaptureProcessInfo(ref List<DTVCAP_PRCSINFO> listPrcsInfo)
+        {
+            return false;
+        }
+        #endregion GetScreenCaptureProcessInfo
+
+        #region ResetGraph
+        public virtual bool ResetGraph(PREVIEW_PARAM objPreviewParam, bool bIsVideo = true)
+        {
+            return false;
+        }
+        #endregion ResetGraph
         #endregion virtual
         #region protected
         #region ChangeState
@@ -881,6 +1038,19 @@ namespace Controllayer.CapDevice
                 bReturn = m_objState.UninitState(null);
             }
             CAVerDebug.Log("[DevXXX] -");
+            return bReturn;
+        }
+
+        public bool ChangeAction(DeviceAction eAction)
+        {
+            CAVerDebug.Log("[DevXXX] + DeviceAction={0}", eAction);
+            bool bReturn = false;
+            if (null != m_objState)
+            {
+                long lReserve = 0;
+                bReturn = m_objState.ChangeAction(eAction, ref lReserve);
+            }
+            CAVerDebug.Log("[DevXXX] - return={0}", bReturn);
             return bReturn;
         }
         #endregion ChangeState

@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
-using CallbackUtility;
 using InfoTracker;
 
 namespace Controllayer.ComInterop
@@ -45,9 +44,7 @@ namespace Controllayer.ComInterop
                 pDevInfo.bstrDisplayName = m_strDisplayName;
                 pDevInfo.bstrPnpID = m_strPnpID;
 
-                Guid iid = new Guid("1F5E766F-9A63-417D-8113-E7414F7C6251");
-                Type T = Marshal.GetTypeFromCLSID(iid);
-                m_iSinkGraph = (GraphManagerLib.SinkControl)Activator.CreateInstance(T);
+                m_iSinkGraph = new GraphManagerLib.SinkControl();
 
                 if (m_iSinkGraph == null)
                 {
@@ -1307,7 +1304,7 @@ namespace Controllayer.ComInterop
                     Int32 nEnable = Convert.ToInt32(bEnable);
 
                     //----VMR9------
-                    if (CControllayer.Singleton.GetWindowsVersion() < InfoTracker.OSVersion.WindowsVersion.NTWin10)
+                    if (CControllayer.Singleton.GetWindowsVersion() < WindowsVersion.WIN_10)
                         m_iSinkGraph.SetChromaKeyParamByAVerVMR(unStreamID, nEnable, unTransparency, unKeyColor, unOffset);
                     //----VMR12------
                     else

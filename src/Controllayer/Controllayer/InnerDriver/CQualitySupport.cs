@@ -7,7 +7,6 @@ using Controllayer.REGISTRY;
 using Controllayer.REGISTRY.STRUCTURE;
 using Controllayer.CapDevice;
 using Controllayer.REGISTRY.CONSTANCES;
-using Controllayer.Helper;
 
 namespace Controllayer
 {

@@ -3,15 +3,12 @@ using System.Collections.Generic;
 
 using GraphManagerLib;
 using Controllayer.StateParam;
+using Controllayer.GraphManagerParam;
 using Controllayer.REGISTRY.STRUCTURE;
-using ControllayerInterface;
 
 using InfoTracker;
 
-using Controllayer.CycleBuffer;
 using System.Windows.Controls;
-using DesktopWindowCapture;
-using static Controllayer.StateParam.StaticParams;
 using System.Windows;
 
 namespace Controllayer.CapDevice
@@ -49,7 +46,7 @@ namespace Controllayer.CapDevice
 
             CREG_USER_PROFILE objCurProfile = objPreviewParam.objUserProfile;
 
-            PROFILE_FORMAT curPrFormat = objCurProfile.eFormat;
+            REGISTRY.CONSTANCES.GARVIDEX_PROFILE_RECORD_FORMAT curPrFormat = objCurProfile.eFormat;
 
             if (String.IsNullOrWhiteSpace(objCurProfile.strResolution))
             {
@@ -83,7 +80,7 @@ namespace Controllayer.CapDevice
 
             objRecordStateParam = new CRECORD_STATE_PARAM();
 
-            PROFILE_FORMAT curPrFormat = objCurProfile.eFormat;
+            REGISTRY.CONSTANCES.GARVIDEX_PROFILE_RECORD_FORMAT curPrFormat = objCurProfile.eFormat;
 
             if (String.IsNullOrWhiteSpace(objCurProfile.strResolution))
             {

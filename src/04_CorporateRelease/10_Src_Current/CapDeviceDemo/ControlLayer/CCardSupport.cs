@@ -5,7 +5,6 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using WaveLibMixer;
 using System.ComponentModel;
 using System.Windows;
 using Microsoft.Win32;
@@ -226,7 +225,7 @@ namespace Controllayer
             return dicRetV;
         }
 
-        private bool HasAudioMixer(string strDisplayName)
+        internal static bool HasAudioMixer(string strDisplayName)
         {
             return ((strDisplayName.ToUpper()).Contains((AVDeviceType.GL730.GetDescription().ToString())));
         }
@@ -354,7 +353,7 @@ namespace Controllayer
                     int nWidth = Convert.ToInt32(strResolution.Substring(0, i));
                     int nHeight = Convert.ToInt32(strResolution.Substring(i + 1, strResolution.Length - i - 1));
 
-                    List<int> listAllFps = GetFrameRateByRange((uint)nWidth, (uint)nHeight, FRAME_RATE.FRAME_RATE_15, FRAME_RATE.FRAME_RATE_240);
+                    List<int> listAllFps = GetFrameRateByRange((uint)nWidth, (uint)nHeight, REGISTRY.CONSTANCES.FRAME_RATE.FRAME_RATE_15, REGISTRY.CONSTANCES.FRAME_RATE.FRAME_RATE_240);
                     if (listAllFps != null)
                     {
                         dicRetV.Add(strResolution, listAllFps);
@@ -418,7 +417,7 @@ namespace Controllayer
             return listRetV;
         }
 
-        private List<int> GetFrameRateByRange(uint nWidth, uint nHeight, FRAME_RATE min, FRAME_RATE max)
+        private List<int> GetFrameRateByRange(uint nWidth, uint nHeight, REGISTRY.CONSTANCES.FRAME_RATE min, REGISTRY.CONSTANCES.FRAME_RATE max)
         {
             FPS_RANGE objFps = new FPS_RANGE();
             objFps.ulHeight = nHeight;
@@ -430,7 +429,7 @@ namespace Controllayer
                 objFps.ulMinFps = (uint)min;
 
                 List<int> listRetV = new List<int>();
-                foreach (FRAME_RATE nFps in Enum.GetValues(typeof(FRAME_RATE)))
+                foreach (REGISTRY.CONSTANCES.FRAME_RATE nFps in Enum.GetValues(typeof(REGISTRY.CONSTANCES.FRAME_RATE)))
                 {
                     if ((uint)nFps >= objFps.ulMinFps && (uint)nFps <= objFps.ulMaxFps)
                     {
@@ -460,14 +459,14 @@ namespace Controllayer
             if (bRet)
             {
                 if (objFps.ulMaxFps == 0)
-                    objFps.ulMaxFps = (uint)FRAME_RATE.FRAME_RATE_360;
+                    objFps.ulMaxFps = (uint)REGISTRY.CONSTANCES.FRAME_RATE.FRAME_RATE_360;
 
                 if (objFps.ulMinFps == 0)
-                    objFps.ulMinFps = (uint)FRAME_RATE.FRAME_RATE_15;
+                    objFps.ulMinFps = (uint)REGISTRY.CONSTANCES.FRAME_RATE.FRAME_RATE_15;
 
 
                 List<int> listRetV = new List<int>();
-                foreach (FRAME_RATE nFps in Enum.GetValues(typeof(FRAME_RATE)))
+                foreach (REGISTRY.CONSTANCES.FRAME_RATE nFps in Enum.GetValues(typeof(REGISTRY.CONSTANCES.FRAME_RATE)))
                 {
                     if ((uint)nFps >= objFps.ulMinFps && (uint)nFps <= objFps.ulMaxFps)
                     {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using InfoTracker;
 using Controllayer.GraphManagerParam;
 using Controllayer.REGISTRY;
+using CONSTANCES = Controllayer.REGISTRY.CONSTANCES;
 namespace Controllayer.CapDevice
 {
     abstract partial class CCapDevice

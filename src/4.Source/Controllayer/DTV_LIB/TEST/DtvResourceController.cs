@@ -1,4 +1,3 @@
-using AverSysInfor;
 using DTVLIB;
 using GraphManagerLib;
 using InfoTracker;

@@ -2,15 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
-using Controllayer.DirectShow;
 using GraphManagerLib;
 using Controllayer.GraphManagerParam;
-using Controllayer.CaptureDevice;
 using InfoTracker;
 
 using Controllayer.StateParam;
-using Controllayer.HardwareDevice;
-using UtilitiesTool;
 
 namespace Controllayer.CapDevice.State
 {
@@ -627,7 +623,7 @@ namespace Controllayer.CapDevice.State
             }
 
             AVGraphMode emSourMode = AVGraphMode.GRAPH_PIPE_SOURCE;
-            if (!Convert.ToBoolean(m_objDeviceInfo.unHWInfo & (uint)HardwareInfo.Capabilities.CAP_U_TUNER_3G))
+            if (!Convert.ToBoolean(m_objDeviceInfo.unHWInfo & (uint)Controllayer.DeviceParam.AVER_DEVICE_CAP.AVerHWCap_HWENCODE))
             {
                 emSourMode = AVGraphMode.GRAPH_SW_PIPE_SOURCE;
             }

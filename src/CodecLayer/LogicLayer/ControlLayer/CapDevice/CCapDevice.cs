@@ -15,7 +15,6 @@ using System.Windows;
 using GraphManagerLib;
 using Controllayer.CapDevice;
 using Controllayer.ComInterop;
-using ControllayerConstance = Controllayer.CONSTANCE;
 
 namespace Controllayer.CapDevice
 {

@@ -232,7 +232,11 @@ namespace Controllayer.USER_COLLECT_API.CybeRa
             {
                 string strData = TransferData();
                 string strResponseMsg = "";
-                string strUrl = "https://api.vendor.example/support/support_api.php";
+                string strUrl = CControllayer.Read<string>("UserReportUrl");
+                if (string.IsNullOrWhiteSpace(strUrl))
+                {
+                    strUrl = "https://api.vendor.example/support/support_api.php";
+                }
 
                 //create web request
                 HttpWebRequest WebRequest = (HttpWebRequest)HttpWebRequest.Create(strUrl);

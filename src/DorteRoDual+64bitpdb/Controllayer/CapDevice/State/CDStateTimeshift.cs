@@ -3,10 +3,10 @@ using System.Windows;
 using Controllayer.ComInterop;
 using Controllayer.GraphManagerParam;
 using Controllayer.StateParam;
-using CSharpDllWrapper;
 using GraphManagerLib;
 using InfoTracker;
 using Window = System.Windows.Window;
+using AVSourceManagerAction = Controllayer.GraphManagerParam.AVER_SOURCE_PARAM;
 
 namespace Controllayer.CapDevice.State
 {
@@ -108,6 +108,11 @@ namespace Controllayer.CapDevice.State
 			
 			return bRes;		
 		}
+		public bool ChangeActionToTimeShiftRecordorStopRecord()
+		{
+			return ChangeActionToTimeShiftRecordorStopRecord(-1, -1, 0);
+		}
+
 		public bool ChangeActionToTimeShiftRecordorStopRecord(long lSartTime, long lStopTime, int lhwnd)
 		{
 			bool bRes = false;
@@ -531,7 +536,7 @@ namespace Controllayer.CapDevice.State
 				return bRes;
 			}
 
-			bRes = m_objSrcCtrl.SetNotifyWnd(objProfile.pMainWnd.ToInt32(), ControllayerConstance.WM_TIMESHIFT_DISPLAYCHANGE);
+			bRes = m_objSrcCtrl.SetNotifyWnd(objProfile.pMainWnd.ToInt32(), (int)ControllayerConstance.WM_TIMESHIFT_DISPLAYCHANGE);
 			if (!bRes)
 			{
 				CAVerDebug.Log("SetNotifyWnd[WM_TIMESHIFT_DISPLAYCHANGE] is Fail.");
@@ -649,7 +654,7 @@ namespace Controllayer.CapDevice.State
 				return bRes;
 			}
 
-			bRes = m_objSrcCtrl.SetNotifyWnd(objProfile.pMainWnd.ToInt32(), ControllayerConstance.WM_TIMESHIFT_DISPLAYCHANGE);
+			bRes = m_objSrcCtrl.SetNotifyWnd(objProfile.pMainWnd.ToInt32(), (int)ControllayerConstance.WM_TIMESHIFT_DISPLAYCHANGE);
 			if (!bRes)
 			{
 				CAVerDebug.Log("SetNotifyWnd[WM_TIMESHIFT_DISPLAYCHANGE] is Fail.");
@@ -657,6 +662,11 @@ namespace Controllayer.CapDevice.State
 			#endregion  [CreateGraph][SBE_SOURCE]
 
 			return bRes;			
+		}
+
+		public override bool InitPIPCaptureState(Object objParam, uint unPipeID, ref long rlErrCode)
+		{
+			return InitHwCaptureState(objParam, unPipeID, ref rlErrCode);
 		}
 
 		public bool ReSetCureentPos()
@@ -744,7 +754,7 @@ namespace Controllayer.CapDevice.State
 				return bRes;
 			}
 
-			bRes = m_objSrcCtrl.SetNotifyWnd(objProfile.pMainWnd.ToInt32(), ControllayerConstance.WM_TIMESHIFT_DISPLAYCHANGE);
+			bRes = m_objSrcCtrl.SetNotifyWnd(objProfile.pMainWnd.ToInt32(), (int)ControllayerConstance.WM_TIMESHIFT_DISPLAYCHANGE);
 			if (!bRes)
 			{
 				CAVerDebug.Log("SetNotifyWnd[WM_TIMESHIFT_DISPLAYCHANGE] is Fail.");

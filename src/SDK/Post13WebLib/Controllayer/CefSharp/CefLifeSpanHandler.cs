@@ -1,5 +1,4 @@
 using CefSharp;
-using CefSharp.Handler;
 using System.Security.Cryptography.X509Certificates;
 
 namespace Controllayer.EMBWEB.CefSharp

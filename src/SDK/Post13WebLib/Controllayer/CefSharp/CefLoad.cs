@@ -1,5 +1,4 @@
 using CefSharp;
-using CefSharp.Handler;
 using System;
 using System.Security.Cryptography.X509Certificates;
 

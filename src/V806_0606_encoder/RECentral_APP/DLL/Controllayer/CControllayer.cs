@@ -1,12 +1,9 @@
-using Controllayer.AudioPlugIn;
 using Controllayer.CapDevice;
 using Controllayer.ComInterop;
 using Controllayer.DeviceFactory;
-using Controllayer.DeviceFeatures;
 using Controllayer.StreamPlug;
 using Controllayer.USER_COLLECT_API;
 using Controllayer.USER_COLLECT_API.CybeRa;
-using Controllayer.UtilityTool;
 using InfoTracker;
 using Microsoft.Win32;
 using System;
@@ -14,7 +11,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using WaveLib;
-using Controllayer.XmlParser;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Controllayer.DTV_LIB;
@@ -235,6 +231,164 @@ namespace Controllayer
                 {
                     CAVerDebug.Log("exception : {0}", ex.Message);
                 }
+            }
+        }
+
+        public bool RefreshDeviceList(AVER_DEVICE_INFO objDeviceInfo, bool bAdd)
+        {
+            CAVerDebug.Log("+ DisplayName = {0}, bAdd = {1}", objDeviceInfo.strDisplayName, bAdd);
+            bool bResult = false;
+
+            if (m_listDevice == null)
+            {
+                m_listDevice = new List<CCapDevice>();
+            }
+
+            CCapDevice objDevice = m_listDevice.Find(x => x != null && x.DisplayName == objDeviceInfo.strDisplayName);
+            if (!bAdd)
+            {
+                if (objDevice != null)
+                {
+                    try
+                    {
+                        objDevice.UnInitDevice();
+                    }
+                    catch (Exception ex)
+                    {
+                        CAVerDebug.Log("exception : {0}", ex.Message);
+                    }
+                    m_listDevice.Remove(objDevice);
+                    bResult = true;
+                }
+            }
+            else if (objDevice != null)
+            {
+                bResult = true;
+            }
+            else
+            {
+                if (objDeviceInfo.strDeviceName == ControllayerConstance.SCREEN_CAPTURE)
+                {
+                    objDevice = new CCapVirtualDevice(objDeviceInfo);
+                }
+                else if (objDeviceInfo.strDeviceName == ControllayerConstance.PIP_BASE_CAPTURE)
+                {
+                    objDevice = new CCapPIPDevice(objDeviceInfo);
+                }
+                else
+                {
+                    objDevice = new CCapSingleGraphDevice(objDeviceInfo);
+                }
+
+                try
+                {
+                    objDevice.AudioCtrlManager = m_pAudioCtrlManager;
+                    bResult = objDevice.InitDevice();
+                    if (!bResult)
+                    {
+                        CAVerDebug.Log("InitDevice is Fail.");
+                    }
+                    objDevice.PipeID = CPlusHelp.timeGetTime();
+                }
+                catch (Exception ex)
+                {
+                    CAVerDebug.Log("exception : {0}", ex.Message);
+                }
+                m_listDevice.Add(objDevice);
+            }
+
+            CAVerDebug.Log("- return = {0}", bResult);
+            return bResult;
+        }
+
+        internal bool GetActiveDevice(string strDisplayName, out CCapDevice objDevice, bool bIsScreenCapture = false)
+        {
+            objDevice = null;
+            if (m_listDevice == null)
+            {
+                return false;
+            }
+
+            foreach (CCapDevice objItem in m_listDevice)
+            {
+                if (objItem == null)
+                {
+                    continue;
+                }
+
+                if (bIsScreenCapture)
+                {
+                    if (objItem.GetType() == typeof(CCapVirtualDevice))
+                    {
+                        objDevice = objItem;
+                        break;
+                    }
+                }
+                else if (objItem.DisplayName == strDisplayName)
+                {
+                    objDevice = objItem;
+                    break;
+                }
+            }
+
+            if (objDevice == null)
+            {
+                CAVerDebug.Log("DisplayName = {0}, IsScreenCapture = {1} is not found.", strDisplayName, bIsScreenCapture);
+                return false;
+            }
+
+            return true;
+        }
+
+        internal bool GetPIPMainDevice(out CCapDevice objDevice)
+        {
+            objDevice = null;
+            if (m_listDevice == null)
+            {
+                return false;
+            }
+
+            objDevice = m_listDevice.Find(x => x != null && x.GetType() == typeof(CCapPIPDevice));
+            return objDevice != null;
+        }
+
+        public DeviceState GetPIPDeviceState()
+        {
+            CCapDevice objDevice = null;
+            if (!GetPIPMainDevice(out objDevice))
+            {
+                return DeviceState.NO_DEVICE;
+            }
+
+            return objDevice.DeviceState;
+        }
+
+        public void TimerCallback_Check_Mic(Object State)
+        {
+            if (m_bIsPauseCheckMicTimer)
+                return;
+            lock (m_objLocker)
+            {
+                try
+                {
+                    m_bIsPauseCheckMicTimer = true;
+
+                    List<string> listExternAudio = new List<string>();
+                    if (m_pAudioCtrlManager != null && m_pAudioCtrlManager.GetAudioInDevice(ref listExternAudio))
+                    {
+                        if (!listExternAudio.SequenceEqual(m_listExternAudio))
+                        {
+                            CAVerDebug.Log("Mic list changed, count = {0}", listExternAudio.Count);
+                            m_listExternAudio = listExternAudio;
+                            CGraphEventManager.Singleton.PostEvent(CTRL_EVENT_ID.MIC_INFO, new List<string>(listExternAudio));
+                        }
+                    }
+                }
+                catch (Exception ex)
+                {
+                    CAVerDebug.Log("exception : {0}", ex.Message);
+                }
+                m_bIsPauseCheckMicTimer = false;
             }
         }
 

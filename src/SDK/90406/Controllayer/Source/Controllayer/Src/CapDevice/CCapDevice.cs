@@ -3,14 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using System.Threading;
-using AVerCapDevice;
 using Controllayer.ComInterop;
 using Controllayer.GraphManagerParam;
 using Controllayer.REGISTRY.STRUCTURE;
 using Controllayer.REGISTRY.CONSTANCES;
 using Controllayer.StateParam;
 using Controllayer.CapDevice.State;
-using Controllayer.LED;
 using Controllayer.CoppParam;
 using Microsoft.Win32;
 using InfoTracker;
@@ -50,7 +48,7 @@ namespace Controllayer.CapDevice
 
         protected COPP_PARAM m_objCoppParam = new COPP_PARAM();
 
-        protected COPPCrlData m_objCOPPCtrlParam;
+        protected GraphManagerLib.CSharpCOPPCrlData m_objCOPPCtrlParam;
 
         protected long m_lOccupiedErrorCode = 0;
 
@@ -348,6 +346,15 @@ namespace Controllayer.CapDevice
 
         public PIPAudioCallback delegatePIPAudioCallback = new PIPAudioCallback(AVerPIPAudioCallback);
 
+        public static bool AVerPIPVideoCallback(string strDisplayName, GraphManagerLib.AV_VIDEO_STREAM objVideoInfo, IntPtr pData)
+        {
+            return CControllayer.Singleton.MergePIPVideo(strDisplayName, objVideoInfo, pData);
+        }
+
+        public static bool AVerPIPAudioCallback(string strDisplayName, GraphManagerLib.AV_AUDIO_STREAM objAudioInfo)
+        {
+            return CControllayer.Singleton.MergePIPAudio(strDisplayName, objAudioInfo);
+        }
 
         public virtual bool InitDevice()
         {
@@ -725,6 +732,17 @@ namespace Controllayer.CapDevice
             return bRet;
         }
 
+        protected string GetProfileString(CREG_USER_PROFILE objProfile)
+        {
+            if (objProfile == null)
+            {
+                return "null";
+            }
+
+            return String.Format("Format = {0}, Resolution = {1}, FPS = {2}, VideoBitrate = {3}, AudioBitrate = {4}, AudioChannel = {5}",
+                objProfile.eFormat, objProfile.strResolution, objProfile.nFPS, objProfile.nVideoBitrate, objProfile.nAudioBitrate, objProfile.nAudioChannel);
+        }
+
         protected virtual void StopAudioManual(bool bStop)
         {
             if (m_bStopAudioManual != bStop)
@@ -735,6 +753,86 @@ namespace Controllayer.CapDevice
                 m_bStopAudioManual = bStop;
             }
         }
+
+        #region COPP
+
+        protected virtual ENUM_CHECK_COPP_ERR_CODE CheckCopp()
+        {
+            return ENUM_CHECK_COPP_ERR_CODE.COPP_OK;
+        }
+
+        protected virtual bool OnCheckCoppFailed(ENUM_CHECK_COPP_ERR_CODE eErrCode)
+        {
+            CAVerDebug.Log("CheckCopp failed, ErrCode = {0}", eErrCode);
+            return false;
+        }
+
+        #endregion COPP
+
+        #region LED
+
+        public bool SetDeviceLEDStatus(AVLED_STATUS eStatus, bool bIsSignalStatus = false, bool bIsWarningStatus = false)
+        {
+            if (bIsSignalStatus || bIsWarningStatus)
+            {
+                // a failure stays on the LED until the device state changes
+                if (m_eOldLEDStatus == AVLED_STATUS.AVLED_ERROR_FAILED_RECORD ||
+                    m_eOldLEDStatus == AVLED_STATUS.AVLED_ERROR_FAILED_STREAM ||
+                    m_eOldLEDStatus == AVLED_STATUS.AVLED_ERROR_FAILED_LIVE_EDITING)
+                {
+                    return false;
+                }
+            }
+
+            if (m_eOldLEDStatus == eStatus)
+            {
+                return true;
+            }
+
+            string strUnID = CControllayer.Singleton.UnID();
+            if (!m_objLEDMgr.IsInitCompleted() && !string.IsNullOrEmpty(strUnID))
+            {
+                m_objLEDMgr.init(DisplayName, strUnID);
+            }
+
+            bool bRet = m_objLEDMgr.SetLEDStatus(eStatus);
+            if (bRet)
+            {
+                m_eOldLEDStatus = eStatus;
+            }
+
+            CAVerDebug.Log("DisplayName = {0}, LEDStatus = {1}, return = {2}", DisplayName, eStatus, bRet);
+            return bRet;
+        }
+
+        public bool SetDeviceLEDStatusByDeviceState(DeviceState eState, bool bResult = true, bool bIsSignalStatus = false, bool bIsWarningStatus = false)
+        {
+            AVLED_STATUS eStatus = AVLED_STATUS.AVLED_STATUS_AP_READY;
+            switch (eState)
+            {
+                case DeviceState.RECORD_STATE:
+                case DeviceState.TIMESHIFT_RECORD_STATE:
+                case DeviceState.TIMESHIFT_LIVE_RECORD_STATE:
+                    eStatus = bResult ? AVLED_STATUS.AVLED_STATUS_START_RECORD : AVLED_STATUS.AVLED_ERROR_FAILED_RECORD;
+                    break;
+                case DeviceState.STREAM_STATE:
+                    eStatus = bResult ? AVLED_STATUS.AVLED_STATUS_START_STREAM : AVLED_STATUS.AVLED_ERROR_FAILED_STREAM;
+                    break;
+                case DeviceState.LIVE_EDITING_EXPORT_STATE:
+                    eStatus = bResult ? AVLED_STATUS.AVLED_STATUS_EXPORT_LIVE_EDITING : AVLED_STATUS.AVLED_ERROR_FAILED_LIVE_EDITING;
+                    break;
+                case DeviceState.LIVE_EDITING_STATE:
+                case DeviceState.LIVE_EDITING_LIVE_STATE:
+                    eStatus = bResult ? AVLED_STATUS.AVLED_STATUS_AP_READY : AVLED_STATUS.AVLED_ERROR_FAILED_LIVE_EDITING;
+                    break;
+                default:
+                    break;
+            }
+
+            return SetDeviceLEDStatus(eStatus, bIsSignalStatus, bIsWarningStatus);
+        }
+
+        #endregion LED
 
         //-----------------------------------gui-------------------------------------------
         /// <summary>
@@ -918,6 +1016,21 @@ namespace Controllayer.CapDevice
 
             return unCallbackBitFlag;
 		}
+
+        public virtual bool GetCallbackTemperature(ref int nTemperature)
+        {
+            return false;
+        }
+
+        public virtual bool GetCallbackFrameRate(ref float fFps)
+        {
+            bool bRet = false;
+            if (m_objSinkCtrl != null)
+            {
+                bRet = m_objSinkCtrl.GetCallbackFrameRate(ref fFps);
+            }
+            return bRet;
+        }
 
 		/// <summary>
         /// Refresh temperature information.

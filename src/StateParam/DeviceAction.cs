@@ -1,0 +1,10 @@
+namespace Controllayer.StateParam
+{
+    public enum DeviceAction
+    {
+        N_A,
+        STOP,
+        RUN,
+        PAUSE,
+    }
+}

@@ -1,0 +1,520 @@
+// Stand-in for CefSharp (Chromium Embedded Framework for .NET; Chromium is not available here): the types and
+// members the web overlay calls. An off-screen browser "loads" an address without fetching it and paints
+// blank BGRA frames of its view size to its render handler. Types that only appear in the callers'
+// signatures are empty.
+using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+using System.Threading.Tasks;
+using CefSharp.Structs;
+
+namespace CefSharp
+{
+    public static class Cef
+    {
+        private static readonly object m_objLock = new object();
+        private static bool m_bIsInitialized;
+
+        public static bool IsInitialized
+        {
+            get { return m_bIsInitialized; }
+        }
+
+        public static bool Initialize(OffScreen.CefSettings objSettings)
+        {
+            lock (m_objLock)
+            {
+                if (m_bIsInitialized)
+                {
+                    return false;
+                }
+                m_bIsInitialized = true;
+                return true;
+            }
+        }
+
+        public static void Shutdown()
+        {
+            lock (m_objLock)
+            {
+                m_bIsInitialized = false;
+            }
+        }
+    }
+
+    public enum LogSeverity
+    {
+        Disable = 99,
+    }
+
+    [Flags]
+    public enum CefEventFlags
+    {
+        None = 0,
+        ShiftDown = 1 << 1,
+        ControlDown = 1 << 2,
+        AltDown = 1 << 3,
+        LeftMouseButton = 1 << 4,
+        RightMouseButton = 1 << 6,
+    }
+
+    public enum MouseButtonType
+    {
+        Left = 0,
+        Right = 2,
+    }
+
+    public enum KeyEventType
+    {
+        KeyDown = 1,
+        KeyUp = 2,
+        Char = 3,
+    }
+
+    public enum PaintElementType
+    {
+        View = 0,
+        Popup = 1,
+    }
+
+    public enum WindowOpenDisposition
+    {
+    }
+
+    public struct MouseEvent
+    {
+        public MouseEvent(int x, int y, CefEventFlags modifiers)
+        {
+            X = x;
+            Y = y;
+            Modifiers = modifiers;
+        }
+
+        public int X { get; private set; }
+        public int Y { get; private set; }
+        public CefEventFlags Modifiers { get; private set; }
+    }
+
+    public struct KeyEvent
+    {
+        public KeyEventType Type { get; set; }
+        public int WindowsKeyCode { get; set; }
+        public int NativeKeyCode { get; set; }
+        public bool IsSystemKey { get; set; }
+        public CefEventFlags Modifiers { get; set; }
+    }
+
+    public interface IWebBrowser
+    {
+    }
+
+    public interface IBrowserSettings
+    {
+    }
+
+    public interface IRequestContext
+    {
+    }
+
+    public interface IPopupFeatures
+    {
+    }
+
+    public interface IWindowInfo
+    {
+    }
+
+    public interface IDragData
+    {
+    }
+
+    public interface IFrame
+    {
+        bool IsMain { get; }
+        void ExecuteJavaScriptAsync(string strCode, string strScriptUrl = "about:blank");
+    }
+
+    public interface IBrowser : IDisposable
+    {
+        IBrowserHost GetHost();
+        void Reload(bool bIgnoreCache);
+    }
+
+    public interface IBrowserHost
+    {
+        void SendMouseWheelEvent(MouseEvent objEvent, int nDeltaX, int nDeltaY);
+        void SendMouseClickEvent(MouseEvent objEvent, MouseButtonType eButton, bool bMouseUp, int nClickCount);
+        void SendMouseMoveEvent(MouseEvent objEvent, bool bMouseLeave);
+        void SendKeyEvent(KeyEvent objEvent);
+        void SendFocusEvent(bool bFocus);
+        void NotifyMoveOrResizeStarted();
+        void WasResized();
+        void SetZoomLevel(double dZoomLevel);
+        void CloseBrowser(bool bForceClose);
+    }
+
+    public interface ILifeSpanHandler
+    {
+        void OnAfterCreated(IWebBrowser chromiumWebBrowser, IBrowser browser);
+        bool DoClose(IWebBrowser chromiumWebBrowser, IBrowser browser);
+        void OnBeforeClose(IWebBrowser chromiumWebBrowser, IBrowser browser);
+    }
+
+    // The stand-in browser takes no load handler: it raises FrameLoadEnd itself.
+    public interface ILoadHandler
+    {
+    }
+
+    public interface IRenderHandler
+    {
+        Rect GetViewRect();
+        void OnPaint(PaintElementType type, Rect dirtyRect, IntPtr buffer, int width, int height);
+    }
+
+    public class FrameLoadStartEventArgs : EventArgs
+    {
+        public IFrame Frame { get; private set; }
+        public string Url { get; private set; }
+    }
+
+    public class FrameLoadEndEventArgs : EventArgs
+    {
+        public FrameLoadEndEventArgs(IBrowser browser, IFrame frame, int httpStatusCode)
+        {
+            Browser = browser;
+            Frame = frame;
+            HttpStatusCode = httpStatusCode;
+        }
+
+        public IBrowser Browser { get; private set; }
+        public IFrame Frame { get; private set; }
+        public int HttpStatusCode { get; private set; }
+    }
+
+    public class LoadingStateChangedEventArgs : EventArgs
+    {
+    }
+
+    public class LoadErrorEventArgs : EventArgs
+    {
+    }
+}
+
+namespace CefSharp.Structs
+{
+    public struct Rect
+    {
+        public Rect(int x, int y, int width, int height)
+        {
+            X = x;
+            Y = y;
+            Width = width;
+            Height = height;
+        }
+
+        public int X { get; private set; }
+        public int Y { get; private set; }
+        public int Width { get; private set; }
+        public int Height { get; private set; }
+    }
+
+    public struct ScreenInfo
+    {
+        public float DeviceScaleFactor { get; set; }
+        public int Depth { get; set; }
+        public int DepthPerComponent { get; set; }
+        public bool IsMonochrome { get; set; }
+        public Rect Rect { get; set; }
+        public Rect AvailableRect { get; set; }
+    }
+
+    public struct Range
+    {
+    }
+
+    public struct CursorInfo
+    {
+    }
+}
+
+namespace CefSharp.Enums
+{
+    public enum DragOperationsMask
+    {
+    }
+
+    public enum TextInputMode
+    {
+    }
+
+    public enum CursorType
+    {
+    }
+}
+
+namespace CefSharp.OffScreen
+{
+    public class CefSettings
+    {
+        private readonly Dictionary<string, string> m_dicCommandLineArgs = new Dictionary<string, string>();
+
+        public IDictionary<string, string> CefCommandLineArgs
+        {
+            get { return m_dicCommandLineArgs; }
+        }
+
+        public LogSeverity LogSeverity { get; set; }
+        public bool MultiThreadedMessageLoop { get; set; }
+        public bool WindowlessRenderingEnabled { get; set; }
+        public string BrowserSubprocessPath { get; set; }
+        public string Locale { get; set; }
+        public string AcceptLanguageList { get; set; }
+    }
+
+    public class ChromiumWebBrowser : IWebBrowser, IDisposable
+    {
+        // Chromium creates its browser asynchronously, after the caller has set its handlers.
+        private const int CREATE_DELAY_MS = 100;
+
+        private readonly object m_objLock = new object();
+        private Task m_objLastTask;
+        private Browser m_objBrowser;
+        private string m_strAddress;
+        private bool m_bIsDisposed;
+
+        public ChromiumWebBrowser(string address, IBrowserSettings browserSettings, IRequestContext requestContext, bool automaticallyCreateBrowser)
+        {
+            m_strAddress = address;
+            m_objLastTask = Task.Delay(CREATE_DELAY_MS);
+            if (automaticallyCreateBrowser)
+            {
+                PostTask(CreateBrowser);
+            }
+        }
+
+        public event EventHandler BrowserInitialized;
+        public event EventHandler<FrameLoadEndEventArgs> FrameLoadEnd;
+
+        public ILifeSpanHandler LifeSpanHandler { get; set; }
+        public IRenderHandler RenderHandler { get; set; }
+
+        public IBrowser GetBrowser()
+        {
+            return m_objBrowser;
+        }
+
+        public IBrowserHost GetBrowserHost()
+        {
+            return (m_objBrowser != null) ? m_objBrowser.GetHost() : null;
+        }
+
+        public IFrame GetMainFrame()
+        {
+            return (m_objBrowser != null) ? m_objBrowser.MainFrame : null;
+        }
+
+        public void Load(string url)
+        {
+            m_strAddress = url;
+            PostTask(LoadAddress);
+        }
+
+        public void Dispose()
+        {
+            lock (m_objLock)
+            {
+                m_bIsDisposed = true;
+            }
+            LifeSpanHandler = null;
+            RenderHandler = null;
+            BrowserInitialized = null;
+            FrameLoadEnd = null;
+        }
+
+        public void Delete()
+        {
+            Dispose();
+            m_objBrowser = null;
+        }
+
+        private void PostTask(Action objAction)
+        {
+            lock (m_objLock)
+            {
+                m_objLastTask = m_objLastTask.ContinueWith(t =>
+                {
+                    if (!m_bIsDisposed)
+                    {
+                        objAction();
+                    }
+                }, TaskScheduler.Default);
+            }
+        }
+
+        private void CreateBrowser()
+        {
+            string strInitialAddress = m_strAddress;
+            m_objBrowser = new Browser(this);
+
+            ILifeSpanHandler objLifeSpan = LifeSpanHandler;
+            if (objLifeSpan != null)
+            {
+                objLifeSpan.OnAfterCreated(this, m_objBrowser);
+            }
+
+            EventHandler objInitialized = BrowserInitialized;
+            if (objInitialized != null)
+            {
+                objInitialized(this, EventArgs.Empty);
+            }
+
+            if (!string.IsNullOrEmpty(strInitialAddress))
+            {
+                LoadAddress();
+            }
+        }
+
+        // Nothing is fetched: the frame ends loading with status 0 and shows a blank page.
+        private void LoadAddress()
+        {
+            if (m_objBrowser == null || m_objBrowser.IsClosed)
+            {
+                return;
+            }
+
+            Paint();
+
+            EventHandler<FrameLoadEndEventArgs> objLoadEnd = FrameLoadEnd;
+            if (objLoadEnd != null)
+            {
+                objLoadEnd(this, new FrameLoadEndEventArgs(m_objBrowser, m_objBrowser.MainFrame, 0));
+            }
+        }
+
+        private void Paint()
+        {
+            IRenderHandler objRender = RenderHandler;
+            if (objRender == null || m_objBrowser == null || m_objBrowser.IsClosed)
+            {
+                return;
+            }
+
+            Rect rcView = objRender.GetViewRect();
+            if (rcView.Width <= 0 || rcView.Height <= 0)
+            {
+                return;
+            }
+
+            byte[] byBuffer = new byte[rcView.Width * rcView.Height * 4];
+            GCHandle hBuffer = GCHandle.Alloc(byBuffer, GCHandleType.Pinned);
+            try
+            {
+                objRender.OnPaint(PaintElementType.View, new Rect(0, 0, rcView.Width, rcView.Height), hBuffer.AddrOfPinnedObject(), rcView.Width, rcView.Height);
+            }
+            finally
+            {
+                hBuffer.Free();
+            }
+        }
+
+        private void Close()
+        {
+            if (m_objBrowser == null || m_objBrowser.IsClosed)
+            {
+                return;
+            }
+
+            ILifeSpanHandler objLifeSpan = LifeSpanHandler;
+            if (objLifeSpan != null)
+            {
+                objLifeSpan.DoClose(this, m_objBrowser);
+            }
+            m_objBrowser.IsClosed = true;
+            if (objLifeSpan != null)
+            {
+                objLifeSpan.OnBeforeClose(this, m_objBrowser);
+            }
+        }
+
+        private class Frame : IFrame
+        {
+            public bool IsMain
+            {
+                get { return true; }
+            }
+
+            // There is no script engine behind the blank page.
+            public void ExecuteJavaScriptAsync(string strCode, string strScriptUrl = "about:blank")
+            {
+            }
+        }
+
+        private class Browser : IBrowser, IBrowserHost
+        {
+            private readonly ChromiumWebBrowser m_objOwner;
+
+            public Browser(ChromiumWebBrowser objOwner)
+            {
+                m_objOwner = objOwner;
+                MainFrame = new Frame();
+            }
+
+            public IFrame MainFrame { get; private set; }
+            public bool IsClosed { get; set; }
+
+            public IBrowserHost GetHost()
+            {
+                return this;
+            }
+
+            public void Reload(bool bIgnoreCache)
+            {
+                m_objOwner.PostTask(m_objOwner.LoadAddress);
+            }
+
+            // Releases the caller's reference only, as in CefSharp; CloseBrowser closes.
+            public void Dispose()
+            {
+            }
+
+            // The blank page takes no input.
+            public void SendMouseWheelEvent(MouseEvent objEvent, int nDeltaX, int nDeltaY)
+            {
+            }
+
+            public void SendMouseClickEvent(MouseEvent objEvent, MouseButtonType eButton, bool bMouseUp, int nClickCount)
+            {
+            }
+
+            public void SendMouseMoveEvent(MouseEvent objEvent, bool bMouseLeave)
+            {
+            }
+
+            public void SendKeyEvent(KeyEvent objEvent)
+            {
+            }
+
+            public void SendFocusEvent(bool bFocus)
+            {
+            }
+
+            public void SetZoomLevel(double dZoomLevel)
+            {
+            }
+
+            public void NotifyMoveOrResizeStarted()
+            {
+            }
+
+            public void WasResized()
+            {
+                m_objOwner.PostTask(m_objOwner.Paint);
+            }
+
+            public void CloseBrowser(bool bForceClose)
+            {
+                m_objOwner.PostTask(m_objOwner.Close);
+            }
+        }
+    }
+}
