@@ -1,7 +1,6 @@
 using CefSharp;
 using CefSharp.OffScreen;
 using InfoTracker;
-using Microsoft.VisualBasic;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Concurrent;

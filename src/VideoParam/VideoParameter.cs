@@ -1,7 +1,6 @@
 using System.Collections.Generic; //List
 using System.Windows.Controls;
 using InfoTracker;
-using Microsoft.VisualBasic.Devices;
 using Microsoft.Win32; //for Registry
 using System.Windows; //MessageBoxButton
 using System.Drawing; //for Onscreen

@@ -7,7 +7,6 @@ using System.ComponentModel;
 using System.Globalization;
 using System.IO;
 using System.Runtime.InteropServices;
-using System.Text.RegularExpressions;
 
 namespace AverSystemInformation
 {
@@ -132,18 +131,7 @@ namespace AverSystemInformation
         {
             try
             {
-                if (File.Exists("/proc/meminfo"))
-                {
-                    foreach (string strLine in File.ReadAllLines("/proc/meminfo"))
-                    {
-                        Match objMatch = Regex.Match(strLine, @"^MemTotal:\s*(\d+)\s*kB");
-                        if (objMatch.Success)
-                        {
-                            dPhysicalMemory = ulong.Parse(objMatch.Groups[1].Value, CultureInfo.InvariantCulture) / 1024d / 1024d;
-                            break;
-                        }
-                    }
-                }
+                dPhysicalMemory = new Microsoft.VisualBasic.Devices.ComputerInfo().TotalPhysicalMemory / 1024d / 1024d / 1024d;
             }
             catch (Exception)
             {

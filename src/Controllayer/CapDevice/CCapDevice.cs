@@ -358,7 +358,7 @@ namespace Controllayer.CapDevice
 
         #region SBE (Timeshift, Live Editing)
 
-        public bool IsUseSbeGraph()
+        protected bool IsUseSbeGraph()
         {
             return (m_objState is CDStateTimeshift) || (m_objState is CDStateLiveEditing);
         }
@@ -409,7 +409,7 @@ namespace Controllayer.CapDevice
             return bRet;
         }
 
-        public bool GetSbeRemainingTime(ref int nRemainingTime)
+        protected bool GetSbeRemainingTime(ref int nRemainingTime)
         {
             bool bRet = false;
             if (m_objSinkCtrl != null)
@@ -460,7 +460,7 @@ namespace Controllayer.CapDevice
 
         #region Stream status
 
-        public bool IsNetWorkUp()
+        protected bool IsNetWorkUp()
         {
             return m_bNetWorkUp;
         }
@@ -482,7 +482,7 @@ namespace Controllayer.CapDevice
             }
         }
 
-        public void FiredNetStatusTimer(bool bFired)
+        protected void FiredNetStatusTimer(bool bFired)
         {
             if (m_timerCheckNetWorkUp != null)
             {
@@ -505,7 +505,7 @@ namespace Controllayer.CapDevice
             m_timerCheckStreamStatus = new Timer(TimerCallback_Check_StreamStatus, null, 0, 1000);
         }
 
-        public void FiredMultiStreamStatusTimer(bool bFired, object objGraphParam = null)
+        protected void FiredMultiStreamStatusTimer(bool bFired, object objGraphParam = null)
         {
             if (m_timerCheckMultiStreamState != null)
             {

@@ -440,7 +440,7 @@ namespace GraphManagerLib
     public enum VideoSignalStatus
     {
         AVER_SIGNAL_UNLOCKED = 0,
-        AVER_SIGNAL_LOCKED,
+        AVER_SIGNAL_LOCKED = 2,
     }
 
     public enum REC_STYLE : uint

@@ -771,7 +771,7 @@ namespace Controllayer.CapDevice
 
         #region LED
 
-        public bool SetDeviceLEDStatus(AVLED_STATUS eStatus, bool bIsSignalStatus = false, bool bIsWarningStatus = false)
+        protected bool SetDeviceLEDStatus(AVLED_STATUS eStatus, bool bIsSignalStatus = false, bool bIsWarningStatus = false)
         {
             if (bIsSignalStatus || bIsWarningStatus)
             {
@@ -805,7 +805,7 @@ namespace Controllayer.CapDevice
             return bRet;
         }
 
-        public bool SetDeviceLEDStatusByDeviceState(DeviceState eState, bool bResult = true, bool bIsSignalStatus = false, bool bIsWarningStatus = false)
+        protected bool SetDeviceLEDStatusByDeviceState(DeviceState eState, bool bResult = true, bool bIsSignalStatus = false, bool bIsWarningStatus = false)
         {
             AVLED_STATUS eStatus = AVLED_STATUS.AVLED_STATUS_AP_READY;
             switch (eState)
