@@ -20,7 +20,11 @@ namespace Controllayer
 
         public bool Init()
         {
-            return false;
+            if (null == m_Mixers)
+            {
+                m_Mixers = new Mixer(m_eMixerType);
+            }
+            return null != m_Mixers;
         }
 
         public bool Uninit()

@@ -110,6 +110,24 @@ namespace GraphServer
             lock (m_objLock) { return m_listGraph.Any(g => g.Device != null && g.Device.strDisplayName == strDisplayName && g.IsGraphBuilt); }
         }
 
+        // the graphs of the server on a device
+        public static List<CStandInGraph> GraphsOf(string strDisplayName)
+        {
+            lock (m_objLock) { return m_listGraph.Where(g => g.Device != null && g.Device.strDisplayName == strDisplayName).ToList(); }
+        }
+
+        // from the largest mode of the device: up to 0.25 bit per pixel, in kbps
+        public int MaxVideoBitRate()
+        {
+            int[] arrMax = listResolution.OrderBy(r => r[0] * r[1]).LastOrDefault() ?? new int[3];
+            return Math.Max(1000, arrMax[0] * arrMax[1] / 4 * Math.Max(1, nFrameRate) / 1000);
+        }
+
+        public int MaxAudioBitRate()
+        {
+            return (int)(unSampleRate * unChannels * unBits / 1000 / 4);
+        }
+
         public long SupportResolutionMask()
         {
             long llMask = 0;
@@ -174,6 +192,8 @@ namespace GraphServer
         protected bool m_bAudioSampleEvent;
         protected List<AV_AUDIO_DATA> m_listMergeAudio = new List<AV_AUDIO_DATA>();
 
+        protected List<CStandInGraph> m_listJoined = new List<CStandInGraph>();
+
         public CStandInDevice Device { get { return m_objDevice; } }
         public bool IsGraphBuilt { get { return m_eState != GRAPH_STATE.CLOSED; } }
         public GRAPH_STATE State { get { return m_eState; } }
@@ -208,6 +228,20 @@ namespace GraphServer
             }
         }
 
+        // a graph held inside another one (the SBE source of a sink+source graph) runs, stops and closes with it
+        protected void JoinGraph(CStandInGraph objHolder, uint unGraphMode)
+        {
+            objHolder.CheckGraph();
+            m_objDevice = objHolder.m_objDevice;
+            m_unGraphMode = unGraphMode;
+            m_objGraphParam = objHolder.m_objGraphParam;
+            m_eState = objHolder.m_eState;
+            m_dtRunStart = objHolder.m_dtRunStart;
+            m_dPosition = objHolder.m_dPosition;
+            objHolder.m_listJoined.Add(this);
+            CStandInDevice.AddGraph(this);
+        }
+
         protected void CreateGraphState(uint unGraphMode, AVGraphParam GraphParam)
         {
             CheckDevice();
@@ -225,6 +259,10 @@ namespace GraphServer
                 m_dtRunStart = DateTime.Now;
                 m_eState = GRAPH_STATE.RUNNING;
             }
+            foreach (CStandInGraph objJoined in m_listJoined.Where(g => g.IsGraphBuilt))
+            {
+                objJoined.RunGraphState();
+            }
         }
 
         protected void StopGraphState(GRAPH_STATE eState)
@@ -232,6 +270,10 @@ namespace GraphServer
             CheckGraph();
             m_dPosition = CurrentPosition();
             m_eState = eState;
+            foreach (CStandInGraph objJoined in m_listJoined.Where(g => g.IsGraphBuilt))
+            {
+                objJoined.StopGraphState(eState);
+            }
         }
 
         protected void CloseGraphState()
@@ -239,6 +281,12 @@ namespace GraphServer
             m_eState = GRAPH_STATE.CLOSED;
             m_dictSubGraph.Clear();
             m_dPosition = 0;
+            foreach (CStandInGraph objJoined in m_listJoined)
+            {
+                objJoined.CloseGraphState();
+                CStandInDevice.RemoveGraph(objJoined);
+            }
+            m_listJoined.Clear();
         }
 
         protected double CurrentPosition()
@@ -295,6 +343,12 @@ namespace GraphServer
         public int SubGraphCount
         {
             get { return m_dictSubGraph.Values.Sum(d => d.Count); }
+        }
+
+        public List<AVGraphParam> SubGraphParams(uint unGraphMode)
+        {
+            Dictionary<uint, AVGraphParam> dictGraph;
+            return m_dictSubGraph.TryGetValue(unGraphMode, out dictGraph) ? dictGraph.Values.ToList() : new List<AVGraphParam>();
         }
 
         protected void ChangeRecordParam(REC_PARAM recParam)

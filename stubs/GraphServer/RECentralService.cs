@@ -108,6 +108,20 @@ namespace GraphServer
                 }
             }
         }
+
+        #region Service side
+
+        // the status the device's LED shows, -1 when none is set
+        public static int LEDStatus(string strDisplayName)
+        {
+            lock (m_dictStatus)
+            {
+                KeyValuePair<string, int> objStatus;
+                return m_dictStatus.TryGetValue(strDisplayName, out objStatus) ? objStatus.Value : -1;
+            }
+        }
+
+        #endregion
     }
 
     public class AVerRegManager : RECentralServiceLib.AVerRegManager

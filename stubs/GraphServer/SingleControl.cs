@@ -51,6 +51,7 @@ namespace GraphServer
         private int m_nOverlayWidth;
         private int m_nOverlayHeight;
         private string m_strAudioCaptureDevice;
+        private GCHandle m_hGraph;
 
         #region ISingleGraphControl
 
@@ -63,6 +64,10 @@ namespace GraphServer
 
         public void UnInitialize()
         {
+            if (m_hGraph.IsAllocated)
+            {
+                m_hGraph.Free();
+            }
             UnInitDevice();
         }
 
@@ -214,8 +219,17 @@ namespace GraphServer
 
         public void GetSbeSourceGraphInstance(out long plSbeSourceGraph)
         {
-            // no timeshift source graph inside a single graph here
-            plSbeSourceGraph = 0;
+            // a sink+source graph holds the SBE source: a source control joins it through this instance
+            CheckGraph();
+            if (m_unGraphMode != (uint)AVGraphMode.GRAPH_SBE_SINK_SOURCE)
+            {
+                throw new COMException("no SBE source in this graph", unchecked((int)0x80004005));
+            }
+            if (!m_hGraph.IsAllocated)
+            {
+                m_hGraph = GCHandle.Alloc(this, GCHandleType.Weak);
+            }
+            plSbeSourceGraph = GCHandle.ToIntPtr(m_hGraph).ToInt64();
         }
 
         public void EnableOutputToDesktopMixer(int bEnable)
@@ -497,16 +511,12 @@ namespace GraphServer
                     pDeviceParam.nFWVersion = 0;
                     break;
                 case DeviceProperty.PROPERTY_VIDEO_BITRATE_RANGE:
-                    {
-                        // from the largest mode of the device: up to 0.25 bit per pixel
-                        int[] arrMax = Resolutions().OrderBy(r => r[0] * r[1]).LastOrDefault() ?? new int[3];
-                        pDeviceParam.videoBRateRange.lMinBitRate = 1000;
-                        pDeviceParam.videoBRateRange.lMaxBitRate = Math.Max(1000, arrMax[0] * arrMax[1] / 4 * Math.Max(1, m_objDevice.nFrameRate) / 1000);
-                    }
+                    pDeviceParam.videoBRateRange.lMinBitRate = 1000;
+                    pDeviceParam.videoBRateRange.lMaxBitRate = m_objDevice.MaxVideoBitRate();
                     break;
                 case DeviceProperty.PROPERTY_AUDIO_BITRATE_RANGE:
                     pDeviceParam.audioBRateRange.lMinBitRate = 64;
-                    pDeviceParam.audioBRateRange.lMaxBitRate = (int)(m_objDevice.unSampleRate * m_objDevice.unChannels * m_objDevice.unBits / 1000 / 4);
+                    pDeviceParam.audioBRateRange.lMaxBitRate = m_objDevice.MaxAudioBitRate();
                     break;
                 case DeviceProperty.PROPERTY_FPS:
                     {

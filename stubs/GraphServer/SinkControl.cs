@@ -397,6 +397,20 @@ namespace GraphServer
                 case AVER_SINK_PARAM.AVSNM_ADO_VOL:
                     pSinkParam.lAudioVol = bSet ? objSet.lAudioVol : AUDIO_VOLUME_MAX;
                     break;
+                case AVER_SINK_PARAM.AVSNM_HW_COLOR_RANGE:
+                    pSinkParam.ulHWColorRange = objSet.ulHWColorRange;
+                    break;
+                case AVER_SINK_PARAM.AVSNM_COLOR_VER:
+                    pSinkParam.ulColorVer = objSet.ulColorVer;
+                    break;
+                case AVER_SINK_PARAM.AVSNM_VDO_BR_RANGE:
+                    pSinkParam.videoBRateRange.lMinBitRate = 1000;
+                    pSinkParam.videoBRateRange.lMaxBitRate = m_objDevice.MaxVideoBitRate();
+                    break;
+                case AVER_SINK_PARAM.AVSNM_ADO_BR_RANGE:
+                    pSinkParam.audioBRateRange.lMinBitRate = 64;
+                    pSinkParam.audioBRateRange.lMaxBitRate = m_objDevice.MaxAudioBitRate();
+                    break;
                 case AVER_SINK_PARAM.AVSNM_COLOR_CTRL:
                     pSinkParam.colorCtrl = objSet.colorCtrl;
                     break;

@@ -38,6 +38,9 @@ namespace GraphServer
         private string m_strAudioCaptureDevice;
         private Dictionary<string, string> m_dictMp3Record = new Dictionary<string, string>();
 
+        public SBE_MP4REC_PARAM Mp4RecordParam { get { return m_objMp4Param; } }
+        public List<SBE_CUTOFF_POSITION_NODE> Mp4RecordNodes { get { return m_listMp4Node; } }
+
         #region ISourceGraph
 
         public void CreateGraph(int nGraphMode, SOURCE_PARAM SourceParam)
@@ -140,6 +143,12 @@ namespace GraphServer
             m_objMp4Param = mp4RecInfo;
             m_llMp4StopTime = 0;
             m_listMp4Node.Clear();
+            // the segments to merge are read when the export starts
+            int nNodeSize = Marshal.SizeOf<SBE_CUTOFF_POSITION_NODE>();
+            for (int i = 0; mp4RecInfo.pMergeSegmentsList != IntPtr.Zero && i < mp4RecInfo.nMergeSegmentSize; i++)
+            {
+                m_listMp4Node.Add(Marshal.PtrToStructure<SBE_CUTOFF_POSITION_NODE>(mp4RecInfo.pMergeSegmentsList + i * nNodeSize));
+            }
             m_lhwndNotify = lhwnd;
             m_nNotifyMsg = lMsg;
             m_bMp4Recording = true;
@@ -232,7 +241,16 @@ namespace GraphServer
 
         public void SetSbeSourceGraphInstance(long lSbeSourceGraph)
         {
+            // the SBE source held by another graph of the server: this control drives it from now on
+            CStandInGraph objHolder = lSbeSourceGraph != 0 ? GCHandle.FromIntPtr(new IntPtr(lSbeSourceGraph)).Target as CStandInGraph : null;
+            if (objHolder == null)
+            {
+                throw new COMException("no such graph", unchecked((int)0x80070057));
+            }
+            JoinGraph(objHolder, (uint)AVGraphMode.GRAPH_SBE_SOURCE);
+            m_objSourceParam = m_objGraphParam.SourceParam;
             m_lSbeSourceGraph = lSbeSourceGraph;
+            m_dtCreated = DateTime.Now;
         }
 
         #endregion

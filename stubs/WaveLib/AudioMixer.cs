@@ -1,6 +1,8 @@
 // Stand-in for the WaveLib AudioMixer library over the Windows waveIn/waveOut mixers (not available here):
-// the mixer devices are the PCM devices this machine reports in /proc/asound/pcm (none elsewhere),
-// and the volume and mute of their lines live in memory for the life of the process.
+// the recording mixers are the online wave-in devices of the AudioControlManager stand-in's settings
+// (stubs/native/AudioControlManager.ini, or the file CONTROLLAYER_AUDIOCONTROLMANAGER_SETTINGS names), named
+// as waveIn names them (cut to 31 characters); the playback mixers are the PCM devices this machine reports in
+// /proc/asound/pcm (none elsewhere). The volume and mute of their lines live in memory for the life of the process.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -152,6 +154,11 @@ namespace WaveLib.AudioMixer
             string strWanted = (eType == MixerType.PlaybackDevice) ? "playback" : "capture";
             try
             {
+                if (eType != MixerType.PlaybackDevice)
+                {
+                    return ReadWaveInDevices();
+                }
+
                 if (!File.Exists("/proc/asound/pcm"))
                 {
                     return listDetail;
@@ -177,6 +184,36 @@ namespace WaveLib.AudioMixer
             }
             catch (IOException)
             {
+            }
+            return listDetail;
+        }
+
+        // Sections of the AudioControlManager stand-in's settings: "[display name]", "Online=0" when unplugged.
+        private static List<MixerDetail> ReadWaveInDevices()
+        {
+            List<MixerDetail> listDetail = new List<MixerDetail>();
+            string strPath = Environment.GetEnvironmentVariable("CONTROLLAYER_AUDIOCONTROLMANAGER_SETTINGS");
+            if (string.IsNullOrEmpty(strPath))
+            {
+                strPath = Path.Combine(Path.GetDirectoryName(typeof(Mixer).Assembly.Location), "AudioControlManager.ini");
+            }
+            if (!File.Exists(strPath))
+            {
+                return listDetail;
+            }
+
+            foreach (string strLine in File.ReadAllLines(strPath))
+            {
+                string strText = strLine.Trim();
+                if (strText.StartsWith("[") && strText.EndsWith("]"))
+                {
+                    string strName = strText.Substring(1, strText.Length - 2).Trim();
+                    listDetail.Add(new MixerDetail() { DeviceId = listDetail.Count, MixerName = strName.Substring(0, Math.Min(31, strName.Length)) });
+                }
+                else if (listDetail.Count > 0 && strText.Replace(" ", "") == "Online=0")
+                {
+                    listDetail.RemoveAt(listDetail.Count - 1);
+                }
             }
             return listDetail;
         }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Xunit;
 
 namespace Controllayer.Tests
@@ -21,6 +22,16 @@ namespace Controllayer.Tests
             object objNum = 0;
             Assert.True(m_objFixture.Ctrl.GetCommand(CTRL_CMD.GET_DEVICE_NUM, ref objNum));
             Assert.Equal(3, (int)objNum);
+
+            // each listed device is reached by its display name, initialised and idle
+            object objList = new List<string>();
+            Assert.True(m_objFixture.Ctrl.GetCommand(CTRL_CMD.GET_CAPTURE_LIST, ref objList));
+            foreach (string strDisplayName in (List<string>)objList)
+            {
+                object objState = new Dictionary<string, int> { { strDisplayName, -1 } };
+                Assert.True(m_objFixture.Ctrl.GetCommand(CTRL_CMD.DEVICE_STATE, ref objState));
+                Assert.Equal(DeviceState.BLANK_STATE, (DeviceState)((Dictionary<string, int>)objState)[strDisplayName]);
+            }
         }
     }
 }

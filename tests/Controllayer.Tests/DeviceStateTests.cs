@@ -1,0 +1,334 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading;
+using Microsoft.Win32;
+using Controllayer.CapDevice;
+using Controllayer.GraphManagerParam;
+using Controllayer.REGISTRY.STRUCTURE;
+using GraphServer;
+using Xunit;
+
+namespace Controllayer.Tests
+{
+    // The jobs of a device (preview, record, stream, timeshift, live-edit export) driven through the device's
+    // state machine as the application drives them; what the library computed is read back from the stand-in graph.
+    // Structs of the graph server are embedded interop types, read here through dynamic.
+    [Collection("Controllayer")]
+    public class DeviceStateTests
+    {
+        private const string UVC = @"@device:pnp:\\?\usb#vid_0000&pid_0001&mi_00#standin01#{65e8773d-8f56-11d0-a3b9-00a0c9223196}\global";
+        private const string PIP = "DorteRo PIP Capture";
+        private const string DESKTOP = "DorteRo Desktop Capture";
+
+        private readonly CControllayer m_objCtrl;
+        private readonly string m_strSaveFolder;
+
+        public DeviceStateTests(ControllayerFixture objFixture)
+        {
+            m_objCtrl = objFixture.Ctrl;
+            m_strSaveFolder = Path.Combine(Path.GetTempPath(), "controllayer-device-jobs");
+            Directory.CreateDirectory(m_strSaveFolder);
+            Registry.CurrentUser.CreateSubKey(@"SOFTWARE\DorteRo\RECentral 3").SetValue("SaveFolder", m_strSaveFolder);
+        }
+
+        #region Jobs
+
+        [Fact]
+        public void PreviewRunsThePreviewGraphAtTheProfileSizeAndRate()
+        {
+            CCapDevice objDevice = Device(UVC);
+            try
+            {
+                Assert.True(m_objCtrl.StartUvcTestPreview(Preview(UVC, "1280x720", 30)));
+
+                SingleControl objGraph = Graph<SingleControl>(UVC);
+                Assert.Equal((uint)AVGraphMode.GRAPH_PREV, objGraph.GraphMode);
+                Assert.Equal(GRAPH_STATE.RUNNING, objGraph.State);
+                Assert.Equal(new uint[] { 1280, 720, 30 }, GraphFormat(objDevice));
+                Assert.Equal(1, (int)((dynamic)objGraph.GraphParam).prevParam.bSpeedTestMode);
+                Assert.Equal(DeviceState.PREVIEW_STATE, objDevice.DeviceState);
+            }
+            finally
+            {
+                Blank(objDevice);
+            }
+        }
+
+        [Fact]
+        public void RecordAddsAnH264SubGraphWithTheFileNameAndAtLeastTheDeviceMinimumBitrate()
+        {
+            CCapDevice objDevice = Device(UVC);
+            try
+            {
+                Assert.True(m_objCtrl.StartUvcTestPreview(Preview(UVC, "1280x720", 30)));
+                RECORD_PARAM objRecord = new RECORD_PARAM { strDisplayName = UVC, strPath = m_strSaveFolder, strFileName = "clip", objUserProfile = Profile("1280x720", 30) };
+                objRecord.objUserProfile.nVideoBitrate = 500;
+                Assert.True(objDevice.StartRecordMode(objRecord));
+
+                dynamic objRec = ((dynamic)Graph<SingleControl>(UVC).SubGraphParams((uint)AVGraphMode.GRAPH_REC).Single()).recParam;
+                Assert.Equal(m_strSaveFolder + "\\clip.mp4", (string)objRec.bstrFileName);
+                Assert.Equal(1u, (uint)objRec.style);
+                Assert.Equal(1000u, (uint)objRec.h264.nVideo_RcAverageBitrate);
+                Assert.Equal(60u, (uint)objRec.h264.nVideo_GopLength);
+                Assert.Equal(DeviceState.RECORD_STATE, objDevice.DeviceState);
+            }
+            finally
+            {
+                Blank(objDevice);
+            }
+        }
+
+        [Fact]
+        public void StreamSendsToEveryUrlOfTheProfileWithItsKey()
+        {
+            CCapDevice objDevice = Device(UVC);
+            try
+            {
+                Assert.True(m_objCtrl.StartUvcTestPreview(Preview(UVC, "1280x720", 30)));
+                CREG_USER_PROFILE objProfile = Profile("1280x720", 30);
+                objProfile.AllStreamKeyUrlInfo.StreamUrlList.AddRange(new[] { "rtmp://localhost/live", "rtmp://localhost/backup" });
+                objProfile.AllStreamKeyUrlInfo.StreamKeyList.AddRange(new[] { "key-a", "" });
+                STREAM_PARAM objStream = new STREAM_PARAM { strDisplayName = UVC, strFileName = "live", objUserProfile = objProfile, objMultiStreamProfileList = new List<CREG_USER_PROFILE> { objProfile } };
+                Assert.True(objDevice.StartStreamMode(objStream));
+
+                dynamic objSent = ((dynamic)Graph<SingleControl>(UVC).SubGraphParams((uint)AVGraphMode.GRAPH_STREAM).Single()).streamParam;
+                Assert.Equal("rtmp://localhost/live][rtmp://localhost/backup", (string)objSent.bstrStreamURL);
+                Assert.Equal("key-a][NULL", (string)objSent.bstrStreamKey);
+                Assert.Equal("0][1", (string)objSent.bstrSenderIdArray);
+                Assert.Equal(DeviceState.STREAM_STATE, objDevice.DeviceState);
+            }
+            finally
+            {
+                Blank(objDevice);
+            }
+        }
+
+        [Fact]
+        public void TimeshiftBuffersTheBufferTimeInTenSecondFilesUnderTheSavePath()
+        {
+            CCapDevice objDevice = Device(PIP);
+            try
+            {
+                PREVIEW_PARAM objPreview = Preview(PIP, "1280x720", 30);
+                objPreview.bIsTimeShiftMode = true;
+                objPreview.unBufferTime = 600;
+                Assert.True(m_objCtrl.StartPIPPreview(objPreview));
+
+                SinkControl objGraph = Graph<SinkControl>(PIP);
+                dynamic objTimeshift = ((dynamic)objGraph.GraphParam).tsParam;
+                Assert.Equal(m_strSaveFolder + "\\Tmp", (string)objTimeshift.bstrBackingFolder);
+                Assert.Equal(10u, (uint)objTimeshift.dwFileDuration);
+                Assert.Equal(60u, (uint)objTimeshift.dwFileCount);
+                Assert.Equal((uint)AVGraphMode.GRAPH_SBE_SNK, objGraph.GraphMode);
+                Assert.Equal(DeviceState.TIMESHIFT_STATE, objDevice.DeviceState);
+            }
+            finally
+            {
+                Blank(objDevice);
+            }
+        }
+
+        [Fact]
+        public void LiveEditExportMergesTheMarkedSegmentsIntoATimestampedMp4()
+        {
+            CCapDevice objDevice = Device(UVC);
+            try
+            {
+                PREVIEW_PARAM objPreview = Preview(UVC, "1280x720", 30);
+                objPreview.bIsLiveEditMode = true;
+                Assert.True(m_objCtrl.StartUvcTestPreview(objPreview));
+                LIVE_EDIT_PARAM objEdit = new LIVE_EDIT_PARAM { bIsMP4 = true, strPath = m_strSaveFolder, strFileName = "cut_" };
+                objEdit.listExport = new List<KeyValuePair<TimeSpan, TimeSpan>>
+                {
+                    new KeyValuePair<TimeSpan, TimeSpan>(TimeSpan.FromSeconds(1), TimeSpan.FromSeconds(3)),
+                    new KeyValuePair<TimeSpan, TimeSpan>(TimeSpan.FromSeconds(5), TimeSpan.FromSeconds(6)),
+                };
+                Assert.True(objDevice.ChangeState(DeviceState.LIVE_EDITING_EXPORT_STATE, objEdit, true));
+
+                dynamic objSource = Graph<SourceControl>(UVC);
+                Assert.Matches("^" + Regex.Escape(Path.Combine(m_strSaveFolder, "cut_")) + @"\d{14}\.mp4$", (string)objSource.Mp4RecordParam.bstrFileName);
+                List<long> listTime = new List<long>();
+                foreach (dynamic objNode in objSource.Mp4RecordNodes)
+                {
+                    listTime.Add(objNode.llStartTime);
+                    listTime.Add(objNode.llStopTime);
+                }
+                Assert.Equal(new[] { 10000000L, 30000000L, 50000000L, 60000000L }, listTime);
+                Assert.Equal(DeviceState.LIVE_EDITING_EXPORT_STATE, objDevice.DeviceState);
+            }
+            finally
+            {
+                Blank(objDevice);
+            }
+        }
+
+        #endregion
+
+        #region Rules
+
+        [Fact]
+        public void PreviewRequestsThatCannotBeMetFail()
+        {
+            CCapDevice objDevice = Device(PIP);
+            try
+            {
+                // a display name must match a device exactly
+                Assert.False(m_objCtrl.StartPIPPreview(Preview("DorteRo PIP", "1280x720", 30)));
+
+                // timeshift and live editing exclude each other
+                PREVIEW_PARAM objPreview = Preview(PIP, "1280x720", 30);
+                objPreview.bIsTimeShiftMode = true;
+                objPreview.bIsLiveEditMode = true;
+                Assert.False(m_objCtrl.StartPIPPreview(objPreview));
+
+                Assert.Equal(DeviceState.BLANK_STATE, objDevice.DeviceState);
+                Assert.DoesNotContain(CStandInDevice.GraphsOf(PIP), g => g.IsGraphBuilt);
+            }
+            finally
+            {
+                Blank(objDevice);
+            }
+        }
+
+        [Fact]
+        public void PreviewWithTheSameProfileKeepsTheGraphAndAnotherRateRebuildsIt()
+        {
+            CCapDevice objDevice = Device(UVC);
+            try
+            {
+                Assert.True(objDevice.StartPreviewMode(Preview(UVC, "1280x720", 30)));
+                Thread.Sleep(300);
+
+                Assert.True(objDevice.StartPreviewMode(Preview(UVC, "1280x720", 30)));
+                Assert.True(Position(objDevice) >= 0.3);
+
+                Assert.True(objDevice.StartPreviewMode(Preview(UVC, "1280x720", 60)));
+                Assert.True(Position(objDevice) < 0.3);
+                Assert.Equal(new uint[] { 1280, 720, 60 }, GraphFormat(objDevice));
+            }
+            finally
+            {
+                Blank(objDevice);
+            }
+        }
+
+        [Fact]
+        public void StopWhileRecordingGoesBackToBlankAndClosesTheGraph()
+        {
+            CCapDevice objDevice = Device(UVC);
+            try
+            {
+                Assert.True(m_objCtrl.StartUvcTestPreview(Preview(UVC, "1280x720", 30)));
+                Assert.True(objDevice.StartRecordMode(new RECORD_PARAM { strDisplayName = UVC, strPath = m_strSaveFolder, strFileName = "clip", objUserProfile = Profile("1280x720", 30) }));
+
+                Assert.True(objDevice.ChangeState(DeviceState.BLANK_STATE, null, true));
+
+                Assert.Equal(DeviceState.BLANK_STATE, objDevice.DeviceState);
+                Assert.DoesNotContain(CStandInDevice.GraphsOf(UVC), g => g.IsGraphBuilt);
+            }
+            finally
+            {
+                Blank(objDevice);
+            }
+        }
+
+        [Fact]
+        public void RecordIntoAFolderThatIsGoneFallsBackToPreview()
+        {
+            CCapDevice objDevice = Device(UVC);
+            try
+            {
+                Assert.True(m_objCtrl.StartUvcTestPreview(Preview(UVC, "1280x720", 30)));
+                Assert.True(objDevice.StartRecordMode(new RECORD_PARAM { strDisplayName = UVC, strPath = Path.Combine(m_strSaveFolder, "gone"), strFileName = "clip", objUserProfile = Profile("1280x720", 30) }));
+
+                // the device's once-a-second check finds the folder gone; let that check finish
+                Assert.True(SpinWait.SpinUntil(() => objDevice.DeviceState == DeviceState.PREVIEW_STATE, 3000));
+                Thread.Sleep(300);
+                Assert.False(Graph<SingleControl>(UVC).HasSubGraph((uint)AVGraphMode.GRAPH_REC));
+            }
+            finally
+            {
+                Blank(objDevice);
+            }
+        }
+
+        [Fact]
+        public void DesktopCaptureOfAProcessTheSinkDoesNotOfferFailsWithProcessNotFound()
+        {
+            CCapDevice objDevice = Device(DESKTOP);
+            ConcurrentBag<uint> bagCode = new ConcurrentBag<uint>();
+            EventHandler objHandler = (s, e) =>
+            {
+                Dictionary<string, uint> dictInfo = ((CtrlArgs)e).CtrlCode as Dictionary<string, uint>;
+                uint unCode;
+                if (dictInfo != null && dictInfo.TryGetValue(DESKTOP, out unCode))
+                {
+                    bagCode.Add(unCode);
+                }
+            };
+            m_objCtrl.RegEvent(CTRL_EVENT_ID.GRAPH_INFO, objHandler);
+            try
+            {
+                PREVIEW_PARAM objPreview = Preview(DESKTOP, "1280x720", 30);
+                objPreview.bIsScreenCapture = true;
+                objPreview.objPrcInfo = new DTVCAP_PRCSINFO { strProcessName = "no-such-window" };
+                Assert.False(objDevice.StartPreviewMode(objPreview));
+
+                Assert.Contains(128u, bagCode);
+                Assert.Equal(DeviceState.BLANK_STATE, objDevice.DeviceState);
+            }
+            finally
+            {
+                m_objCtrl.UnRegEvent(CTRL_EVENT_ID.GRAPH_INFO, objHandler);
+                Blank(objDevice);
+            }
+        }
+
+        #endregion
+
+        private CCapDevice Device(string strDisplayName)
+        {
+            CCapDevice objDevice;
+            Assert.True(m_objCtrl.GetActiveDevice(strDisplayName, out objDevice));
+            return objDevice;
+        }
+
+        private PREVIEW_PARAM Preview(string strDisplayName, string strResolution, int nFPS)
+        {
+            return new PREVIEW_PARAM { strDisplayName = strDisplayName, strPath = m_strSaveFolder, strFileName = "capture", objUserProfile = Profile(strResolution, nFPS) };
+        }
+
+        private static CREG_USER_PROFILE Profile(string strResolution, int nFPS)
+        {
+            return new CREG_USER_PROFILE(false) { strResolution = strResolution, nFPS = nFPS };
+        }
+
+        private static T Graph<T>(string strDisplayName) where T : CStandInGraph
+        {
+            return CStandInDevice.GraphsOf(strDisplayName).OfType<T>().Single(g => g.IsGraphBuilt);
+        }
+
+        private static uint[] GraphFormat(CCapDevice objDevice)
+        {
+            uint unWidth = 0, unHeight = 0, unFps = 0;
+            Assert.True(((CCapSingleGraphDevice)objDevice).GetDeviceGraphParameter(ref unWidth, ref unHeight, ref unFps));
+            return new[] { unWidth, unHeight, unFps };
+        }
+
+        private static double Position(CCapDevice objDevice)
+        {
+            double dPos = 0, dDuration = 0;
+            Assert.True(((CCapSingleGraphDevice)objDevice).GetMediaPosition(ref dPos, ref dDuration));
+            return dPos;
+        }
+
+        private static void Blank(CCapDevice objDevice)
+        {
+            Assert.True(objDevice.ChangeState(DeviceState.BLANK_STATE, null, true));
+        }
+    }
+}
