@@ -370,7 +370,7 @@ namespace GraphServer
         public void GraphVideoFormat(out uint unWidth, out uint unHeight, out uint unFps)
         {
             CheckDevice();
-            SOURCE_PARAM objSource = m_objGraphParam.prevParam.SourcePrevParam;
+            SOURCE_PARAM objSource = IsGraphBuilt ? m_objGraphParam.prevParam.SourcePrevParam : new SOURCE_PARAM();
             unWidth = (uint)(objSource.lWidth > 0 ? objSource.lWidth : m_objDevice.nWidth);
             unHeight = (uint)(objSource.lHeight > 0 ? objSource.lHeight : m_objDevice.nHeight);
             unFps = (uint)(objSource.lFrameRate > 0 ? objSource.lFrameRate : m_objDevice.nFrameRate);

@@ -169,6 +169,8 @@ namespace GraphServer
 
         public void SetMergeVideoInfo(AV_VIDEO_STREAM VideoInfo)
         {
+            // the mixer is part of the built graph
+            CheckGraph();
             m_dictMergeVideo[VideoInfo.dwStreamID] = VideoInfo;
         }
 
@@ -189,11 +191,13 @@ namespace GraphServer
 
         public void MergeImageSample(AV_VIDEO_STREAM ImageInfo)
         {
+            CheckGraph();
             m_dictMergeVideo[ImageInfo.dwStreamID] = ImageInfo;
         }
 
         public void MergeVideoSample(AV_VIDEO_STREAM VideoInfo, long lRawData)
         {
+            CheckGraph();
             m_dictMergeVideo[VideoInfo.dwStreamID] = VideoInfo;
         }
 

@@ -2844,7 +2844,7 @@ namespace Controllayer.CapDevice
                     uint unMin = 0;
                     uint unMax = 0;
 
-                    bool bRet = m_objSingleCtrl.GetDeviceAudioVolRange(devType, ref unMin, ref unMax);
+                    bool bRet = m_objSingleCtrl.GetDeviceAudioVolRange(devType, ref unMax, ref unMin);
                     if (bRet == true)
                     {
                         KeyValuePair<uint, uint> objVal = new KeyValuePair<uint, uint>(unMin, unMax);
