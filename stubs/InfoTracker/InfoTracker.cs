@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Threading;
@@ -70,7 +69,6 @@ namespace InfoTracker
     public static class CPlusHelp
     {
         private static readonly Dictionary<string, uint> m_dicWindowMessage = new Dictionary<string, uint>();
-        private static readonly Stopwatch m_objClock = Stopwatch.StartNew();
 
         // Registered window messages live in 0xC000 - 0xFFFF; the same name always gets the same id.
         public static uint RegisterWindowMessage(string strName)
@@ -96,10 +94,10 @@ namespace InfoTracker
             }
         }
 
-        // Milliseconds since this process started the clock; wraps like the Win32 one.
+        // Milliseconds since the system started; wraps like the Win32 one.
         public static uint timeGetTime()
         {
-            return unchecked((uint)m_objClock.ElapsedMilliseconds);
+            return unchecked((uint)Environment.TickCount);
         }
 
         public static bool GetDiskFreeSpaceEx(string strDirectoryName, ref ulong unFreeBytesAvailable, ref ulong unTotalNumberOfBytes, ref ulong unTotalNumberOfFreeBytes)

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Controllayer.CapDevice;
 using Xunit;
 
 namespace Controllayer.Tests
@@ -23,11 +24,15 @@ namespace Controllayer.Tests
             Assert.True(m_objFixture.Ctrl.GetCommand(CTRL_CMD.GET_DEVICE_NUM, ref objNum));
             Assert.Equal(3, (int)objNum);
 
-            // each listed device is reached by its display name, initialised and idle
+            // each listed device is reached by its display name, initialised (Init gives it a pipe id) and idle
             object objList = new List<string>();
             Assert.True(m_objFixture.Ctrl.GetCommand(CTRL_CMD.GET_CAPTURE_LIST, ref objList));
             foreach (string strDisplayName in (List<string>)objList)
             {
+                CCapDevice objDevice;
+                Assert.True(m_objFixture.Ctrl.GetActiveDevice(strDisplayName, out objDevice));
+                Assert.NotEqual(0u, objDevice.PipeID);
+
                 object objState = new Dictionary<string, int> { { strDisplayName, -1 } };
                 Assert.True(m_objFixture.Ctrl.GetCommand(CTRL_CMD.DEVICE_STATE, ref objState));
                 Assert.Equal(DeviceState.BLANK_STATE, (DeviceState)((Dictionary<string, int>)objState)[strDisplayName]);
