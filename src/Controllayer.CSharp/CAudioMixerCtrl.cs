@@ -1,3 +1,4 @@
+using System;
 using InfoTracker;
 using System.Collections.Generic;
 using WaveLib.AudioMixer;
@@ -22,7 +23,14 @@ namespace Controllayer
         {
             if (null == m_Mixers)
             {
-                m_Mixers = new Mixer(m_eMixerType);
+                try
+                {
+                    m_Mixers = new Mixer(m_eMixerType);
+                }
+                catch (Exception)
+                {
+                    CAVerDebug.Log("MixerCtrl is No AudioIn.");
+                }
             }
             return null != m_Mixers;
         }

@@ -273,26 +273,35 @@ namespace CefSharp.OffScreen
 
     public class ChromiumWebBrowser : IWebBrowser, IDisposable
     {
-        // Chromium creates its browser asynchronously, after the caller has set its handlers.
-        private const int CREATE_DELAY_MS = 100;
-
         private readonly object m_objLock = new object();
-        private Task m_objLastTask;
+        private Task m_objLastTask = Task.CompletedTask;
         private Browser m_objBrowser;
         private string m_strAddress;
         private bool m_bIsDisposed;
+        private bool m_bIsCreatePending;
+        private EventHandler m_evtBrowserInitialized;
 
         public ChromiumWebBrowser(string address, IBrowserSettings browserSettings, IRequestContext requestContext, bool automaticallyCreateBrowser)
         {
             m_strAddress = address;
-            m_objLastTask = Task.Delay(CREATE_DELAY_MS);
-            if (automaticallyCreateBrowser)
+            m_bIsCreatePending = automaticallyCreateBrowser;
+        }
+
+        // Chromium creates its browser asynchronously, after the caller has set its handlers: the stand-in creates it
+        // when the caller listens for it (BrowserInitialized, set after the other handlers) or loads a page first.
+        public event EventHandler BrowserInitialized
+        {
+            add
             {
-                PostTask(CreateBrowser);
+                m_evtBrowserInitialized += value;
+                PostCreateOr(null);
+            }
+            remove
+            {
+                m_evtBrowserInitialized -= value;
             }
         }
 
-        public event EventHandler BrowserInitialized;
         public event EventHandler<FrameLoadEndEventArgs> FrameLoadEnd;
 
         public ILifeSpanHandler LifeSpanHandler { get; set; }
@@ -316,7 +325,7 @@ namespace CefSharp.OffScreen
         public void Load(string url)
         {
             m_strAddress = url;
-            PostTask(LoadAddress);
+            PostCreateOr(LoadAddress);
         }
 
         public void Dispose()
@@ -327,7 +336,7 @@ namespace CefSharp.OffScreen
             }
             LifeSpanHandler = null;
             RenderHandler = null;
-            BrowserInitialized = null;
+            m_evtBrowserInitialized = null;
             FrameLoadEnd = null;
         }
 
@@ -337,17 +346,35 @@ namespace CefSharp.OffScreen
             m_objBrowser = null;
         }
 
-        private void PostTask(Action objAction)
+        // a close posted before Dispose still runs, so that the browser's OnBeforeClose comes
+        private void PostTask(Action objAction, bool bRunAfterDispose = false)
         {
             lock (m_objLock)
             {
                 m_objLastTask = m_objLastTask.ContinueWith(t =>
                 {
-                    if (!m_bIsDisposed)
+                    if (bRunAfterDispose || !m_bIsDisposed)
                     {
                         objAction();
                     }
                 }, TaskScheduler.Default);
+            }
+        }
+
+        // the creation, the first time; else objAction
+        private void PostCreateOr(Action objAction)
+        {
+            lock (m_objLock)
+            {
+                if (m_bIsCreatePending)
+                {
+                    m_bIsCreatePending = false;
+                    objAction = CreateBrowser;
+                }
+            }
+            if (objAction != null)
+            {
+                PostTask(objAction);
             }
         }
 
@@ -356,16 +383,17 @@ namespace CefSharp.OffScreen
             string strInitialAddress = m_strAddress;
             m_objBrowser = new Browser(this);
 
+            // as in CefSharp: the browser is initialized before the life-span handler hears of it
+            EventHandler objInitialized = m_evtBrowserInitialized;
+            if (objInitialized != null)
+            {
+                objInitialized(this, EventArgs.Empty);
+            }
+
             ILifeSpanHandler objLifeSpan = LifeSpanHandler;
             if (objLifeSpan != null)
             {
                 objLifeSpan.OnAfterCreated(this, m_objBrowser);
-            }
-
-            EventHandler objInitialized = BrowserInitialized;
-            if (objInitialized != null)
-            {
-                objInitialized(this, EventArgs.Empty);
             }
 
             if (!string.IsNullOrEmpty(strInitialAddress))
@@ -417,22 +445,22 @@ namespace CefSharp.OffScreen
             }
         }
 
-        private void Close()
+        // the browser and handler of the CloseBrowser call: Dispose and Delete may have cleared them since
+        private void Close(Browser objBrowser, ILifeSpanHandler objLifeSpan)
         {
-            if (m_objBrowser == null || m_objBrowser.IsClosed)
+            if (objBrowser.IsClosed)
             {
                 return;
             }
 
-            ILifeSpanHandler objLifeSpan = LifeSpanHandler;
             if (objLifeSpan != null)
             {
-                objLifeSpan.DoClose(this, m_objBrowser);
+                objLifeSpan.DoClose(this, objBrowser);
             }
-            m_objBrowser.IsClosed = true;
+            objBrowser.IsClosed = true;
             if (objLifeSpan != null)
             {
-                objLifeSpan.OnBeforeClose(this, m_objBrowser);
+                objLifeSpan.OnBeforeClose(this, objBrowser);
             }
         }
 
@@ -513,7 +541,8 @@ namespace CefSharp.OffScreen
 
             public void CloseBrowser(bool bForceClose)
             {
-                m_objOwner.PostTask(m_objOwner.Close);
+                ILifeSpanHandler objLifeSpan = m_objOwner.LifeSpanHandler;
+                m_objOwner.PostTask(() => m_objOwner.Close(this, objLifeSpan), true);
             }
         }
     }

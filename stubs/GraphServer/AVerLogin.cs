@@ -1,10 +1,10 @@
-// Stand-in for the maker's RECentral service login (the AVerLogin coclass, not available here): Login listens
-// on this machine (127.0.0.1, a port the OS picks) and answers that port with a new UnID; the callback library
-// (stubs/native/IAverCallback.c) connects there. SendPlug, SendClick and SendAlive write one tab-separated line
-// per message to every connected session that has finished creating its communication.
+// Stand-in for the maker's RECentral service login (the AVerLogin coclass, not available here): the service
+// listens on this machine (127.0.0.1, a port the OS picks, from the first Login on); Login answers that port with
+// the session's UnID, and the callback library (stubs/native/IAverCallback.c) connecting there is taken by the
+// session that logged in last. SendPlug and SendClick write one tab-separated line per message to every connected
+// session that has finished creating its communication.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -16,11 +16,11 @@ namespace GraphServer
         private static readonly object m_objLock = new object();
         private static readonly List<AVerLogin> m_listLogin = new List<AVerLogin>();
         private static bool m_bIsUvcPooling = true;
+        private static TcpListener m_objListener = null;
+        private static int m_nPort = 0;
 
-        private TcpListener m_objListener = null;
         private TcpClient m_objClient = null;
         private string m_strUnID = string.Empty;
-        private int m_nPort = 0;
         private bool m_bIsCommunicationCreated = false;
 
         #region IAVerLogin
@@ -34,9 +34,12 @@ namespace GraphServer
                     m_objListener = new TcpListener(IPAddress.Loopback, 0);
                     m_objListener.Start();
                     m_nPort = ((IPEndPoint)m_objListener.LocalEndpoint).Port;
+                    m_objListener.BeginAcceptTcpClient(OnAccept, null);
+                }
+                if (!m_listLogin.Contains(this))
+                {
                     m_strUnID = Guid.NewGuid().ToString("B").ToUpper();
                     m_listLogin.Add(this);
-                    m_objListener.BeginAcceptTcpClient(OnAccept, null);
                 }
 
                 strUnID = m_strUnID;
@@ -48,7 +51,7 @@ namespace GraphServer
         {
             lock (m_objLock)
             {
-                m_bIsCommunicationCreated = m_objListener != null;
+                m_bIsCommunicationCreated = m_listLogin.Contains(this);
                 strUnID = m_strUnID;
                 nPort = m_nPort;
             }
@@ -65,11 +68,6 @@ namespace GraphServer
         #endregion
 
         #region Service side
-
-        public static bool IsUvcPooling
-        {
-            get { lock (m_objLock) { return m_bIsUvcPooling; } }
-        }
 
         public static int ConnectionCount
         {
@@ -100,11 +98,6 @@ namespace GraphServer
             return Send("CLICK", strPnpID, strReserved);
         }
 
-        public static int SendAlive(string strReserved = "")
-        {
-            return Send("ALIVE", strReserved);
-        }
-
         private static int Send(string strType, params string[] arrField)
         {
             int nSent = 0;
@@ -124,7 +117,7 @@ namespace GraphServer
                         objLogin.m_objClient.GetStream().Write(arrLine, 0, arrLine.Length);
                         nSent++;
                     }
-                    catch (IOException)
+                    catch (Exception)
                     {
                         objLogin.m_objClient.Close();
                         objLogin.m_objClient = null;
@@ -134,18 +127,19 @@ namespace GraphServer
             return nSent;
         }
 
-        private void OnAccept(IAsyncResult objResult)
+        private static void OnAccept(IAsyncResult objResult)
         {
             lock (m_objLock)
             {
                 try
                 {
                     TcpClient objClient = m_objListener.EndAcceptTcpClient(objResult);
-                    if (m_objClient != null)
+                    AVerLogin objLogin = m_listLogin[m_listLogin.Count - 1];
+                    if (objLogin.m_objClient != null)
                     {
-                        m_objClient.Close();
+                        objLogin.m_objClient.Close();
                     }
-                    m_objClient = objClient;
+                    objLogin.m_objClient = objClient;
                     m_objListener.BeginAcceptTcpClient(OnAccept, null);
                 }
                 catch (Exception)

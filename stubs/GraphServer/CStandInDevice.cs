@@ -1,12 +1,13 @@
 // Stand-in for the devices behind the maker's COM graph server / RECentral service (not available here):
 // the device list is read from a settings file (CONTROLLAYER_GRAPHSERVER_DEVICES, else GraphServerDevices.txt
-// next to the assembly); each line: DisplayName|DeviceName|DriverName|PnpID|HWInfo|VideoOutPins|Width|Height|Fps|Resolutions|SampleRate|Channels|Bits
+// next to the assembly); each line: DisplayName|DeviceName|DriverName|PnpID|HWInfo|VideoOutPins|Width|Height|Fps|Resolutions|SampleRate|Channels|Bits|Functions
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using GraphManagerLib;
+using InfoTracker;
 
 namespace GraphServer
 {
@@ -25,9 +26,10 @@ namespace GraphServer
         public uint unSampleRate;
         public uint unChannels;
         public uint unBits;
+        public List<string> listFunction = new List<string>();
 
         public const string ENV_DEVICE_FILE = "CONTROLLAYER_GRAPHSERVER_DEVICES";
-        public const string DEFAULT_DEVICE_FILE = "GraphServerDevices.txt";
+        private const string DEFAULT_DEVICE_FILE = "GraphServerDevices.txt";
 
         private static readonly object m_objLock = new object();
         private static readonly List<CStandInGraph> m_listGraph = new List<CStandInGraph>();
@@ -74,6 +76,10 @@ namespace GraphServer
                 objDevice.unSampleRate = uint.Parse(arrField[10]);
                 objDevice.unChannels = uint.Parse(arrField[11]);
                 objDevice.unBits = uint.Parse(arrField[12]);
+                if (arrField.Length > 13)
+                {
+                    objDevice.listFunction.AddRange(arrField[13].Split(',').Select(s => s.Trim()).Where(s => s.Length > 0));
+                }
                 listDevice.Add(objDevice);
             }
             return listDevice;
@@ -119,8 +125,19 @@ namespace GraphServer
         // from the largest mode of the device: up to 0.25 bit per pixel, in kbps
         public int MaxVideoBitRate()
         {
-            int[] arrMax = listResolution.OrderBy(r => r[0] * r[1]).LastOrDefault() ?? new int[3];
-            return Math.Max(1000, arrMax[0] * arrMax[1] / 4 * Math.Max(1, nFrameRate) / 1000);
+            int[] arrMax = listResolution.OrderBy(r => r[0] * r[1] * r[2]).LastOrDefault() ?? new int[3];
+            return Math.Max(1000, arrMax[0] * arrMax[1] / 4 * Math.Max(1, arrMax[2]) / 1000);
+        }
+
+        // a function of the Functions column: a member name of the enum the query takes, or a name such as LED
+        public bool Supports(string strFunction)
+        {
+            return listFunction.Contains(strFunction);
+        }
+
+        public bool Supports(Type typeEnum, uint unValue)
+        {
+            return listFunction.Any(s => Enum.IsDefined(typeEnum, s) && Convert.ToInt64(Enum.Parse(typeEnum, s)) == unValue);
         }
 
         public int MaxAudioBitRate()
@@ -131,11 +148,9 @@ namespace GraphServer
         public long SupportResolutionMask()
         {
             long llMask = 0;
-            foreach (var eRes in Enum.GetValues(typeof(Controllayer.REGISTRY.CONSTANCES.GARVIDEX_PROFILE_RESOULTION)))
+            foreach (Enum eRes in Enum.GetValues(typeof(Controllayer.REGISTRY.CONSTANCES.GARVIDEX_PROFILE_RESOULTION)))
             {
-                var objAttr = (System.ComponentModel.DescriptionAttribute)Attribute.GetCustomAttribute(
-                    eRes.GetType().GetField(eRes.ToString()), typeof(System.ComponentModel.DescriptionAttribute));
-                if (objAttr != null && listResolution.Any(r => objAttr.Description == r[0] + "x" + r[1]))
+                if (listResolution.Any(r => eRes.GetDescription() == r[0] + "x" + r[1]))
                 {
                     llMask |= (long)Convert.ToUInt64(eRes);
                 }
@@ -181,6 +196,7 @@ namespace GraphServer
         protected GRAPH_STATE m_eState = GRAPH_STATE.CLOSED;
         protected Dictionary<uint, Dictionary<uint, AVGraphParam>> m_dictSubGraph = new Dictionary<uint, Dictionary<uint, AVGraphParam>>();
         protected DateTime m_dtRunStart;
+        protected DateTime m_dtCreated;
         protected double m_dPosition;
         protected long m_lhwndNotify;
         protected int m_nNotifyMsg;
@@ -237,6 +253,7 @@ namespace GraphServer
             m_objGraphParam = objHolder.m_objGraphParam;
             m_eState = objHolder.m_eState;
             m_dtRunStart = objHolder.m_dtRunStart;
+            m_dtCreated = objHolder.m_dtCreated;
             m_dPosition = objHolder.m_dPosition;
             objHolder.m_listJoined.Add(this);
             CStandInDevice.AddGraph(this);
@@ -249,6 +266,7 @@ namespace GraphServer
             m_objGraphParam = GraphParam;
             m_eState = GRAPH_STATE.STOPPED;
             m_dPosition = 0;
+            m_dtCreated = DateTime.Now;
         }
 
         protected void RunGraphState()
@@ -279,7 +297,10 @@ namespace GraphServer
         protected void CloseGraphState()
         {
             m_eState = GRAPH_STATE.CLOSED;
-            m_dictSubGraph.Clear();
+            lock (m_dictSubGraph)
+            {
+                m_dictSubGraph.Clear();
+            }
             m_dPosition = 0;
             foreach (CStandInGraph objJoined in m_listJoined)
             {
@@ -307,67 +328,77 @@ namespace GraphServer
         protected uint AddSubGraph(uint unGraphMode, AVGraphParam GraphParam)
         {
             CheckGraph();
-            Dictionary<uint, AVGraphParam> dictGraph;
-            if (!m_dictSubGraph.TryGetValue(unGraphMode, out dictGraph))
+            lock (m_dictSubGraph)
             {
-                dictGraph = new Dictionary<uint, AVGraphParam>();
-                m_dictSubGraph[unGraphMode] = dictGraph;
+                Dictionary<uint, AVGraphParam> dictGraph;
+                if (!m_dictSubGraph.TryGetValue(unGraphMode, out dictGraph))
+                {
+                    dictGraph = new Dictionary<uint, AVGraphParam>();
+                    m_dictSubGraph[unGraphMode] = dictGraph;
+                }
+                uint unStreamID = 0;
+                while (dictGraph.ContainsKey(unStreamID))
+                {
+                    unStreamID++;
+                }
+                dictGraph[unStreamID] = GraphParam;
+                return unStreamID;
             }
-            uint unStreamID = 0;
-            while (dictGraph.ContainsKey(unStreamID))
-            {
-                unStreamID++;
-            }
-            dictGraph[unStreamID] = GraphParam;
-            return unStreamID;
         }
 
         protected void CloseSubGraph(uint nGraphStreamID, uint unGraphMode)
         {
-            Dictionary<uint, AVGraphParam> dictGraph;
-            if (!m_dictSubGraph.TryGetValue(unGraphMode, out dictGraph) || !dictGraph.Remove(nGraphStreamID))
+            lock (m_dictSubGraph)
             {
-                throw new COMException("no sub graph", unchecked((int)0x80004005));
-            }
-            if (dictGraph.Count == 0)
-            {
-                m_dictSubGraph.Remove(unGraphMode);
+                Dictionary<uint, AVGraphParam> dictGraph;
+                if (!m_dictSubGraph.TryGetValue(unGraphMode, out dictGraph) || !dictGraph.Remove(nGraphStreamID))
+                {
+                    throw new COMException("no sub graph", unchecked((int)0x80004005));
+                }
+                if (dictGraph.Count == 0)
+                {
+                    m_dictSubGraph.Remove(unGraphMode);
+                }
             }
         }
 
         public bool HasSubGraph(uint unGraphMode)
         {
-            return m_dictSubGraph.ContainsKey(unGraphMode);
-        }
-
-        public int SubGraphCount
-        {
-            get { return m_dictSubGraph.Values.Sum(d => d.Count); }
+            lock (m_dictSubGraph)
+            {
+                return m_dictSubGraph.ContainsKey(unGraphMode);
+            }
         }
 
         public List<AVGraphParam> SubGraphParams(uint unGraphMode)
         {
-            Dictionary<uint, AVGraphParam> dictGraph;
-            return m_dictSubGraph.TryGetValue(unGraphMode, out dictGraph) ? dictGraph.Values.ToList() : new List<AVGraphParam>();
+            lock (m_dictSubGraph)
+            {
+                Dictionary<uint, AVGraphParam> dictGraph;
+                return m_dictSubGraph.TryGetValue(unGraphMode, out dictGraph) ? dictGraph.Values.ToList() : new List<AVGraphParam>();
+            }
         }
 
         protected void ChangeRecordParam(REC_PARAM recParam)
         {
             CheckGraph();
             m_objGraphParam.recParam = recParam;
-            foreach (var dictGraph in m_dictSubGraph.Values)
+            lock (m_dictSubGraph)
             {
-                foreach (uint unID in dictGraph.Keys.ToList())
+                foreach (var dictGraph in m_dictSubGraph.Values)
                 {
-                    AVGraphParam objParam = dictGraph[unID];
-                    objParam.recParam = recParam;
-                    dictGraph[unID] = objParam;
+                    foreach (uint unID in dictGraph.Keys.ToList())
+                    {
+                        AVGraphParam objParam = dictGraph[unID];
+                        objParam.recParam = recParam;
+                        dictGraph[unID] = objParam;
+                    }
                 }
             }
         }
 
         // the size and rate the graph runs at: what the graph was built with, else the device's signal
-        public void GraphVideoFormat(out uint unWidth, out uint unHeight, out uint unFps)
+        protected void GraphVideoFormat(out uint unWidth, out uint unHeight, out uint unFps)
         {
             CheckDevice();
             SOURCE_PARAM objSource = IsGraphBuilt ? m_objGraphParam.prevParam.SourcePrevParam : new SOURCE_PARAM();
@@ -378,13 +409,19 @@ namespace GraphServer
 
         protected bool IsRecording()
         {
-            return m_dictSubGraph.Values.Any(d => d.Values.Any(p => !string.IsNullOrEmpty(p.recParam.bstrFileName)));
+            lock (m_dictSubGraph)
+            {
+                return m_dictSubGraph.Values.Any(d => d.Values.Any(p => !string.IsNullOrEmpty(p.recParam.bstrFileName)));
+            }
         }
 
         protected bool IsStreaming()
         {
-            return m_dictSubGraph.Values.Any(d => d.Values.Any(p => !string.IsNullOrEmpty(p.streamParam.bstrStreamURL)))
-                || !string.IsNullOrEmpty(m_objGraphParam.streamParam.bstrStreamURL);
+            lock (m_dictSubGraph)
+            {
+                return m_dictSubGraph.Values.Any(d => d.Values.Any(p => !string.IsNullOrEmpty(p.streamParam.bstrStreamURL)))
+                    || !string.IsNullOrEmpty(m_objGraphParam.streamParam.bstrStreamURL);
+            }
         }
 
         protected static void WriteInts(long lpBuffer, IEnumerable<int> listValue)

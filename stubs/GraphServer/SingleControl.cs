@@ -12,6 +12,9 @@ namespace GraphServer
 {
     public class SingleControl : CStandInGraph, GraphManagerLib.SingleControl, ISingleDeviceControl, ISingleFilterControl
     {
+        private const uint AUDIO_VOLUME_MAX = 100;
+        private const int E_NOTIMPL = unchecked((int)0x80004001);
+
         private GRAPH_TYPE m_eGraphType;
         private Dictionary<uint, AVSingleDeviceParam> m_dictDeviceParam = new Dictionary<uint, AVSingleDeviceParam>();
         private Dictionary<int, AV_COLOR_CTRL> m_dictColorCtrl = new Dictionary<int, AV_COLOR_CTRL>();
@@ -178,7 +181,7 @@ namespace GraphServer
             pDeviceInfo = new AVER_UVC_DEVICE_INFO();
             pDeviceInfo.bstrDisplayName = m_objDevice.strDisplayName;
             pDeviceInfo.byFWVersion = ToBytes(string.Empty, 32);
-            pDeviceInfo.byPackageFWVersion = ToBytes(m_objDevice.strDriverName, 32);
+            pDeviceInfo.byPackageFWVersion = ToBytes(string.Empty, 32);
         }
 
         public void ChangeRecordingParam(REC_PARAM recParam)
@@ -425,11 +428,10 @@ namespace GraphServer
 
         public void GetErrorAudioDevice(ref AV_AUDIO_DATA AudioData, out int bHasErrorDevice)
         {
-            // an audio device that is not in the device list is an error device
+            // an audio capture device that is not an online wave-in device is an error device
             CheckDevice();
-            List<CStandInDevice> listDevice = CStandInDevice.ReadDevices();
             bHasErrorDevice = Convert.ToInt32(!string.IsNullOrEmpty(m_strAudioCaptureDevice)
-                && !listDevice.Any(d => d.strDeviceName == m_strAudioCaptureDevice));
+                && !WaveLib.AudioMixer.Mixer.ReadWaveInNames().Contains(m_strAudioCaptureDevice));
             if (bHasErrorDevice != 0)
             {
                 AudioData.byDeviceName = ToBytes(m_strAudioCaptureDevice, 260);
@@ -438,7 +440,8 @@ namespace GraphServer
 
         public void CheckIsAc3DecodeSupport(out int pbSupport)
         {
-            throw new NotImplementedException();
+            CheckDevice();
+            pbSupport = Convert.ToInt32(m_objDevice.Supports("AC3"));
         }
 
         #endregion
@@ -561,7 +564,7 @@ namespace GraphServer
                     pbSupport = Convert.ToInt32(m_objGraphParam.prevParam.SourcePrevParam.bEnableScaler != 0);
                     break;
                 default:
-                    pbSupport = Convert.ToInt32(Enum.IsDefined(typeof(DeviceProperty), dwParamType));
+                    pbSupport = Convert.ToInt32(m_objDevice.Supports(typeof(DeviceProperty), dwParamType));
                     break;
             }
         }
@@ -743,11 +746,13 @@ namespace GraphServer
 
         public void SetLedColorSpeed(int nRed, int nGreen, int nBlue, int nSpeed)
         {
+            CheckFunction("LED");
             m_arrLedColorSpeed = new int[] { nRed, nGreen, nBlue, nSpeed };
         }
 
         public void GetLedColorSpeed(out int pnRed, out int pnGreen, out int pnBlue, out int pnSpeed)
         {
+            CheckFunction("LED");
             pnRed = m_arrLedColorSpeed[0];
             pnGreen = m_arrLedColorSpeed[1];
             pnBlue = m_arrLedColorSpeed[2];
@@ -756,14 +761,22 @@ namespace GraphServer
 
         public void SetApDriverLoadLedColorSpeed(int nApRed, int nApGreen, int nApBlue, int nApSpeed, int nDriverRed, int nDriverGreen, int nDriverBlue, int nDriverSpeed)
         {
+            CheckFunction("LED");
             m_arrApDriverLedColorSpeed = new int[] { nApRed, nApGreen, nApBlue, nApSpeed, nDriverRed, nDriverGreen, nDriverBlue, nDriverSpeed };
         }
 
         public void GetApDriverLoadLedColorSpeed(out int pnApRed, out int pnApGreen, out int pnApBlue, out int pnApSpeed, out int pnDriverRed, out int pnDriverGreen, out int pnDriverBlue, out int pnDriverSpeed)
         {
-            int[] a = m_arrApDriverLedColorSpeed;
-            pnApRed = a[0]; pnApGreen = a[1]; pnApBlue = a[2]; pnApSpeed = a[3];
-            pnDriverRed = a[4]; pnDriverGreen = a[5]; pnDriverBlue = a[6]; pnDriverSpeed = a[7];
+            CheckFunction("LED");
+            int[] arrColorSpeed = m_arrApDriverLedColorSpeed;
+            pnApRed = arrColorSpeed[0];
+            pnApGreen = arrColorSpeed[1];
+            pnApBlue = arrColorSpeed[2];
+            pnApSpeed = arrColorSpeed[3];
+            pnDriverRed = arrColorSpeed[4];
+            pnDriverGreen = arrColorSpeed[5];
+            pnDriverBlue = arrColorSpeed[6];
+            pnDriverSpeed = arrColorSpeed[7];
         }
 
         public void GetDeviceHostPath(out string pbDevHsotPath)
@@ -838,7 +851,8 @@ namespace GraphServer
 
         public void QueryFilterSupported(uint dwParamType, out int pbSupport)
         {
-            pbSupport = Convert.ToInt32(Enum.IsDefined(typeof(VEFilterProperty), dwParamType));
+            CheckDevice();
+            pbSupport = Convert.ToInt32(m_objDevice.Supports(typeof(VEFilterProperty), dwParamType));
         }
 
         public void CaptureImage(string bstrFileName)
@@ -879,8 +893,7 @@ namespace GraphServer
 
         public void GetMixVideoStream(ref AV_VIDEO_STREAM pVideoInfo)
         {
-            uint unWidth, unHeight, unFps;
-            GraphVideoFormat(out unWidth, out unHeight, out unFps);
+            CheckDevice();
             pVideoInfo.dwStreamID = m_unVideoStreamID;
             pVideoInfo.bstrDisplayName = m_objDevice.strDisplayName;
         }
@@ -925,9 +938,6 @@ namespace GraphServer
 
         #endregion
 
-        private const uint AUDIO_VOLUME_MAX = 100;
-        private const int E_NOTIMPL = unchecked((int)0x80004001);
-
         private IEnumerable<int[]> Resolutions()
         {
             return m_objDevice.listResolution.GroupBy(r => r[0] * 100000 + r[1]).Select(g => new int[] { g.First()[0], g.First()[1] });
@@ -948,13 +958,26 @@ namespace GraphServer
             return objCtrl;
         }
 
+        private void CheckFunction(string strFunction)
+        {
+            CheckDevice();
+            if (!m_objDevice.Supports(strFunction))
+            {
+                throw new COMException("not supported by the stand-in device", E_NOTIMPL);
+            }
+        }
+
         private static uint AV_AUDIO_DEVICE_CAP(AV_AUDIO_DEVICE eAudioDevice)
         {
             uint unCap = 0;
             if ((eAudioDevice & AV_AUDIO_DEVICE.AV_AUDIO_DEVICE_HDMI) != 0)
+            {
                 unCap |= (uint)AVER_DEVICE_CAP.AVerHWCap_HDMI;
+            }
             if ((eAudioDevice & AV_AUDIO_DEVICE.AV_AUDIO_DEVICE_LINEIN) != 0)
+            {
                 unCap |= (uint)AVER_DEVICE_CAP.AVerHWCap_AudioIn;
+            }
             return unCap;
         }
 

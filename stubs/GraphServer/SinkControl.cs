@@ -484,7 +484,7 @@ namespace GraphServer
                     pbSupport = Convert.ToInt32(m_objDevice.unSampleRate > 0);
                     break;
                 default:
-                    pbSupport = Convert.ToInt32(Enum.IsDefined(typeof(AVER_SINK_PARAM), (int)dwParamType));
+                    pbSupport = Convert.ToInt32(m_objDevice.Supports(typeof(AVER_SINK_PARAM), dwParamType));
                     break;
             }
         }
@@ -506,11 +506,12 @@ namespace GraphServer
 
         public void GetSbeRemainingTime(out uint pdwRemainingTime)
         {
-            // seconds of free disk at the data rate set (bytes per second)
+            // seconds of free disk at the data rate set (bits per second); the caller reads an int
             CheckGraph();
             string strFolder = m_objGraphParam.tsParam.bstrBackingFolder;
-            long llFree = new System.IO.DriveInfo(System.IO.Path.GetPathRoot(System.IO.Path.GetFullPath(string.IsNullOrEmpty(strFolder) ? "." : strFolder))).AvailableFreeSpace;
-            pdwRemainingTime = m_unSbeDataRate > 0 ? (uint)Math.Min(uint.MaxValue, llFree / m_unSbeDataRate) : uint.MaxValue;
+            ulong unFree = 0, unTotal = 0, unTotalFree = 0;
+            InfoTracker.CPlusHelp.GetDiskFreeSpaceEx(string.IsNullOrEmpty(strFolder) ? "." : strFolder, ref unFree, ref unTotal, ref unTotalFree);
+            pdwRemainingTime = m_unSbeDataRate > 0 ? (uint)Math.Min(int.MaxValue, unFree * 8 / m_unSbeDataRate) : int.MaxValue;
         }
 
         public void SetWaveMute(int bMute)

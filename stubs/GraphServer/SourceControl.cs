@@ -30,7 +30,6 @@ namespace GraphServer
         private long m_llMp4StopTime;
         private List<SBE_CUTOFF_POSITION_NODE> m_listMp4Node = new List<SBE_CUTOFF_POSITION_NODE>();
 
-        private DateTime m_dtCreated;
         private string m_strSnapDevice;
         private long m_llSnapPos;
         private long m_lhwndSnap;
@@ -92,12 +91,12 @@ namespace GraphServer
 
         public void Initialize(uint dwHWInfo)
         {
-            throw new NotImplementedException();
+            throw new COMException("not supported by the stand-in device", E_NOTIMPL);
         }
 
         public void UnInitialize()
         {
-            CloseGraphState();
+            UnInitDevice();
         }
 
         public void SetParentWindow(long lhwnd, int lVisible, int lWindowStyle)
@@ -250,7 +249,6 @@ namespace GraphServer
             JoinGraph(objHolder, (uint)AVGraphMode.GRAPH_SBE_SOURCE);
             m_objSourceParam = m_objGraphParam.SourceParam;
             m_lSbeSourceGraph = lSbeSourceGraph;
-            m_dtCreated = DateTime.Now;
         }
 
         #endregion
@@ -353,10 +351,17 @@ namespace GraphServer
 
         #endregion
 
-        // the timeshift buffer holds what was written since the graph was built, in 100 ns
+        // the timeshift buffer holds what was written since the graph (a joined source: its holder) was built,
+        // at most its files, in 100 ns
         private long SbeDuration()
         {
-            return IsGraphBuilt ? (DateTime.Now - m_dtCreated).Ticks : 0;
+            if (!IsGraphBuilt)
+            {
+                return 0;
+            }
+            long llMax = (long)m_objGraphParam.tsParam.dwFileCount * m_objGraphParam.tsParam.dwFileDuration * 10000000;
+            long llDuration = (DateTime.Now - m_dtCreated).Ticks;
+            return llMax > 0 ? Math.Min(llDuration, llMax) : llDuration;
         }
 
         private long SbePosition()

@@ -1,11 +1,15 @@
 // Stand-in for the streaming platforms' sign-in library (LibStreamAuth over the Twitch, YouTube, Facebook, KuaiShou,
-// SOOP, Niconico, Mixer and Smashcast sign-in services, not reachable here). It keeps its accounts in memory: a refresh
-// token (or a user/password) signs an account in and gets a new access token; an empty or unknown access token
-// answers the access-token error. An account's stream key is made from the account, its ingest is on this machine.
-// TwitchPing times a TCP connect to the ingest server.
+// SOOP, Niconico, Mixer and Smashcast sign-in services, not reachable here). The accounts it knows are read from a
+// settings file (CONTROLLAYER_STREAMAUTH_ACCOUNTS, else StreamAuthAccounts.txt next to the assembly), one line each:
+// Platform | RefreshToken or UserName | Password (empty for a refresh token) | AccountName. A listed refresh token
+// (or user/password) signs its account in and gets a new access token kept in memory; an empty or unknown token,
+// user or password answers the access-token error. An account's stream key is made from the account, its ingest is
+// on this machine. TwitchPing times a TCP connect to the ingest server.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
+using System.Linq;
 using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
@@ -16,8 +20,6 @@ namespace Controllayer.StreamPlug
     {
         public struct YoutubeCategoryInfo
         {
-            public string strID;
-            public string strTitle;
         }
 
         public struct YoutubeBroadcastInfo
@@ -25,38 +27,29 @@ namespace Controllayer.StreamPlug
             public string strBroadcastID;
             public string strTitle;
             public string strDescription;
-            public string strPrivacy;
 
             public void InitYoutubeBroadcastInfo()
             {
                 strBroadcastID = string.Empty;
                 strTitle = string.Empty;
                 strDescription = string.Empty;
-                strPrivacy = "private";
             }
         }
 
         public struct YoutubeBroadcastVideoInfo
         {
-            public string strVideoID;
-            public string strCategoryID;
-
             public void InitYoutubeBroadcastVideoInfo()
             {
-                strVideoID = string.Empty;
-                strCategoryID = string.Empty;
             }
         }
 
         public struct YoutubeStreamInfo
         {
-            public string strStreamID;
             public string strIngestionAddress;
             public string strStreamName;
 
             public void InitYoutubeStreamInfo()
             {
-                strStreamID = string.Empty;
                 strIngestionAddress = string.Empty;
                 strStreamName = string.Empty;
             }
@@ -69,14 +62,16 @@ namespace Controllayer.StreamPlug
             public string strStreamKey;
         }
 
+        private const string ENV_ACCOUNT_FILE = "CONTROLLAYER_STREAMAUTH_ACCOUNTS";
+        private const string DEFAULT_ACCOUNT_FILE = "StreamAuthAccounts.txt";
+
         private static readonly object m_objLock = new object();
         private static readonly Dictionary<string, Account> m_dicAccessToken = new Dictionary<string, Account>();
-        private static string m_strProxy = string.Empty;
         private static int m_nLiveCount = 0;
 
+        // nothing is fetched from the services, so no proxy is needed
         public static void SetProxy(string strProxy)
         {
-            m_strProxy = strProxy ?? string.Empty;
         }
 
         public static int RefreshToken(string strPlatform, string strClientID, ref string strRefreshToken, ref string strAccessToken)
@@ -85,21 +80,23 @@ namespace Controllayer.StreamPlug
             {
                 return (int)GARVIDEX_LIB_STREAM_ERROR.GARVIDEX_LIB_STREAM_ERROR_INVAILD;
             }
-            if (string.IsNullOrEmpty(strRefreshToken))
+            string strUserName = FindListedAccount(strPlatform, strRefreshToken, string.Empty);
+            if (strUserName == null)
             {
                 return (int)GARVIDEX_LIB_STREAM_ERROR.GARVIDEX_LIB_STREAM_ERROR_ACCESS_TOKEN_ERROR;
             }
-            strAccessToken = SignIn(strPlatform, strRefreshToken, "user_" + Hash(strPlatform, strRefreshToken).Substring(0, 8));
+            strAccessToken = SignIn(strPlatform, strRefreshToken, strUserName);
             return (int)GARVIDEX_LIB_STREAM_ERROR.GARVIDEX_LIB_STREAM_ERROR_OK;
         }
 
         public static int Login(string strPlatform, string strUserName, string strPassword, ref string strAccessToken)
         {
-            if (string.IsNullOrEmpty(strUserName) || string.IsNullOrEmpty(strPassword))
+            string strAccountName = string.IsNullOrEmpty(strPassword) ? null : FindListedAccount(strPlatform, strUserName, strPassword);
+            if (strAccountName == null)
             {
                 return (int)GARVIDEX_LIB_STREAM_ERROR.GARVIDEX_LIB_STREAM_ERROR_ACCESS_TOKEN_ERROR;
             }
-            strAccessToken = SignIn(strPlatform, strUserName + "\n" + strPassword, strUserName);
+            strAccessToken = SignIn(strPlatform, strUserName + "\n" + strPassword, strAccountName);
             return (int)GARVIDEX_LIB_STREAM_ERROR.GARVIDEX_LIB_STREAM_ERROR_OK;
         }
 
@@ -152,8 +149,6 @@ namespace Controllayer.StreamPlug
                 return nResult;
             }
             objBroadcastInfo.strBroadcastID = strLiveID;
-            objVideoInfo.strVideoID = strLiveID;
-            objStreamInfo.strStreamID = "stream-" + strLiveID;
             objStreamInfo.strIngestionAddress = strUrl;
             objStreamInfo.strStreamName = strStreamKey;
             return nResult;
@@ -182,6 +177,30 @@ namespace Controllayer.StreamPlug
             {
             }
             return (int)GARVIDEX_LIB_STREAM_ERROR.GARVIDEX_LIB_STREAM_ERROR_UNKNOWN;
+        }
+
+        // the account name of a line of the settings file, null when no line has the platform, token (or user) and password
+        private static string FindListedAccount(string strPlatform, string strAccount, string strPassword)
+        {
+            string strPath = Environment.GetEnvironmentVariable(ENV_ACCOUNT_FILE);
+            if (string.IsNullOrEmpty(strPath))
+            {
+                strPath = Path.Combine(Path.GetDirectoryName(typeof(LibStreamAuth).Assembly.Location), DEFAULT_ACCOUNT_FILE);
+            }
+            if (string.IsNullOrEmpty(strAccount) || !File.Exists(strPath))
+            {
+                return null;
+            }
+            foreach (string strLine in File.ReadAllLines(strPath))
+            {
+                string[] arrField = strLine.Split('|').Select(s => s.Trim()).ToArray();
+                if (!strLine.TrimStart().StartsWith("#") && arrField.Length == 4
+                    && arrField[0] == strPlatform && arrField[1] == strAccount && arrField[2] == strPassword)
+                {
+                    return arrField[3];
+                }
+            }
+            return null;
         }
 
         private static string SignIn(string strPlatform, string strAccount, string strUserName)

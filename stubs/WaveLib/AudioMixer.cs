@@ -156,7 +156,11 @@ namespace WaveLib.AudioMixer
             {
                 if (eType != MixerType.PlaybackDevice)
                 {
-                    return ReadWaveInDevices();
+                    foreach (string strName in ReadWaveInNames())
+                    {
+                        listDetail.Add(new MixerDetail() { DeviceId = listDetail.Count, MixerName = strName.Substring(0, Math.Min(31, strName.Length)) });
+                    }
+                    return listDetail;
                 }
 
                 if (!File.Exists("/proc/asound/pcm"))
@@ -189,9 +193,10 @@ namespace WaveLib.AudioMixer
         }
 
         // Sections of the AudioControlManager stand-in's settings: "[display name]", "Online=0" when unplugged.
-        private static List<MixerDetail> ReadWaveInDevices()
+        // The graph server stand-in (stubs/GraphServer/SingleControl.cs) reads the same list.
+        internal static List<string> ReadWaveInNames()
         {
-            List<MixerDetail> listDetail = new List<MixerDetail>();
+            List<string> listName = new List<string>();
             string strPath = Environment.GetEnvironmentVariable("CONTROLLAYER_AUDIOCONTROLMANAGER_SETTINGS");
             if (string.IsNullOrEmpty(strPath))
             {
@@ -199,7 +204,7 @@ namespace WaveLib.AudioMixer
             }
             if (!File.Exists(strPath))
             {
-                return listDetail;
+                return listName;
             }
 
             foreach (string strLine in File.ReadAllLines(strPath))
@@ -207,15 +212,14 @@ namespace WaveLib.AudioMixer
                 string strText = strLine.Trim();
                 if (strText.StartsWith("[") && strText.EndsWith("]"))
                 {
-                    string strName = strText.Substring(1, strText.Length - 2).Trim();
-                    listDetail.Add(new MixerDetail() { DeviceId = listDetail.Count, MixerName = strName.Substring(0, Math.Min(31, strName.Length)) });
+                    listName.Add(strText.Substring(1, strText.Length - 2).Trim());
                 }
-                else if (listDetail.Count > 0 && strText.Replace(" ", "") == "Online=0")
+                else if (listName.Count > 0 && strText.Replace(" ", "") == "Online=0")
                 {
-                    listDetail.RemoveAt(listDetail.Count - 1);
+                    listName.RemoveAt(listName.Count - 1);
                 }
             }
-            return listDetail;
+            return listName;
         }
     }
 }

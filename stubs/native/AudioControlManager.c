@@ -42,15 +42,30 @@ static int ToUtf16(const char *sz, uint16_t *wsz, int nMax)
         uint32_t unChar;
 
         if (*p < 0x80)
-            unChar = *p++;
+        {
+            unChar = *p;
+            p += 1;
+        }
         else if ((*p & 0xE0) == 0xC0 && p[1] != '\0')
-            unChar = ((p[0] & 0x1F) << 6) | (p[1] & 0x3F), p += 2;
+        {
+            unChar = ((p[0] & 0x1F) << 6) | (p[1] & 0x3F);
+            p += 2;
+        }
         else if ((*p & 0xF0) == 0xE0 && p[1] != '\0' && p[2] != '\0')
-            unChar = ((p[0] & 0x0F) << 12) | ((p[1] & 0x3F) << 6) | (p[2] & 0x3F), p += 3;
+        {
+            unChar = ((p[0] & 0x0F) << 12) | ((p[1] & 0x3F) << 6) | (p[2] & 0x3F);
+            p += 3;
+        }
         else if ((*p & 0xF8) == 0xF0 && p[1] != '\0' && p[2] != '\0' && p[3] != '\0')
-            unChar = ((p[0] & 0x07) << 18) | ((p[1] & 0x3F) << 12) | ((p[2] & 0x3F) << 6) | (p[3] & 0x3F), p += 4;
+        {
+            unChar = ((p[0] & 0x07) << 18) | ((p[1] & 0x3F) << 12) | ((p[2] & 0x3F) << 6) | (p[3] & 0x3F);
+            p += 4;
+        }
         else
-            unChar = '?', p++;
+        {
+            unChar = '?';
+            p += 1;
+        }
 
         if (unChar >= 0x10000)
         {
@@ -120,7 +135,7 @@ static void DeviceName(const char *szDisplayName, uint16_t *wszDeviceName)
     ToUtf16(szDisplayName, wszDeviceName, MAX_DEVICE_NAME);
 }
 
-static int Enum(AUDIO_CTRL *pThis, int bWhole)
+static int EnumDevices(AUDIO_CTRL *pThis, int bWhole)
 {
     SETTINGS oSettings = { NULL, 0 };
     int i;
@@ -195,7 +210,7 @@ int EnumWaveLineDeviceName(AUDIO_CTRL *pThis)
 
     pthread_mutex_lock(&g_mutex);
     if (IsInstance(pThis))
-        bResult = Enum(pThis, 0);
+        bResult = EnumDevices(pThis, 0);
     pthread_mutex_unlock(&g_mutex);
     return bResult;
 }
@@ -206,7 +221,7 @@ int EnumAllWaveLineDeviceName(AUDIO_CTRL *pThis)
 
     pthread_mutex_lock(&g_mutex);
     if (IsInstance(pThis))
-        bResult = Enum(pThis, 1);
+        bResult = EnumDevices(pThis, 1);
     pthread_mutex_unlock(&g_mutex);
     return bResult;
 }

@@ -86,6 +86,7 @@ static int LoadMonitors(DTV *pThis)
     {
         const char *szName = oSettings.pItems[i].szSection;
         MONITOR_INFO *pMonitor;
+        int *pFrequency;
         int nLeft;
         int nTop;
 
@@ -96,7 +97,10 @@ static int LoadMonitors(DTV *pThis)
         if (pMonitor == NULL)
             break;
         pThis->pMonitors = pMonitor;
-        pThis->pFrequency = realloc(pThis->pFrequency, sizeof(int) * (pThis->nMonitors + 1));
+        pFrequency = realloc(pThis->pFrequency, sizeof(int) * (pThis->nMonitors + 1));
+        if (pFrequency == NULL)
+            break;
+        pThis->pFrequency = pFrequency;
 
         pMonitor = &pThis->pMonitors[pThis->nMonitors];
         memset(pMonitor, 0, sizeof(MONITOR_INFO));

@@ -23,6 +23,7 @@ typedef struct
     ALIVE_CALLBACK pfnAlive;
     int nSocket;
     pthread_t thread;
+    int bReleased;      /* released from a callback: the reader thread frees the handler when it ends */
 } CALLBACK_HANDLER;
 
 #define MAX_FIELDS  5
@@ -71,12 +72,12 @@ static void *ReaderThread(void *pParam)
         char *szEnd;
         ssize_t nRead = recv(pThis->nSocket, szBuffer + nUsed, sizeof(szBuffer) - 1 - nUsed, 0);
 
-        if (nRead <= 0)
+        if (nRead <= 0 || pThis->bReleased)
             break;
         nUsed += (int)nRead;
         szBuffer[nUsed] = '\0';
 
-        while ((szEnd = strchr(szBuffer, '\n')) != NULL)
+        while (!pThis->bReleased && (szEnd = strchr(szBuffer, '\n')) != NULL)
         {
             int nLine = (int)(szEnd - szBuffer) + 1;
 
@@ -90,6 +91,13 @@ static void *ReaderThread(void *pParam)
 
         if (nUsed == (int)sizeof(szBuffer) - 1)
             nUsed = 0;
+    }
+
+    if (pThis->bReleased)
+    {
+        close(pThis->nSocket);
+        pthread_mutex_destroy(&pThis->mutex);
+        free(pThis);
     }
     return NULL;
 }
@@ -179,6 +187,12 @@ int ReleaseCallbackHandler(CALLBACK_HANDLER *pThis)
     if (pThis->nSocket >= 0)
     {
         shutdown(pThis->nSocket, SHUT_RDWR);
+        if (pthread_equal(pThis->thread, pthread_self()))
+        {
+            pThis->bReleased = 1;
+            pthread_detach(pThis->thread);
+            return 1;
+        }
         pthread_join(pThis->thread, NULL);
         close(pThis->nSocket);
     }

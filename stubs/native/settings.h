@@ -24,7 +24,7 @@ typedef struct
     int nCount;
 } SETTINGS;
 
-static char *Settings_Trim(char *sz)
+static inline char *Settings_Trim(char *sz)
 {
     char *szEnd;
 
@@ -36,7 +36,7 @@ static char *Settings_Trim(char *sz)
     return sz;
 }
 
-static void Settings_Free(SETTINGS *pSettings)
+static inline void Settings_Free(SETTINGS *pSettings)
 {
     free(pSettings->pItems);
     pSettings->pItems = NULL;
@@ -44,7 +44,7 @@ static void Settings_Free(SETTINGS *pSettings)
 }
 
 /* szEnvName names the file; else szFileName beside this .so. Answers 0 when unreadable. */
-static int Settings_Load(SETTINGS *pSettings, const char *szEnvName, const char *szFileName)
+static inline int Settings_Load(SETTINGS *pSettings, const char *szEnvName, const char *szFileName)
 {
     char szPath[4096];
     char szLine[1024];
@@ -111,7 +111,7 @@ static int Settings_Load(SETTINGS *pSettings, const char *szEnvName, const char 
     return 1;
 }
 
-static const char *Settings_Get(const SETTINGS *pSettings, const char *szSection, const char *szKey)
+static inline const char *Settings_Get(const SETTINGS *pSettings, const char *szSection, const char *szKey)
 {
     int i;
 
@@ -125,7 +125,7 @@ static const char *Settings_Get(const SETTINGS *pSettings, const char *szSection
     return NULL;
 }
 
-static int Settings_GetInt(const SETTINGS *pSettings, const char *szSection, const char *szKey, int nDefault)
+static inline int Settings_GetInt(const SETTINGS *pSettings, const char *szSection, const char *szKey, int nDefault)
 {
     const char *szValue = Settings_Get(pSettings, szSection, szKey);
 

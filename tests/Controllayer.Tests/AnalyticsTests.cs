@@ -41,7 +41,8 @@ namespace Controllayer.Tests
         public void Dispose()
         {
             Ga4Sender.bIsAccesstoUse = false;
-            Ga4Sender.sendingDispatcher.Shutdown();
+            // Shutdown waits for the sending thread, which a failed test may never have started
+            Task.Run(Ga4Sender.sendingDispatcher.Shutdown).Wait(5000);
             Ga4Sender.sendingDispatcher = new SimpleDispatcher();
             m_objListener.Close();
             using (RegistryKey objKey = Registry.CurrentUser.CreateSubKey(REG_PATH))

@@ -77,13 +77,21 @@ namespace Controllayer.Tests
         public void LastUserLeavingStopsTheScreen()
         {
             DtvUserControll objUsers = m_objFixture.Ctrl.DtvControll;
-            Assert.True(objUsers.UserJoinScreen(User(911)));
-            Assert.True(objUsers.UserJoinScreen(User(912)));
+            try
+            {
+                Assert.True(objUsers.UserJoinScreen(User(911)));
+                Assert.True(objUsers.UserJoinScreen(User(912)));
 
-            Assert.True(objUsers.UserLeaveScreen(911));
-            Assert.True(IsScreenStarted(objUsers));
-            Assert.True(objUsers.UserLeaveScreen(912));
-            Assert.False(IsScreenStarted(objUsers));
+                Assert.True(objUsers.UserLeaveScreen(911));
+                Assert.True(IsScreenStarted(objUsers));
+                Assert.True(objUsers.UserLeaveScreen(912));
+                Assert.False(IsScreenStarted(objUsers));
+            }
+            finally
+            {
+                objUsers.UserLeaveScreen(911);
+                objUsers.UserLeaveScreen(912);
+            }
         }
 
         private static bool IsScreenStarted(DtvUserControll objUsers)

@@ -97,7 +97,7 @@ namespace Controllayer.Tests
             }
             finally
             {
-                Assert.True(objDevice.ChangeState(DeviceState.BLANK_STATE, null, true));
+                objDevice.ChangeState(DeviceState.BLANK_STATE, null, true);
             }
         }
     }

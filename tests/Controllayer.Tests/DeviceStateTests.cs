@@ -30,7 +30,7 @@ namespace Controllayer.Tests
         public DeviceStateTests(ControllayerFixture objFixture)
         {
             m_objCtrl = objFixture.Ctrl;
-            m_strSaveFolder = Path.Combine(Path.GetTempPath(), "controllayer-device-jobs");
+            m_strSaveFolder = Path.Combine(objFixture.TempFolder, "controllayer-device-jobs");
             Directory.CreateDirectory(m_strSaveFolder);
             Registry.CurrentUser.CreateSubKey(@"SOFTWARE\DorteRo\RECentral 3").SetValue("SaveFolder", m_strSaveFolder);
         }
@@ -201,13 +201,14 @@ namespace Controllayer.Tests
             try
             {
                 Assert.True(objDevice.StartPreviewMode(Preview(UVC, "1280x720", 30)));
-                Thread.Sleep(300);
+                // the stand-in keeps one graph object per device: mark the graph, building a graph clears the mark
+                Graph<SingleControl>(UVC).SetCurrentPos(100);
 
                 Assert.True(objDevice.StartPreviewMode(Preview(UVC, "1280x720", 30)));
-                Assert.True(Position(objDevice) >= 0.3);
+                Assert.True(Position(objDevice) >= 100);
 
                 Assert.True(objDevice.StartPreviewMode(Preview(UVC, "1280x720", 60)));
-                Assert.True(Position(objDevice) < 0.3);
+                Assert.True(Position(objDevice) < 100);
                 Assert.Equal(new uint[] { 1280, 720, 60 }, GraphFormat(objDevice));
             }
             finally
@@ -247,8 +248,7 @@ namespace Controllayer.Tests
 
                 // the device's once-a-second check finds the folder gone; let that check finish
                 Assert.True(SpinWait.SpinUntil(() => objDevice.DeviceState == DeviceState.PREVIEW_STATE, 3000));
-                Thread.Sleep(300);
-                Assert.False(Graph<SingleControl>(UVC).HasSubGraph((uint)AVGraphMode.GRAPH_REC));
+                Assert.True(SpinWait.SpinUntil(() => !Graph<SingleControl>(UVC).HasSubGraph((uint)AVGraphMode.GRAPH_REC), 3000));
             }
             finally
             {

@@ -23,7 +23,7 @@ namespace Controllayer.Tests
         public PipMixingTests(ControllayerFixture objFixture)
         {
             m_objCtrl = objFixture.Ctrl;
-            m_strSaveFolder = Path.Combine(Path.GetTempPath(), "controllayer-pip-jobs");
+            m_strSaveFolder = Path.Combine(objFixture.TempFolder, "controllayer-pip-jobs");
             Directory.CreateDirectory(m_strSaveFolder);
             Registry.CurrentUser.CreateSubKey(@"SOFTWARE\DorteRo\RECentral 3").SetValue("SaveFolder", m_strSaveFolder);
         }

@@ -31,7 +31,7 @@ namespace Controllayer.Tests
         public PlaybackTests(ControllayerFixture objFixture)
         {
             m_objCtrl = objFixture.Ctrl;
-            m_strSaveFolder = Path.Combine(Path.GetTempPath(), "controllayer-playback-jobs");
+            m_strSaveFolder = Path.Combine(objFixture.TempFolder, "controllayer-playback-jobs");
             Directory.CreateDirectory(m_strSaveFolder);
             Registry.CurrentUser.CreateSubKey(@"SOFTWARE\DorteRo\RECentral 3").SetValue("SaveFolder", m_strSaveFolder);
             m_strFile = Path.Combine(m_strSaveFolder, "clip.mp4") + ControllayerConstance.VIDEO_FILE_SPLIT + "1";

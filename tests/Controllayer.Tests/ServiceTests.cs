@@ -52,6 +52,7 @@ namespace Controllayer.Tests
                 Environment.SetEnvironmentVariable(GraphServer.CStandInDevice.ENV_DEVICE_FILE, null);
                 Assert.Equal(1, GraphServer.AVerLogin.SendPlug(strPnpID, false));
                 Assert.True(objSignal.Wait(5000));
+                Assert.Equal(new object[] { strPnpID, strPnpID }, listRefresh);
                 objNum = 0;
                 Assert.True(m_objFixture.Ctrl.GetCommand(CTRL_CMD.GET_DEVICE_NUM, ref objNum));
                 Assert.Equal(3, (int)objNum);

@@ -1,16 +1,38 @@
+using System;
+using System.IO;
 using Controllayer.StreamPlug;
 using Xunit;
 
 namespace Controllayer.Tests
 {
+    // The accounts the stand-in sign-in library knows come from the file CONTROLLAYER_STREAMAUTH_ACCOUNTS names.
     [Collection("Controllayer")]
-    public class StreamKeyTests
+    public class StreamKeyTests : IDisposable
     {
+        private const string ENV_ACCOUNT_FILE = "CONTROLLAYER_STREAMAUTH_ACCOUNTS";
         private readonly ControllayerFixture m_objFixture;
+        private readonly string m_strAccountFile = Path.Combine(Path.GetTempPath(), "streamauth-" + Guid.NewGuid().ToString("N") + ".txt");
+        private readonly string m_strPreviousAccountFile = Environment.GetEnvironmentVariable(ENV_ACCOUNT_FILE);
 
         public StreamKeyTests(ControllayerFixture objFixture)
         {
             m_objFixture = objFixture;
+            File.WriteAllLines(m_strAccountFile, new[]
+            {
+                "# Platform | RefreshToken or UserName | Password | AccountName",
+                "twitch | r1 | | bob",
+                "twitch | r2 | | bob",
+                "soop | r4 | | alice",
+                "youtube | y1 | | carol",
+                "niconico | dave@localhost | secret | dave",
+            });
+            Environment.SetEnvironmentVariable(ENV_ACCOUNT_FILE, m_strAccountFile);
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable(ENV_ACCOUNT_FILE, m_strPreviousAccountFile);
+            File.Delete(m_strAccountFile);
         }
 
         private bool GetStreamKey(STREAM_OAUTH_PARAM objParam, out STREAM_OAUTH_PARAM objResult)
@@ -81,7 +103,28 @@ namespace Controllayer.Tests
 
             string strKey = objResult.listUstreamInfo[0].strStreamKey;
             Assert.Equal(strKey.Substring(0, strKey.LastIndexOf('-')), objResult.strUserName);
-            Assert.NotEqual("bob", objResult.strUserName);
+            Assert.Equal("alice", objResult.strUserName);
+        }
+
+        [Fact]
+        public void UnlistedRefreshTokenAnswersTheAccessTokenError()
+        {
+            STREAM_OAUTH_PARAM objResult;
+            Assert.False(GetStreamKey(new STREAM_OAUTH_PARAM { eServiceName = STREAM_SERVICE.SERVICE_TWITCH, strRefreshToken = "r9", strUserName = "bob" }, out objResult));
+
+            Assert.Equal(GARVIDEX_LIB_STREAM_ERROR.GARVIDEX_LIB_STREAM_ERROR_ACCESS_TOKEN_ERROR, objResult.eReturnValue);
+            Assert.Equal(string.Empty, objResult.strAccessToken);
+        }
+
+        [Fact]
+        public void NiconicoSignsInOnlyWithTheListedPassword()
+        {
+            STREAM_OAUTH_PARAM objResult;
+            Assert.True(GetStreamKey(new STREAM_OAUTH_PARAM { eServiceName = STREAM_SERVICE.SERVICE_NICONICO, strUserName = "dave@localhost", strUserPassword = "secret" }, out objResult));
+            Assert.StartsWith("dave-", objResult.listUstreamInfo[0].strStreamKey);
+
+            Assert.False(GetStreamKey(new STREAM_OAUTH_PARAM { eServiceName = STREAM_SERVICE.SERVICE_NICONICO, strUserName = "dave@localhost", strUserPassword = "wrong" }, out objResult));
+            Assert.Equal(GARVIDEX_LIB_STREAM_ERROR.GARVIDEX_LIB_STREAM_ERROR_ACCESS_TOKEN_ERROR, objResult.eReturnValue);
         }
 
         [Fact]

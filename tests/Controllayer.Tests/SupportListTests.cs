@@ -250,7 +250,8 @@ namespace Controllayer.Tests
             CPingServer objPing = Ping("rtmp://localhost/app");
             try
             {
-                Thread.Sleep(1000);
+                // a failed ping leaves nothing to see: run one more the way the ping task does, and see it fail
+                Assert.False(objPing.PingServerHandler(0));
 
                 Assert.Equal(-1, objPing.FastestIndex);
                 Assert.False(objPing.IsAllTaskSuccess);

@@ -205,10 +205,11 @@ namespace Controllayer
             // the crop rect is in the pixels of the source video
             uint unPixelFormat = 0, unColorSpace = 0, unWidth = 0, unHeight = 0, unStride = 0, unMaxMetadataLuminance = 0;
             int bUpdown = 0;
-            device.GetMergeVideoInfo(ref unPixelFormat, ref unColorSpace, ref unWidth, ref unHeight, ref unStride, ref bUpdown, ref unMaxMetadataLuminance);
-
-            CAVerDebug.Log("DisplayName = {0}, MirrorStatus = {1}, Crop = ({2}, {3}, {4}, {5}), Source = {6}x{7}",
-                strDisplayName, nMirrorStatus, rect.Left, rect.Top, rect.Right, rect.Bottom, unWidth, unHeight);
+            bRetCode = device.GetMergeVideoInfo(ref unPixelFormat, ref unColorSpace, ref unWidth, ref unHeight, ref unStride, ref bUpdown, ref unMaxMetadataLuminance);
+            if (!bRetCode)
+            {
+                return bRetCode;
+            }
 
             bRetCode = (pipDevice as CCapPIPDevice).SetCropVideoRectByAVerVMR12(device.PIPInfo.unStreamID, rect, (int)unWidth, (int)unHeight);
             return bRetCode;

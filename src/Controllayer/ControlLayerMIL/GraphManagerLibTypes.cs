@@ -352,8 +352,8 @@ namespace GraphManagerLib
 
     public enum AVER_GRAPH_TYPE
     {
+        AV_STREAM_BUP = Controllayer.GraphManagerParam.AVGraphMode.GRAPH_REC,    // the backup record sub-graph of a stream (CDStateStream)
         AV_MP3_RECORD = 0x100,
-        AV_STREAM_BUP,
     }
 
     public enum DeviceProperty : uint

@@ -133,7 +133,6 @@ namespace Controllayer.DTV_LIB
 
         public void SafeRemoveUser(int nIndex)
         {
-            bool bIsEmpty = false;
             lock (m_objUserLock)
             {
                 if (nIndex < 0 || nIndex >= UserList.Count)
@@ -141,13 +140,6 @@ namespace Controllayer.DTV_LIB
                     return;
                 }
                 UserList.RemoveAt(nIndex);
-                bIsEmpty = (UserList.Count == 0);
-            }
-
-            // the last user left the screen: stop capturing it
-            if (bIsEmpty && m_bIsStart)
-            {
-                Stop();
             }
         }
         #endregion Main

@@ -1458,22 +1458,11 @@ namespace Controllayer
                     {
                         REC_MP3_PARAM objMP3Param = (REC_MP3_PARAM)objParam;
 
-                        if (string.IsNullOrEmpty(m_strActiveMicphone))
+                        // the micphone sampled by GET_SAMPLE_STRENGTH
+                        if (string.IsNullOrEmpty(m_strActiveMicphone) || m_iMicphoneSampleGraph == null)
                         {
                             CAVerDebug.Log("No active micphone.");
                             break;
-                        }
-
-                        if (m_iMicphoneSampleGraph == null)
-                        {
-                            m_iMicphoneSampleGraph = new CSourceMaster();
-
-                            bRetVal = m_iMicphoneSampleGraph.InitSampleGraph();
-                            if (!bRetVal)
-                            {
-                                CAVerDebug.Log("InitSampleGraph is Fail");
-                                break;
-                            }
                         }
 
                         bRetVal = m_iMicphoneSampleGraph.StartRecordMp3(m_strActiveMicphone, objMP3Param.strFileName, objMP3Param.unAudioBitRate, objMP3Param.unAuidoChannel);

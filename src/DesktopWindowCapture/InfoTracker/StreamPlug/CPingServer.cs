@@ -168,7 +168,7 @@ namespace Controllayer.StreamPlug
                 case STREAM_SERVICE.SERVICE_TWITCH:
                     {
                         string[] arrayUrl = stStreamInfo.strUrl.Substring(7).Split('/');
-                        eStreamError = (GARVIDEX_LIB_STREAM_ERROR)LibStreamAuth.TwitchPing(RECentralStreamManager.GetHostbyName(arrayUrl[0]), "1935", ref nResponse);
+                        eStreamError = (GARVIDEX_LIB_STREAM_ERROR)LibStreamAuth.TwitchPing(GetHostbyName(arrayUrl[0]), "1935", ref nResponse);
                     }
                     break;
                 case STREAM_SERVICE.SERVICE_MIXER:

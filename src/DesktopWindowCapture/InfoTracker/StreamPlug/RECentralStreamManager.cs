@@ -59,11 +59,6 @@ namespace Controllayer.StreamPlug
             CAVerDebug.Log("[StreamManager] Proxy = {0}", strProxy);
             LibStreamAuth.SetProxy(strProxy);
         }
-
-        public static string GetHostbyName(string strHostName)
-        {
-            return new CPingServer().GetHostbyName(strHostName);
-        }
         #endregion
 
         #region Twitch

@@ -276,6 +276,10 @@ namespace Controllayer.DTV_LIB
                     if ((id_index = ScreenNode.UserList.FindIndex(x => x.unCurrentID == UserNode.unCurrentID)) >= 0)
                     {
                         ScreenNode.SafeRemoveUser(id_index);
+                        if (ScreenNode.UserList.Count == 0)
+                        {
+                            StopDtv(ScreenNode);
+                        }
                         GarbageCollect(UserNode);
                     }
                 }

@@ -331,13 +331,7 @@ namespace Controllayer
                 }
             }
 
-            if (objDevice == null)
-            {
-                CAVerDebug.Log("DisplayName = {0}, IsScreenCapture = {1} is not found.", strDisplayName, bIsScreenCapture);
-                return false;
-            }
-
-            return true;
+            return objDevice != null;
         }
 
         internal bool GetPIPMainDevice(out CCapDevice objDevice)
