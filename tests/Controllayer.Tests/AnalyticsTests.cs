@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Threading.Tasks;
 using Controllayer.EMBWEB;
 using Controllayer.USER_COLLECT_API;
@@ -24,14 +23,7 @@ namespace Controllayer.Tests
         {
             m_objFixture = objFixture;
 
-            TcpListener objPort = new TcpListener(IPAddress.Loopback, 0);
-            objPort.Start();
-            int nPort = ((IPEndPoint)objPort.LocalEndpoint).Port;
-            objPort.Stop();
-
-            string strUrl = string.Format("http://127.0.0.1:{0}/", nPort);
-            m_objListener.Prefixes.Add(strUrl);
-            m_objListener.Start();
+            string strUrl = ControllayerFixture.Listen(m_objListener);
             using (RegistryKey objKey = Registry.CurrentUser.CreateSubKey(REG_PATH))
             {
                 objKey.SetValue(Ga4Sender.REG_GA4_URL, strUrl + "mp/collect");

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -25,6 +27,20 @@ namespace Controllayer.Tests
             Ctrl = CControllayer.Singleton;
             InitServiceResult = Ctrl.InitService();
             InitResult = Ctrl.Init();
+        }
+
+        // Starts objListener on a free port of this machine and answers its base URL.
+        public static string Listen(HttpListener objListener)
+        {
+            TcpListener objPort = new TcpListener(IPAddress.Loopback, 0);
+            objPort.Start();
+            int nPort = ((IPEndPoint)objPort.LocalEndpoint).Port;
+            objPort.Stop();
+
+            string strUrl = string.Format("http://127.0.0.1:{0}/", nPort);
+            objListener.Prefixes.Add(strUrl);
+            objListener.Start();
+            return strUrl;
         }
 
         public void Dispose()

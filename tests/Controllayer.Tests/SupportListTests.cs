@@ -114,14 +114,7 @@ namespace Controllayer.Tests
         public SupportReportTests(ControllayerFixture objFixture)
         {
             m_objFixture = objFixture;
-            TcpListener objPort = new TcpListener(IPAddress.Loopback, 0);
-            objPort.Start();
-            int nPort = ((IPEndPoint)objPort.LocalEndpoint).Port;
-            objPort.Stop();
-
-            string strUrl = string.Format("http://127.0.0.1:{0}/", nPort);
-            m_objListener.Prefixes.Add(strUrl);
-            m_objListener.Start();
+            string strUrl = ControllayerFixture.Listen(m_objListener);
             using (RegistryKey objKey = Registry.CurrentUser.CreateSubKey(REG_PATH))
             {
                 objKey.SetValue("UserReportUrl", strUrl + "support_api.php");
