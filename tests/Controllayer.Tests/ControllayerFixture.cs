@@ -8,7 +8,8 @@ using Xunit;
 
 namespace Controllayer.Tests
 {
-    // Starts the library once, as the application does; Mono's registry and the tests' files go to a folder of the run.
+    // Starts the library once, as the application does; Mono's HKCU and the tests' files go to the home folder
+    // that the test project gives the test process, a folder of the run.
     public sealed class ControllayerFixture : IDisposable
     {
         private readonly string m_strParserFile = Directory.GetCurrentDirectory() + "\\DeviceInfoParser.dll";
@@ -16,11 +17,14 @@ namespace Controllayer.Tests
         public CControllayer Ctrl { get; }
         public bool InitServiceResult { get; }
         public bool InitResult { get; }
-        public string TempFolder { get; } = Path.Combine(Path.GetTempPath(), "controllayer-tests-" + Guid.NewGuid().ToString("N"));
+        public string TempFolder { get; } = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
 
         public ControllayerFixture()
         {
-            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(TempFolder, "registry"));
+            if (!Path.GetFileName(TempFolder).StartsWith("controllayer-tests-"))
+            {
+                throw new InvalidOperationException("HKCU would be the user's own: run the tests with dotnet test on Controllayer.Tests.csproj");
+            }
             // CDeviceFeatureParser looks for <current folder> + "\DeviceInfoParser.dll" before it loads the DLL
             // (libDeviceInfoParser.so here): give the check the file it looks for, as the installed app has it.
             File.Create(m_strParserFile).Dispose();

@@ -9,6 +9,7 @@ namespace Controllayer.Tests
     public class LedTests
     {
         private const string UVC = "@device:pnp:\\\\?\\usb#vid_0000&pid_0001&mi_00#standin01#{65e8773d-8f56-11d0-a3b9-00a0c9223196}\\global";
+        private const string HDMI = "@device:pnp:\\\\?\\pci#ven_0000&dev_0002#standin02#{65e8773d-8f56-11d0-a3b9-00a0c9223196}\\global";
         private readonly ControllayerFixture m_objFixture;
 
         public LedTests(ControllayerFixture objFixture)
@@ -25,6 +26,16 @@ namespace Controllayer.Tests
             int nRed = 0, nGreen = 0, nBlue = 0, nSpeed = 0;
             Assert.True(m_objFixture.Ctrl.GetLedColorSpeed(UVC, ref nRed, ref nGreen, ref nBlue, ref nSpeed));
             Assert.Equal(new[] { 255, 128, 0, 3 }, new[] { nRed, nGreen, nBlue, nSpeed });
+        }
+
+        [Fact]
+        public void DeviceWithoutLedRefusesColorSpeed()
+        {
+            // the stand-in HDMI device has no LED: the graph server fails its LED calls
+            Assert.False(m_objFixture.Ctrl.CheckSupportLedColorSpeedControl(HDMI));
+            Assert.False(m_objFixture.Ctrl.SetLedColorSpeed(HDMI, 255, 128, 0, 3));
+            int nRed = 0, nGreen = 0, nBlue = 0, nSpeed = 0;
+            Assert.False(m_objFixture.Ctrl.GetLedColorSpeed(HDMI, ref nRed, ref nGreen, ref nBlue, ref nSpeed));
         }
 
         [Fact]

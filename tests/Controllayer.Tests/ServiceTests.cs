@@ -44,7 +44,7 @@ namespace Controllayer.Tests
                 Assert.Equal(new object[] { strPnpID }, listRefresh);
                 object objNum = 0;
                 Assert.True(m_objFixture.Ctrl.GetCommand(CTRL_CMD.GET_DEVICE_NUM, ref objNum));
-                Assert.Equal(4, (int)objNum);
+                Assert.Equal(5, (int)objNum);
                 CapDevice.CCapDevice objDevice;
                 Assert.True(m_objFixture.Ctrl.GetActiveDevice("Stand-in Cam Two", out objDevice));
 
@@ -55,7 +55,7 @@ namespace Controllayer.Tests
                 Assert.Equal(new object[] { strPnpID, strPnpID }, listRefresh);
                 objNum = 0;
                 Assert.True(m_objFixture.Ctrl.GetCommand(CTRL_CMD.GET_DEVICE_NUM, ref objNum));
-                Assert.Equal(3, (int)objNum);
+                Assert.Equal(4, (int)objNum);
             }
             finally
             {

@@ -22,7 +22,7 @@ namespace Controllayer.Tests
 
             object objNum = 0;
             Assert.True(m_objFixture.Ctrl.GetCommand(CTRL_CMD.GET_DEVICE_NUM, ref objNum));
-            Assert.Equal(3, (int)objNum);
+            Assert.Equal(4, (int)objNum);
 
             // each listed device is reached by its display name, initialised (Init gives it a pipe id) and idle
             object objList = new List<string>();

@@ -3585,8 +3585,7 @@ namespace Controllayer.CapDevice
             {
                 if (m_objSingleCtrl != null)
                 {
-                    m_objSingleCtrl.SetLedColorSpeed(nRed, nGreen, nBlue, nSpeed);
-                    bRet = true;
+                    bRet = m_objSingleCtrl.SetLedColorSpeed(nRed, nGreen, nBlue, nSpeed);
                 }
             }
             catch (Exception ex)
@@ -3605,8 +3604,7 @@ namespace Controllayer.CapDevice
             {
                 if (m_objSingleCtrl != null)
                 {
-                    m_objSingleCtrl.GetLedColorSpeed(ref nRed, ref nGreen, ref nBlue, ref nSpeed);
-                    bRet = true;
+                    bRet = m_objSingleCtrl.GetLedColorSpeed(ref nRed, ref nGreen, ref nBlue, ref nSpeed);
                 }
             }
             catch (Exception ex)
@@ -3625,8 +3623,7 @@ namespace Controllayer.CapDevice
             {
                 if (m_objSingleCtrl != null)
                 {
-                    m_objSingleCtrl.SetApDriverLoadLedColorSpeed(nApRed, nApGreen, nApBlue, nApSpeed, nDriverRed, nDriverGreen, nDriverBlue, nDriverSpeed);
-                    bRet = true;
+                    bRet = m_objSingleCtrl.SetApDriverLoadLedColorSpeed(nApRed, nApGreen, nApBlue, nApSpeed, nDriverRed, nDriverGreen, nDriverBlue, nDriverSpeed);
                 }
             }
             catch (Exception ex)
@@ -3645,8 +3642,7 @@ namespace Controllayer.CapDevice
             {
                 if (m_objSingleCtrl != null)
                 {
-                    m_objSingleCtrl.GetApDriverLoadLedColorSpeed(ref nApRed, ref nApGreen, ref nApBlue, ref nApSpeed, ref nDriverRed, ref nDriverGreen, ref nDriverBlue, ref nDriverSpeed);
-                    bRet = true;
+                    bRet = m_objSingleCtrl.GetApDriverLoadLedColorSpeed(ref nApRed, ref nApGreen, ref nApBlue, ref nApSpeed, ref nDriverRed, ref nDriverGreen, ref nDriverBlue, ref nDriverSpeed);
                 }
             }
             catch (Exception ex)
