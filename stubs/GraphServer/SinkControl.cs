@@ -1,8 +1,10 @@
 // Stand-in for the maker's COM graph server (not available here): the sink graph of a device (PIP mixer,
 // desktop capture, timeshift sink). It keeps what the calls set and answers from it and from the device list;
-// it writes no video.
+// it writes no video. The desktop capture sources, microphones and speakers it lists are read from a settings
+// file (CONTROLLAYER_GRAPHSERVER_DESKTOP, else GraphServerDesktop.txt next to the assembly).
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using GraphManagerLib;
@@ -13,6 +15,9 @@ namespace GraphServer
     public class SinkControl : CStandInGraph, GraphManagerLib.SinkControl, ISinkManager
     {
         private const int E_NOTIMPL = unchecked((int)0x80004001);
+        private const int E_INVALIDARG = unchecked((int)0x80070057);
+        public const string ENV_DESKTOP_FILE = "CONTROLLAYER_GRAPHSERVER_DESKTOP";
+        private const string DEFAULT_DESKTOP_FILE = "GraphServerDesktop.txt";
         private const int AUDIO_VOLUME_MAX = 100;
 
         private Dictionary<uint, AVSinkManagerParam> m_dictSinkParam = new Dictionary<uint, AVSinkManagerParam>();
@@ -540,7 +545,76 @@ namespace GraphServer
             throw new COMException("not supported by the stand-in device", E_NOTIMPL);
         }
 
+        public void GetCapSourceListLen(out uint punLength)
+        {
+            punLength = (uint)DesktopEntries("Source").Count;
+        }
+
+        public void GetCapSourceByIndex(uint unIndex, out AVM_DTVCAP_PRCSINFO pProcessInfo)
+        {
+            string[] arrField = DesktopEntry("Source", unIndex);
+            pProcessInfo = new AVM_DTVCAP_PRCSINFO();
+            pProcessInfo.dwVersion = 1;
+            pProcessInfo.bstrName = arrField[1];
+            pProcessInfo.dwProcessId = uint.Parse(arrField[2]);
+            pProcessInfo.dwProcessType = uint.Parse(arrField[3]);
+            pProcessInfo.lpWindow = long.Parse(arrField[4]);
+            pProcessInfo.dwWidth = uint.Parse(arrField[5]);
+            pProcessInfo.dwHeight = uint.Parse(arrField[6]);
+        }
+
+        public void GetMicListLen(out uint punLength)
+        {
+            punLength = (uint)DesktopEntries("Mic").Count;
+        }
+
+        public void GetMicByIndex(uint unIndex, out AVM_DTACAP_DEVICEINFO pDeviceInfo)
+        {
+            pDeviceInfo = AudioDeviceInfo(DesktopEntry("Mic", unIndex));
+        }
+
+        public void GetSpeakerListLen(out uint punLength)
+        {
+            punLength = (uint)DesktopEntries("Speaker").Count;
+        }
+
+        public void GetSpeakerByIndex(uint unIndex, out AVM_DTACAP_DEVICEINFO pDeviceInfo)
+        {
+            pDeviceInfo = AudioDeviceInfo(DesktopEntry("Speaker", unIndex));
+        }
+
         #endregion
+
+        // the lines of one kind (Source, Mic, Speaker) of the desktop settings file, split into their fields
+        private static List<string[]> DesktopEntries(string strKind)
+        {
+            string strPath = Environment.GetEnvironmentVariable(ENV_DESKTOP_FILE);
+            if (string.IsNullOrEmpty(strPath))
+            {
+                strPath = Path.Combine(Path.GetDirectoryName(typeof(SinkControl).Assembly.Location), DEFAULT_DESKTOP_FILE);
+            }
+            return File.ReadAllLines(strPath).Select(s => s.Split('|').Select(f => f.Trim()).ToArray()).Where(arr => arr[0] == strKind).ToList();
+        }
+
+        private static string[] DesktopEntry(string strKind, uint unIndex)
+        {
+            List<string[]> listEntry = DesktopEntries(strKind);
+            if (unIndex >= listEntry.Count)
+            {
+                throw new COMException("no such entry", E_INVALIDARG);
+            }
+            return listEntry[(int)unIndex];
+        }
+
+        private static AVM_DTACAP_DEVICEINFO AudioDeviceInfo(string[] arrField)
+        {
+            AVM_DTACAP_DEVICEINFO objInfo = new AVM_DTACAP_DEVICEINFO();
+            objInfo.dwVersion = 1;
+            objInfo.bstrName = arrField[1];
+            objInfo.bstrWasapiId = arrField[2];
+            objInfo.guidDirectsoundId = new Guid(arrField[3]);
+            return objInfo;
+        }
 
         private long MixerInstance()
         {

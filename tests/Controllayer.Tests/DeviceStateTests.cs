@@ -257,7 +257,7 @@ namespace Controllayer.Tests
         }
 
         [Fact]
-        public void DesktopCaptureOfAProcessTheSinkDoesNotOfferFailsWithProcessNotFound()
+        public void DesktopCapturePreviewsASourceTheSinkListsAndFailsWithProcessNotFoundForAnother()
         {
             CCapDevice objDevice = Device(DESKTOP);
             ConcurrentBag<uint> bagCode = new ConcurrentBag<uint>();
@@ -273,8 +273,25 @@ namespace Controllayer.Tests
             m_objCtrl.RegEvent(CTRL_EVENT_ID.GRAPH_INFO, objHandler);
             try
             {
+                // stubs/GraphServer/GraphServerDesktop.txt: the source "Desktop" (1920x1080) and one microphone
+                object objList = new List<DTVCAP_PRCSINFO>();
+                Assert.True(m_objCtrl.GetCommand(CTRL_CMD.SCREENCAPTURE_PROCESS_INFO, ref objList));
+                DTVCAP_PRCSINFO objDesktop = Assert.Single((List<DTVCAP_PRCSINFO>)objList);
+                Assert.Equal(new object[] { "Desktop", 1920u, 1080u }, new object[] { objDesktop.strProcessName, objDesktop.unWidth, objDesktop.unHeight });
+
                 PREVIEW_PARAM objPreview = Preview(DESKTOP, "1280x720", 30);
                 objPreview.bIsScreenCapture = true;
+                objPreview.objPrcInfo = objDesktop;
+                objPreview.strMicName = "Microphone (Stand-in USB Microphone)";
+                Assert.True(m_objCtrl.StartPIPPreview(objPreview));
+                SinkControl objGraph = Graph<SinkControl>(DESKTOP);
+                dynamic objDesktopParam = ((dynamic)objGraph.GraphParam).dtParam;
+                Assert.Equal(GRAPH_STATE.RUNNING, objGraph.State);
+                Assert.Equal(new uint[] { 1280, 720, 30 }, new uint[] { objDesktopParam.VideoFormat.dwWidth, objDesktopParam.VideoFormat.dwHeight, objDesktopParam.VideoFormat.dwFrameRate });
+                Assert.Equal(objPreview.strMicName, (string)objDesktopParam.AudioDevInfo.bstrName);
+                Assert.Equal(DeviceState.PREVIEW_STATE, objDevice.DeviceState);
+                Blank(objDevice);
+
                 objPreview.objPrcInfo = new DTVCAP_PRCSINFO { strProcessName = "no-such-window" };
                 Assert.False(objDevice.StartPreviewMode(objPreview));
 

@@ -509,5 +509,23 @@ namespace GraphManagerLib
 
         [DispId(17)]
         void CapSingleImageBuffer([In()] long lpImgBuffer);
+
+        [DispId(18)]
+        void GetCapSourceListLen(out uint punLength);
+
+        [DispId(19)]
+        void GetCapSourceByIndex([In()] uint unIndex, out AVM_DTVCAP_PRCSINFO pProcessInfo);
+
+        [DispId(20)]
+        void GetMicListLen(out uint punLength);
+
+        [DispId(21)]
+        void GetMicByIndex([In()] uint unIndex, out AVM_DTACAP_DEVICEINFO pDeviceInfo);
+
+        [DispId(22)]
+        void GetSpeakerListLen(out uint punLength);
+
+        [DispId(23)]
+        void GetSpeakerByIndex([In()] uint unIndex, out AVM_DTACAP_DEVICEINFO pDeviceInfo);
     }
 }

@@ -1392,6 +1392,7 @@ namespace Controllayer.ComInterop
             {
                 if (m_iSinkManager != null)
                 {
+                    m_iSinkManager.GetCapSourceListLen(out unLength);
                     bRtn = true;
                 }
             }
@@ -1409,6 +1410,7 @@ namespace Controllayer.ComInterop
             {
                 if (m_iSinkManager != null)
                 {
+                    m_iSinkManager.GetCapSourceByIndex(unIndex, out objProcessInfo);
                     bRtn = true;
                 }
             }
@@ -1426,6 +1428,7 @@ namespace Controllayer.ComInterop
             {
                 if (m_iSinkManager != null)
                 {
+                    m_iSinkManager.GetMicListLen(out unLength);
                     bRtn = true;
                 }
             }
@@ -1443,6 +1446,7 @@ namespace Controllayer.ComInterop
             {
                 if (m_iSinkManager != null)
                 {
+                    m_iSinkManager.GetMicByIndex(unIndex, out objDeviceInfo);
                     bRtn = true;
                 }
             }
@@ -1460,6 +1464,7 @@ namespace Controllayer.ComInterop
             {
                 if (m_iSinkManager != null)
                 {
+                    m_iSinkManager.GetSpeakerListLen(out unLength);
                     bRtn = true;
                 }
             }
@@ -1477,6 +1482,7 @@ namespace Controllayer.ComInterop
             {
                 if (m_iSinkManager != null)
                 {
+                    m_iSinkManager.GetSpeakerByIndex(unIndex, out objDeviceInfo);
                     bRtn = true;
                 }
             }
