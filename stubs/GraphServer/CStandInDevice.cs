@@ -1,8 +1,11 @@
 // Stand-in for the devices behind the maker's COM graph server / RECentral service (not available here):
 // the device list is read from a settings file (CONTROLLAYER_GRAPHSERVER_DEVICES, else GraphServerDevices.txt
 // next to the assembly); each line: DisplayName|DeviceName|DriverName|PnpID|HWInfo|VideoOutPins|Width|Height|Fps|Resolutions|SampleRate|Channels|Bits|Functions
+// |Temperature|FWVersion|Length: the hardware temperature (degrees C; empty: no sensor), the firmware version
+// (package[;chip], dotted numbers; empty: none) and the length of a file source in seconds (empty: a live source)
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
@@ -27,6 +30,9 @@ namespace GraphServer
         public uint unChannels;
         public uint unBits;
         public List<string> listFunction = new List<string>();
+        public int? nTemperature;
+        public string strFWVersion = string.Empty;
+        public double dLength;
 
         public const string ENV_DEVICE_FILE = "CONTROLLAYER_GRAPHSERVER_DEVICES";
         private const string DEFAULT_DEVICE_FILE = "GraphServerDevices.txt";
@@ -79,6 +85,18 @@ namespace GraphServer
                 if (arrField.Length > 13)
                 {
                     objDevice.listFunction.AddRange(arrField[13].Split(',').Select(s => s.Trim()).Where(s => s.Length > 0));
+                }
+                if (arrField.Length > 14 && arrField[14].Length > 0)
+                {
+                    objDevice.nTemperature = int.Parse(arrField[14]);
+                }
+                if (arrField.Length > 15)
+                {
+                    objDevice.strFWVersion = arrField[15];
+                }
+                if (arrField.Length > 16 && arrField[16].Length > 0)
+                {
+                    objDevice.dLength = double.Parse(arrField[16], CultureInfo.InvariantCulture);
                 }
                 listDevice.Add(objDevice);
             }
@@ -166,6 +184,8 @@ namespace GraphServer
             objInfo.lHeight = nHeight;
             objInfo.lFrameRate = nFrameRate;
             objInfo.lSignalStatus = (nWidth > 0 && nHeight > 0) ? (int)VideoSignalStatus.AVER_SIGNAL_LOCKED : (int)VideoSignalStatus.AVER_SIGNAL_UNLOCKED;
+            objInfo.bHdr = Convert.ToInt32(Supports("HDR"));
+            objInfo.bVrr = Convert.ToInt32(Supports("VRR"));
             return objInfo;
         }
 
@@ -195,6 +215,7 @@ namespace GraphServer
         protected AVGraphParam m_objGraphParam;
         protected GRAPH_STATE m_eState = GRAPH_STATE.CLOSED;
         protected Dictionary<uint, Dictionary<uint, AVGraphParam>> m_dictSubGraph = new Dictionary<uint, Dictionary<uint, AVGraphParam>>();
+        protected Dictionary<Tuple<uint, uint>, DateTime> m_dictSubGraphCreated = new Dictionary<Tuple<uint, uint>, DateTime>();
         protected DateTime m_dtRunStart;
         protected DateTime m_dtCreated;
         protected double m_dPosition;
@@ -300,6 +321,7 @@ namespace GraphServer
             lock (m_dictSubGraph)
             {
                 m_dictSubGraph.Clear();
+                m_dictSubGraphCreated.Clear();
             }
             m_dPosition = 0;
             foreach (CStandInGraph objJoined in m_listJoined)
@@ -342,6 +364,7 @@ namespace GraphServer
                     unStreamID++;
                 }
                 dictGraph[unStreamID] = GraphParam;
+                m_dictSubGraphCreated[Tuple.Create(unGraphMode, unStreamID)] = DateTime.Now;
                 return unStreamID;
             }
         }
@@ -355,6 +378,7 @@ namespace GraphServer
                 {
                     throw new COMException("no sub graph", unchecked((int)0x80004005));
                 }
+                m_dictSubGraphCreated.Remove(Tuple.Create(unGraphMode, nGraphStreamID));
                 if (dictGraph.Count == 0)
                 {
                     m_dictSubGraph.Remove(unGraphMode);
@@ -405,6 +429,41 @@ namespace GraphServer
             unWidth = (uint)(objSource.lWidth > 0 ? objSource.lWidth : m_objDevice.nWidth);
             unHeight = (uint)(objSource.lHeight > 0 ? objSource.lHeight : m_objDevice.nHeight);
             unFps = (uint)(objSource.lFrameRate > 0 ? objSource.lFrameRate : m_objDevice.nFrameRate);
+        }
+
+        // what the stream graph nStreamGraphID (the graph itself or a sub-graph of unGraphMode) has sent to the sender
+        // strSenderID (null: any) at its video and audio bitrates (kbps) in the time it has run
+        protected STREAM_TRANSPORT_INFO_AP TransportInfo(uint unGraphMode, uint nStreamGraphID, string strSenderID)
+        {
+            CheckGraph();
+            List<Tuple<STREAM_PARAM, double>> listStream = new List<Tuple<STREAM_PARAM, double>> { Tuple.Create(m_objGraphParam.streamParam, CurrentPosition()) };
+            lock (m_dictSubGraph)
+            {
+                Dictionary<uint, AVGraphParam> dictGraph;
+                if (m_dictSubGraph.TryGetValue(unGraphMode, out dictGraph))
+                {
+                    listStream.AddRange(dictGraph.Select(p => Tuple.Create(p.Value.streamParam,
+                        Math.Min(CurrentPosition(), (DateTime.Now - m_dictSubGraphCreated[Tuple.Create(unGraphMode, p.Key)]).TotalSeconds))));
+                }
+            }
+            Tuple<STREAM_PARAM, double> objStream = listStream.FirstOrDefault(t => !string.IsNullOrEmpty(t.Item1.bstrStreamURL) && t.Item1.nStreamGraphID == nStreamGraphID
+                && (strSenderID == null || (t.Item1.bstrSenderIdArray ?? string.Empty).Split(new string[] { "][" }, StringSplitOptions.None).Contains(strSenderID)));
+            if (objStream == null)
+            {
+                throw new COMException("no such stream graph or sender", unchecked((int)0x80070057));
+            }
+            STREAM_TRANSPORT_INFO_AP objInfo = new STREAM_TRANSPORT_INFO_AP();
+            double dBitrate = objStream.Item1.h264.nVideo_RcAverageBitrate + objStream.Item1.h264.nAudio_EncodeValue;
+            if (m_eState == GRAPH_STATE.RUNNING)
+            {
+                objInfo.fVideoBitrate = objStream.Item1.h264.nVideo_RcAverageBitrate;
+                objInfo.fSendBitrate = dBitrate;
+                objInfo.fReceiveBitrate = dBitrate;
+            }
+            // the bytes sent; none of them waits in the sender's buffer
+            objInfo.nBufferSize = (int)Math.Min(int.MaxValue, dBitrate * 1000 / 8 * objStream.Item2);
+            objInfo.nCurrentAvailableBufferSize = objInfo.nBufferSize;
+            return objInfo;
         }
 
         protected bool IsRecording()

@@ -55,6 +55,7 @@ namespace GraphServer
         private int m_nOverlayHeight;
         private string m_strAudioCaptureDevice;
         private GCHandle m_hGraph;
+        private Guid m_guidAudioSocket = Guid.NewGuid();
 
         #region ISingleGraphControl
 
@@ -123,7 +124,7 @@ namespace GraphServer
         public void GetDuration(out double pdDuration)
         {
             CheckGraph();
-            pdDuration = m_dClipEnd > m_dClipStart ? m_dClipEnd - m_dClipStart : 0;
+            pdDuration = m_dClipEnd > m_dClipStart ? m_dClipEnd - m_dClipStart : m_objDevice.dLength;
         }
 
         public void GetCurrentPos(out double pdCurPos)
@@ -179,9 +180,10 @@ namespace GraphServer
         {
             CheckDevice();
             pDeviceInfo = new AVER_UVC_DEVICE_INFO();
+            string[] arrVersion = m_objDevice.strFWVersion.Split(';');
             pDeviceInfo.bstrDisplayName = m_objDevice.strDisplayName;
-            pDeviceInfo.byFWVersion = ToBytes(string.Empty, 32);
-            pDeviceInfo.byPackageFWVersion = ToBytes(string.Empty, 32);
+            pDeviceInfo.byFWVersion = ToBytes(arrVersion.Length > 1 ? arrVersion[1] : string.Empty, 32);
+            pDeviceInfo.byPackageFWVersion = ToBytes(arrVersion[0], 32);
         }
 
         public void ChangeRecordingParam(REC_PARAM recParam)
@@ -511,7 +513,9 @@ namespace GraphServer
                     pDeviceParam.AudioInfo = m_objDevice.AudioInfo();
                     break;
                 case DeviceProperty.PROPERTY_FIRMWAREVERSION:
-                    pDeviceParam.nFWVersion = 0;
+                    // the package version, a byte per number: 1.0.2.7 is 0x01000207
+                    pDeviceParam.nFWVersion = m_objDevice.strFWVersion.Split(';')[0].Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries)
+                        .Aggregate(0, (nVersion, strNumber) => (nVersion << 8) | byte.Parse(strNumber));
                     break;
                 case DeviceProperty.PROPERTY_VIDEO_BITRATE_RANGE:
                     pDeviceParam.videoBRateRange.lMinBitRate = 1000;
@@ -667,7 +671,12 @@ namespace GraphServer
 
         public void GetHwTemperature(out int nTemperature)
         {
-            throw new COMException("not supported by the stand-in device", E_NOTIMPL);
+            CheckDevice();
+            if (!m_objDevice.nTemperature.HasValue)
+            {
+                throw new COMException("the device has no temperature sensor", E_NOTIMPL);
+            }
+            nTemperature = m_objDevice.nTemperature.Value;
         }
 
         public void GetVideoFormat(out SOURCE_VIDEO_FORMAT pnSourceFormat)
@@ -900,10 +909,10 @@ namespace GraphServer
 
         public void GetMixAudioStream(ref AV_AUDIO_DATA pAudioInfo)
         {
+            // the socket of this graph's audio in a mixer
             CheckDevice();
-            Guid guidSocket = pAudioInfo.guidSocket;
             pAudioInfo = DeviceAudioData();
-            pAudioInfo.guidSocket = guidSocket;
+            pAudioInfo.guidSocket = m_guidAudioSocket;
         }
 
         public void SetParentWindow(long lhwnd, int lVisible)
@@ -918,9 +927,7 @@ namespace GraphServer
 
         public void GetTransportInfo(uint nStreamGraphID, uint nSenderID, out STREAM_TRANSPORT_INFO_AP pTransportInfo)
         {
-            // nothing is sent by the stand-in
-            CheckGraph();
-            pTransportInfo = new STREAM_TRANSPORT_INFO_AP();
+            pTransportInfo = TransportInfo((uint)AVGraphMode.GRAPH_STREAM, nStreamGraphID, nSenderID.ToString());
         }
 
         public void GetSourceResolution(out int plWidth, out int plHeight)
@@ -932,8 +939,7 @@ namespace GraphServer
 
         public void GetFtlTransportInfo(uint nStreamGraphID, out STREAM_TRANSPORT_INFO_AP pTransportInfo)
         {
-            CheckGraph();
-            pTransportInfo = new STREAM_TRANSPORT_INFO_AP();
+            pTransportInfo = TransportInfo((uint)AVGraphMode.GRAPH_FTL_STREAM, nStreamGraphID, null);
         }
 
         #endregion

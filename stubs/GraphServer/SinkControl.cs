@@ -3,8 +3,10 @@
 // it writes no video.
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
 using System.Runtime.InteropServices;
+using System.Windows.Forms;
 using GraphManagerLib;
 using Controllayer.GraphManagerParam;
 
@@ -33,6 +35,8 @@ namespace GraphServer
         private DateTime m_dtTsRecordStart;
         private bool m_bTsRecording;
         private GCHandle m_hMixer;
+
+        public AVMSBE_TSFILE_INFO TsRecordInfo { get { return m_objTsRecordInfo; } }
 
         #region ISinkGraph
 
@@ -269,9 +273,7 @@ namespace GraphServer
 
         public void GetTransportInfo(uint nStreamGraphID, uint nSenderID, out STREAM_TRANSPORT_INFO_AP TransportInfo)
         {
-            // nothing is sent by the stand-in
-            CheckGraph();
-            TransportInfo = new STREAM_TRANSPORT_INFO_AP();
+            TransportInfo = this.TransportInfo((uint)AVGraphMode.GRAPH_STREAM, nStreamGraphID, nSenderID.ToString());
         }
 
         public void MergeTextMarquee(AV_MARQUEEINFO MarqueeInfo, int bDeleteFont)
@@ -281,8 +283,21 @@ namespace GraphServer
 
         public void GetTextFontSize(long hFont, string bstrText, out uint dwWidth, out uint dwHeight)
         {
-            // measuring needs the GDI font behind hFont
-            throw new COMException("not supported by the stand-in device", E_NOTIMPL);
+            // hFont points to the LOGFONT of the marquee font (lphFont); the text as GDI measures it in that font,
+            // the height taken as the font's size in pixels
+            if (hFont == 0)
+            {
+                throw new COMException("no font", unchecked((int)0x80070057));
+            }
+            LOGFONT objLogFont = Marshal.PtrToStructure<LOGFONT>(new IntPtr(hFont));
+            FontStyle eStyle = (objLogFont.lfWeight >= 700 ? FontStyle.Bold : FontStyle.Regular) | (objLogFont.lfItalic != 0 ? FontStyle.Italic : FontStyle.Regular)
+                | (objLogFont.lfUnderline != 0 ? FontStyle.Underline : FontStyle.Regular) | (objLogFont.lfStrikeOut != 0 ? FontStyle.Strikeout : FontStyle.Regular);
+            using (Font objFont = new Font(objLogFont.lfFaceName, Math.Max(1, Math.Abs(objLogFont.lfHeight)), eStyle, GraphicsUnit.Pixel))
+            {
+                Size szText = TextRenderer.MeasureText(bstrText ?? string.Empty, objFont, Size.Empty, TextFormatFlags.NoPadding);
+                dwWidth = (uint)szText.Width;
+                dwHeight = (uint)szText.Height;
+            }
         }
 
         public void ChangeRecordingParam(REC_PARAM recParam)
@@ -324,8 +339,7 @@ namespace GraphServer
 
         public void GetFtlTransportInfo(uint nStreamGraphID, out STREAM_TRANSPORT_INFO_AP TransportInfo)
         {
-            CheckGraph();
-            TransportInfo = new STREAM_TRANSPORT_INFO_AP();
+            TransportInfo = this.TransportInfo((uint)AVGraphMode.GRAPH_FTL_STREAM, nStreamGraphID, null);
         }
 
         public void IsFrameDropDuringRecord(uint nGraphId, out int pbFpsDrop)
@@ -532,12 +546,25 @@ namespace GraphServer
 
         public void GetCapImageSize(out uint punSize)
         {
-            throw new COMException("not supported by the stand-in device", E_NOTIMPL);
+            // one frame of the graph (a timeshift graph: the size it buffers) in the record format it answers (YUY2)
+            uint unWidth, unHeight, unFps;
+            CheckGraph();
+            GraphVideoFormat(out unWidth, out unHeight, out unFps);
+            TIMESHIFT_PARAM tsParam = m_objGraphParam.tsParam;
+            punSize = (tsParam.nVideo_Width > 0 ? tsParam.nVideo_Width * tsParam.nVideo_Height : unWidth * unHeight) * 2;
         }
 
         public void CapSingleImageBuffer(long lpImgBuffer)
         {
-            throw new COMException("not supported by the stand-in device", E_NOTIMPL);
+            // the stand-in writes no video: a black frame (Y 16, U and V 128)
+            uint unSize;
+            GetCapImageSize(out unSize);
+            byte[] arrFrame = new byte[unSize];
+            for (int i = 0; i < arrFrame.Length; i++)
+            {
+                arrFrame[i] = (byte)(i % 2 == 0 ? 16 : 128);
+            }
+            Marshal.Copy(arrFrame, 0, new IntPtr(lpImgBuffer), arrFrame.Length);
         }
 
         #endregion
@@ -551,5 +578,26 @@ namespace GraphServer
             }
             return GCHandle.ToIntPtr(m_hMixer).ToInt64();
         }
+    }
+
+    // the LOGFONTW of Win32
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+    public struct LOGFONT
+    {
+        public int lfHeight;
+        public int lfWidth;
+        public int lfEscapement;
+        public int lfOrientation;
+        public int lfWeight;
+        public byte lfItalic;
+        public byte lfUnderline;
+        public byte lfStrikeOut;
+        public byte lfCharSet;
+        public byte lfOutPrecision;
+        public byte lfClipPrecision;
+        public byte lfQuality;
+        public byte lfPitchAndFamily;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 32)]
+        public string lfFaceName;
     }
 }

@@ -195,9 +195,11 @@ namespace GraphServer
 
         public void GetSbeFilePosInfo(ref AVMSBE_TSFILE_INFO pFileInfo)
         {
+            // the range asked for within the buffer; no stop time (negative) is the end of the buffer
             CheckGraph();
-            pFileInfo.llStartTime = 0;
-            pFileInfo.llStopTime = SbeDuration();
+            long llDuration = SbeDuration();
+            pFileInfo.llStartTime = Math.Max(0, Math.Min(pFileInfo.llStartTime, llDuration));
+            pFileInfo.llStopTime = pFileInfo.llStopTime < 0 ? llDuration : Math.Max(pFileInfo.llStartTime, Math.Min(pFileInfo.llStopTime, llDuration));
         }
 
         public void StartAudioCaptureGraph(string lpAudioCaptureDevice)

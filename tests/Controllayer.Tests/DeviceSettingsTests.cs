@@ -12,6 +12,7 @@ namespace Controllayer.Tests
     public class DeviceSettingsTests
     {
         private const string UVC = @"@device:pnp:\\?\usb#vid_0000&pid_0001&mi_00#standin01#{65e8773d-8f56-11d0-a3b9-00a0c9223196}\global";
+        private const string HDMI = @"@device:pnp:\\?\pci#ven_0000&dev_0002#standin02#{65e8773d-8f56-11d0-a3b9-00a0c9223196}\global";
         private const uint SOURCE_FORMAT_NV12 = 8;  // GraphManagerLib.SOURCE_VIDEO_FORMAT, an embedded interop type
         private readonly CControllayer m_objCtrl;
 
@@ -54,6 +55,24 @@ namespace Controllayer.Tests
                 m_objCtrl.SetDeviceAudioVol(UVC, (uint)AV_AUDIO_DEVICE.AV_AUDIO_DEVICE_LINEIN, 100);
                 m_objCtrl.SetHdrToSdrMaxLuminance(UVC, 0);
             }
+        }
+
+        [Fact]
+        public void TemperatureFirmwareAndSignalSupportAreThoseOfEachDevice()
+        {
+            int nUvcTemperature = 0, nHdmiTemperature = 0;
+            bool bUvcVrr = true, bHdmiVrr = false, bUvcHdr = true, bHdmiHdr = false;
+            object objVersion = new Dictionary<string, string>(), objNumber = new Dictionary<string, int>();
+
+            Assert.True(m_objCtrl.GetHwTemperature(UVC, ref nUvcTemperature) && m_objCtrl.GetHwTemperature(HDMI, ref nHdmiTemperature));
+            Assert.True(m_objCtrl.GetCommand(CTRL_CMD.GET_FW_VERSION, ref objVersion) && m_objCtrl.GetCommand(CTRL_CMD.GET_FW_VERSION, ref objNumber));
+            Assert.True(m_objCtrl.GetIsDeviceSupportVRR(UVC, ref bUvcVrr) && m_objCtrl.GetIsDeviceSupportVRR(HDMI, ref bHdmiVrr));
+            Assert.True(m_objCtrl.IsHdrSrc(UVC, ref bUvcHdr) && m_objCtrl.IsHdrSrc(HDMI, ref bHdmiHdr));
+
+            Assert.Equal(new[] { 42, 55 }, new[] { nUvcTemperature, nHdmiTemperature });
+            Assert.Equal(new[] { "1.0.2.7;0.1.7.6", "2.1.0.3" }, new[] { ((Dictionary<string, string>)objVersion)[UVC], ((Dictionary<string, string>)objVersion)[HDMI] });
+            Assert.Equal(new[] { 0x01000207, 0x02010003 }, new[] { ((Dictionary<string, int>)objNumber)[UVC], ((Dictionary<string, int>)objNumber)[HDMI] });
+            Assert.Equal(new[] { false, true, false, true }, new[] { bUvcVrr, bHdmiVrr, bUvcHdr, bHdmiHdr });
         }
 
         [Fact]

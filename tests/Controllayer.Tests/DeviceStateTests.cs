@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
@@ -108,6 +109,42 @@ namespace Controllayer.Tests
         }
 
         [Fact]
+        public void StreamInfoReportsTheRatesAndTheBytesSentOfTheStream()
+        {
+            CCapDevice objDevice = Device(UVC);
+            ConcurrentQueue<dynamic> queueInfo = new ConcurrentQueue<dynamic>();
+            EventHandler objHandler = (s, e) =>
+            {
+                IDictionary dictInfo = ((CtrlArgs)e).CtrlCode as IDictionary;
+                if (dictInfo != null && dictInfo.Contains(UVC))
+                {
+                    queueInfo.Enqueue(dictInfo[UVC]);
+                }
+            };
+            m_objCtrl.RegEvent(CTRL_EVENT_ID.STREAM_INFO, objHandler);
+            try
+            {
+                Assert.True(m_objCtrl.StartUvcTestPreview(Preview(UVC, "1280x720", 30)));
+                CREG_USER_PROFILE objProfile = Profile("1280x720", 30);
+                objProfile.nVideoBitrate = 3000;
+                objProfile.nAudioBitrate = 128;
+                objProfile.AllStreamKeyUrlInfo.StreamUrlList.Add("rtmp://localhost/live");
+                objProfile.AllStreamKeyUrlInfo.StreamKeyList.Add("key-a");
+                Assert.True(objDevice.StartStreamMode(new STREAM_PARAM { strDisplayName = UVC, strFileName = "live", objUserProfile = objProfile, objMultiStreamProfileList = new List<CREG_USER_PROFILE> { objProfile } }));
+
+                Assert.True(SpinWait.SpinUntil(() => queueInfo.Count >= 2, 4000));
+                dynamic objLast = queueInfo.Last();
+                Assert.Equal(new[] { 3128.0, 3128.0, 3000.0 }, new double[] { objLast.fSendBitrate, objLast.fReceiveBitrate, objLast.fVideoBitrate });
+                Assert.InRange((int)objLast.nBufferSize, 3128 * 1000 / 8 / 2, 3128 * 1000 / 8 * 5);
+            }
+            finally
+            {
+                m_objCtrl.UnRegEvent(CTRL_EVENT_ID.STREAM_INFO, objHandler);
+                Blank(objDevice);
+            }
+        }
+
+        [Fact]
         public void TimeshiftBuffersTheBufferTimeInTenSecondFilesUnderTheSavePath()
         {
             CCapDevice objDevice = Device(PIP);
@@ -159,6 +196,50 @@ namespace Controllayer.Tests
                 }
                 Assert.Equal(new[] { 10000000L, 30000000L, 50000000L, 60000000L }, listTime);
                 Assert.Equal(DeviceState.LIVE_EDITING_EXPORT_STATE, objDevice.DeviceState);
+            }
+            finally
+            {
+                Blank(objDevice);
+            }
+        }
+
+        [Fact]
+        public void LiveEditTsExportRecordsTheAskedRangeWithinTheBuffer()
+        {
+            CCapDevice objDevice = Device(PIP);
+            try
+            {
+                Assert.True(m_objCtrl.StartPIPPreview(LiveEdit(PIP)));
+                Thread.Sleep(1500);
+                LIVE_EDIT_PARAM objEdit = new LIVE_EDIT_PARAM { strPath = m_strSaveFolder, strFileName = "cut_", lStartTime = TimeSpan.FromSeconds(1).Ticks, lStopTime = TimeSpan.FromSeconds(9).Ticks };
+
+                Assert.True(objDevice.ChangeState(DeviceState.LIVE_EDITING_EXPORT_STATE, objEdit, true));
+
+                GraphManagerLib.AVMSBE_TSFILE_INFO objRange = Graph<SinkControl>(PIP).TsRecordInfo;
+                Assert.Equal(10000000L, objRange.llStartTime);
+                Assert.InRange(objRange.llStopTime, 15000000L, 30000000L);
+            }
+            finally
+            {
+                Blank(objDevice);
+            }
+        }
+
+        [Fact]
+        public void LiveEditImageIsOneBlankFrameOfThePIPGraph()
+        {
+            CCapDevice objDevice = Device(PIP);
+            try
+            {
+                Assert.True(m_objCtrl.StartPIPPreview(LiveEdit(PIP)));
+                object objSize = 0u;
+                Assert.True(m_objCtrl.GetCommand(CTRL_CMD.GET_LIVE_EDITING_IMAGE_BUFFER_SIZE, ref objSize));
+                object objImage = new byte[(uint)objSize];
+
+                Assert.True(m_objCtrl.GetCommand(CTRL_CMD.GET_LIVE_EDITING_IMAGE_BUFFER, ref objImage));
+
+                Assert.Equal(1280u * 720 * 2, (uint)objSize);
+                Assert.True(((byte[])objImage).Select((b, i) => b == (i % 2 == 0 ? 16 : 128)).All(b => b));
             }
             finally
             {
@@ -300,6 +381,14 @@ namespace Controllayer.Tests
         private PREVIEW_PARAM Preview(string strDisplayName, string strResolution, int nFPS)
         {
             return new PREVIEW_PARAM { strDisplayName = strDisplayName, strPath = m_strSaveFolder, strFileName = "capture", objUserProfile = Profile(strResolution, nFPS) };
+        }
+
+        private PREVIEW_PARAM LiveEdit(string strDisplayName)
+        {
+            PREVIEW_PARAM objPreview = Preview(strDisplayName, "1280x720", 30);
+            objPreview.bIsLiveEditMode = true;
+            objPreview.unBufferTime = 600;
+            return objPreview;
         }
 
         private static CREG_USER_PROFILE Profile(string strResolution, int nFPS)

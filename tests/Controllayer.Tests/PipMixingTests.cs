@@ -1,9 +1,12 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.InteropServices;
 using Microsoft.Win32;
 using Controllayer.CapDevice;
 using Controllayer.REGISTRY.STRUCTURE;
 using GraphManagerLib;
+using GraphServer;
 using InfoTracker;
 using Xunit;
 
@@ -15,6 +18,7 @@ namespace Controllayer.Tests
     public class PipMixingTests
     {
         private const string UVC = @"@device:pnp:\\?\usb#vid_0000&pid_0001&mi_00#standin01#{65e8773d-8f56-11d0-a3b9-00a0c9223196}\global";
+        private const string HDMI = @"@device:pnp:\\?\pci#ven_0000&dev_0002#standin02#{65e8773d-8f56-11d0-a3b9-00a0c9223196}\global";
         private const string PIP = "DorteRo PIP Capture";
 
         private readonly CControllayer m_objCtrl;
@@ -50,6 +54,54 @@ namespace Controllayer.Tests
                 Assert.Equal(new uint[] { 1200, 680 }, new[] { objMerged.dwWidth, objMerged.dwHeight });
                 Assert.Equal(new[] { 40, 20, 40, 20 }, Rect(objMerged.rcClipRect));
                 Assert.Equal(1u, Priority(7));
+            }
+            finally
+            {
+                Reset();
+            }
+        }
+
+        [Fact]
+        public void TwoSlavesMergeEachTheirOwnAudio()
+        {
+            try
+            {
+                Assert.True(m_objCtrl.StartPIPPreview(Preview(PIP, "1920x1080", false)));
+                Assert.True(m_objCtrl.StartPIPPreview(Preview(UVC, "1280x720", true)));
+                Assert.True(m_objCtrl.StartPIPPreview(Preview(HDMI, "1280x720", true)));
+                CCapDevice objPIP, objUvc, objHdmi;
+                Assert.True(m_objCtrl.GetPIPMainDevice(out objPIP));
+                Assert.True(m_objCtrl.GetActiveDevice(UVC, out objUvc));
+                Assert.True(m_objCtrl.GetActiveDevice(HDMI, out objHdmi));
+                AV_AUDIO_DATA objUvcAudio = new AV_AUDIO_DATA(), objHdmiAudio = new AV_AUDIO_DATA();
+                Assert.True(objUvc.GetMergeAudioInfo(ref objUvcAudio) && objHdmi.GetMergeAudioInfo(ref objHdmiAudio));
+
+                Assert.NotEqual(objUvcAudio.guidSocket, objHdmiAudio.guidSocket);
+                Assert.True(objPIP.MergeAudioSample(new AV_AUDIO_STREAM { guidSocket = objUvcAudio.guidSocket }));
+                Assert.True(objPIP.MergeAudioSample(new AV_AUDIO_STREAM { guidSocket = objHdmiAudio.guidSocket }));
+
+                Assert.True(m_objCtrl.RemovePipMergeAudioInfo(UVC));
+                Assert.False(objPIP.MergeAudioSample(new AV_AUDIO_STREAM { guidSocket = objUvcAudio.guidSocket }));
+                Assert.True(objPIP.MergeAudioSample(new AV_AUDIO_STREAM { guidSocket = objHdmiAudio.guidSocket }));
+            }
+            finally
+            {
+                m_objCtrl.StartPIPBlank(HDMI);
+                Reset();
+            }
+        }
+
+        [Fact]
+        public void MarqueeTextIsMeasuredInItsFont()
+        {
+            try
+            {
+                Assert.True(m_objCtrl.StartPIPPreview(Preview(PIP, "1920x1080", false)));
+
+                uint[] arrShort = TextSize(-26, "Live"), arrLong = TextSize(-26, "Live from the stage"), arrLarge = TextSize(-52, "Live");
+
+                Assert.True(arrShort[0] > 0 && arrLong[0] > arrShort[0] && arrLong[1] == arrShort[1]);
+                Assert.True(arrLarge[0] > arrShort[0] && arrLarge[1] > arrShort[1]);
             }
             finally
             {
@@ -179,6 +231,23 @@ namespace Controllayer.Tests
                 unTransparency = 30,
                 rcRect = new RECT { Left = nLeft, Top = nTop, Right = nRight, Bottom = nBottom },
             };
+        }
+
+        // the marquee font is handed on as a pointer to its LOGFONT
+        private uint[] TextSize(int nHeight, string strText)
+        {
+            IntPtr pFont = Marshal.AllocHGlobal(Marshal.SizeOf<LOGFONT>());
+            try
+            {
+                Marshal.StructureToPtr(new LOGFONT { lfHeight = nHeight, lfWeight = 400, lfFaceName = "DejaVu Sans" }, pFont, false);
+                uint unWidth = 0, unHeight = 0;
+                Assert.True(m_objCtrl.GetTextFontSize(pFont.ToInt64(), strText, ref unWidth, ref unHeight));
+                return new[] { unWidth, unHeight };
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(pFont);
+            }
         }
 
         private AV_VIDEO_STREAM Merged(uint unStreamID)

@@ -169,6 +169,30 @@ namespace Controllayer.Tests
         }
 
         [Fact]
+        public void PlaybackWithoutEndTimeEndsAtTheLengthOfTheFile()
+        {
+            try
+            {
+                OpenFile(STOP_END, true, -1);
+                double dPos = 0, dDuration = 0;
+                Assert.True(m_objCtrl.GetMediaPosition(m_strFile, ref dPos, ref dDuration, true));
+                Assert.Equal(10.0, dDuration);
+
+                Assert.True(m_objCtrl.CheckPlaybackState(m_strFile));
+                Assert.True(m_objCtrl.SetMediaPosition(m_strFile, 9.8));
+                Thread.Sleep(400);
+                Assert.True(m_objCtrl.CheckPlaybackState(m_strFile));
+
+                Assert.Equal(DeviceAction.PAUSE, m_objCtrl.GetPlaybackAction(m_strFile));
+                Assert.InRange(Position(), 9.98, 10.0);
+            }
+            finally
+            {
+                CloseFile();
+            }
+        }
+
+        [Fact]
         public void ReplayGoesBackToTheStartTimeOneSecondBeforeTheEndAndKeepsPlaying()
         {
             try
@@ -252,16 +276,17 @@ namespace Controllayer.Tests
 
         #endregion
 
-        // the app adds the file as a device, sets its range 2s..8s and the time it left it at (5s), then previews it
-        private void OpenFile(int nPlaybackMode, bool bAutoPlay)
+        // the app adds the file (10s long) as a device, sets its range 2s..8s (or to no end, -1) and the time it left
+        // it at (5s), then previews it
+        private void OpenFile(int nPlaybackMode, bool bAutoPlay, int nEndTime = 8)
         {
             string strList = Path.Combine(m_strSaveFolder, "devices.txt");
             string strPath = m_strFile.Substring(0, m_strFile.IndexOf(ControllayerConstance.VIDEO_FILE_SPLIT));
-            File.WriteAllLines(strList, File.ReadAllLines(CStandInDevice.DeviceFilePath).Concat(new[] { m_strFile + "|" + strPath + "|File Source|FILE\\CLIP|00000000|1|1280|720|30|1280x720@30|48000|2|16" }));
+            File.WriteAllLines(strList, File.ReadAllLines(CStandInDevice.DeviceFilePath).Concat(new[] { m_strFile + "|" + strPath + "|File Source|FILE\\CLIP|00000000|1|1280|720|30|1280x720@30|48000|2|16||||10" }));
             Environment.SetEnvironmentVariable(CStandInDevice.ENV_DEVICE_FILE, strList);
 
             Assert.True(m_objCtrl.RefreshVideoDeviceList(m_strFile));
-            Assert.True(m_objCtrl.SetPlaybackParam(m_strFile, TimeSpan.FromSeconds(2), TimeSpan.FromSeconds(8), nPlaybackMode, bAutoPlay, false, false, 100));
+            Assert.True(m_objCtrl.SetPlaybackParam(m_strFile, TimeSpan.FromSeconds(2), TimeSpan.FromSeconds(nEndTime), nPlaybackMode, bAutoPlay, false, false, 100));
             Assert.True(m_objCtrl.SetMediaLastSavingTime(m_strFile, TimeSpan.FromSeconds(5)));
             Assert.True(m_objCtrl.StartFilePreview(m_strFile, new VideoParameter { nWidth = 1280, nHeight = 720, nFps = 30 }, new EVR_PARAM()));
         }

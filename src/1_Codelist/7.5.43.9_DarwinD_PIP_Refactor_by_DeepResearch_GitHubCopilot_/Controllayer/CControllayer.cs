@@ -703,7 +703,7 @@ namespace Controllayer
             return bResult;
         }
 
-        public bool GetTextFontSize(int hFont, string strText, ref uint unWidth, ref uint unHeight)
+        public bool GetTextFontSize(long hFont, string strText, ref uint unWidth, ref uint unHeight)
         {
             CAVerDebug.Log("+");
             bool bResult = false;

@@ -50,7 +50,7 @@ namespace Controllayer.CapDevice
         #endregion MergeImageSample
 
         #region GetTextFontSize
-        public virtual bool GetTextFontSize(int hFont, string strText, ref uint unWidth, ref uint unHeight)
+        public virtual bool GetTextFontSize(long hFont, string strText, ref uint unWidth, ref uint unHeight)
         {
             return false;
         }

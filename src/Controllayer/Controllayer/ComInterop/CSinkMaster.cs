@@ -740,7 +740,7 @@ namespace Controllayer.ComInterop
             return bRtn;
         }
 
-        public bool GetTextFontSize(Int32 hFont, string strText, ref UInt32 unWidth, ref UInt32 unHeight)
+        public bool GetTextFontSize(Int64 hFont, string strText, ref UInt32 unWidth, ref UInt32 unHeight)
         {
             bool bRtn = false;
             try

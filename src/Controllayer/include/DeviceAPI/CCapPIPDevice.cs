@@ -745,7 +745,7 @@ namespace Controllayer.CapDevice
         /// <param name="unWidth">This value represents the string width.</param>
         /// <param name="unHeight">This value represents the string height.</param>
         /// <returns>Returning the result of GetTextFontSize</returns>
-        public override bool GetTextFontSize(int hFont, string strText, ref uint unWidth, ref uint unHeight)
+        public override bool GetTextFontSize(long hFont, string strText, ref uint unWidth, ref uint unHeight)
         {
             CAVerDebug.Log("+");
             bool bResult = false;
