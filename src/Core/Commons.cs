@@ -434,6 +434,8 @@ namespace Controllayer
     public enum ENUM_CHECK_COPP_ERR_CODE
     {
         COPP_OK = 0,
+        COPP_INITIALIZE_FAILED,
+        COPP_SESSION_FAILED,
     }
 
     public enum COMMAND_ERR

@@ -160,9 +160,9 @@ namespace CefSharp
         void OnBeforeClose(IWebBrowser chromiumWebBrowser, IBrowser browser);
     }
 
-    // The stand-in browser takes no load handler: it raises FrameLoadEnd itself.
     public interface ILoadHandler
     {
+        void OnFrameLoadEnd(IWebBrowser chromiumWebBrowser, FrameLoadEndEventArgs frameLoadEndArgs);
     }
 
     public interface IRenderHandler
@@ -306,6 +306,7 @@ namespace CefSharp.OffScreen
 
         public ILifeSpanHandler LifeSpanHandler { get; set; }
         public IRenderHandler RenderHandler { get; set; }
+        public ILoadHandler LoadHandler { get; set; }
 
         public IBrowser GetBrowser()
         {
@@ -336,6 +337,7 @@ namespace CefSharp.OffScreen
             }
             LifeSpanHandler = null;
             RenderHandler = null;
+            LoadHandler = null;
             m_evtBrowserInitialized = null;
             FrameLoadEnd = null;
         }
@@ -402,7 +404,8 @@ namespace CefSharp.OffScreen
             }
         }
 
-        // Nothing is fetched: the frame ends loading with status 0 and shows a blank page.
+        // Nothing is fetched: the frame ends loading with status 0 and shows a blank page. As in CefSharp, the
+        // browser raises FrameLoadEnd, then tells its load handler.
         private void LoadAddress()
         {
             if (m_objBrowser == null || m_objBrowser.IsClosed)
@@ -412,10 +415,17 @@ namespace CefSharp.OffScreen
 
             Paint();
 
+            FrameLoadEndEventArgs objArgs = new FrameLoadEndEventArgs(m_objBrowser, m_objBrowser.MainFrame, 0);
             EventHandler<FrameLoadEndEventArgs> objLoadEnd = FrameLoadEnd;
             if (objLoadEnd != null)
             {
-                objLoadEnd(this, new FrameLoadEndEventArgs(m_objBrowser, m_objBrowser.MainFrame, 0));
+                objLoadEnd(this, objArgs);
+            }
+
+            ILoadHandler objLoadHandler = LoadHandler;
+            if (objLoadHandler != null)
+            {
+                objLoadHandler.OnFrameLoadEnd(this, objArgs);
             }
         }
 

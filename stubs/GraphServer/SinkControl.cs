@@ -34,6 +34,8 @@ namespace GraphServer
         private bool m_bTsRecording;
         private GCHandle m_hMixer;
 
+        public string TsRecordFile { get { return m_strTsRecordFile; } }
+
         #region ISinkGraph
 
         public void CreateGraph(int nGraphMode, AVGraphParam GraphParam)

@@ -35,9 +35,11 @@ namespace GraphServer
         private long m_lhwndSnap;
         private AV_RECT m_rcSnap;
         private string m_strAudioCaptureDevice;
-        private Dictionary<string, string> m_dictMp3Record = new Dictionary<string, string>();
+        // a microphone is one for the whole system: the MP3 files of the microphones recorded, by microphone
+        private static readonly Dictionary<string, string> m_dictMp3Record = new Dictionary<string, string>();
 
         public SBE_MP4REC_PARAM Mp4RecordParam { get { return m_objMp4Param; } }
+        public static Dictionary<string, string> Mp3Records { get { return m_dictMp3Record; } }
         public List<SBE_CUTOFF_POSITION_NODE> Mp4RecordNodes { get { return m_listMp4Node; } }
 
         #region ISourceGraph
@@ -324,8 +326,7 @@ namespace GraphServer
 
         public void InitializeCopp()
         {
-            // copy protection sessions need the display driver
-            throw new COMException("not supported by the stand-in device", E_NOTIMPL);
+            m_bCoppInitialized = true;
         }
 
         public void UnInitializeCopp()
@@ -334,9 +335,14 @@ namespace GraphServer
             m_bCoppSession = false;
         }
 
+        // a session protects the video of a running graph
         public void StartCoppSession()
         {
-            throw new COMException("not supported by the stand-in device", E_NOTIMPL);
+            if (!m_bCoppInitialized || m_eState != GRAPH_STATE.RUNNING)
+            {
+                throw new COMException("no running graph to protect", E_ABORT);
+            }
+            m_bCoppSession = true;
         }
 
         public void SetPipeSourceID(uint unPipeID)

@@ -8,7 +8,9 @@ using System.Threading;
 using Microsoft.Win32;
 using Controllayer.CapDevice;
 using Controllayer.GraphManagerParam;
+using Controllayer.REGISTRY.CONSTANCES;
 using Controllayer.REGISTRY.STRUCTURE;
+using Controllayer.StateParam;
 using GraphServer;
 using Xunit;
 
@@ -21,6 +23,8 @@ namespace Controllayer.Tests
     public class DeviceStateTests
     {
         private const string UVC = @"@device:pnp:\\?\usb#vid_0000&pid_0001&mi_00#standin01#{65e8773d-8f56-11d0-a3b9-00a0c9223196}\global";
+        private const string HDMI = @"@device:pnp:\\?\pci#ven_0000&dev_0002#standin02#{65e8773d-8f56-11d0-a3b9-00a0c9223196}\global";
+        private const string MIC = "Microphone (Stand-in USB Microp";
         private const string PIP = "DorteRo PIP Capture";
         private const string DESKTOP = "DorteRo Desktop Capture";
 
@@ -88,12 +92,7 @@ namespace Controllayer.Tests
             CCapDevice objDevice = Device(UVC);
             try
             {
-                Assert.True(m_objCtrl.StartUvcTestPreview(Preview(UVC, "1280x720", 30)));
-                CREG_USER_PROFILE objProfile = Profile("1280x720", 30);
-                objProfile.AllStreamKeyUrlInfo.StreamUrlList.AddRange(new[] { "rtmp://localhost/live", "rtmp://localhost/backup" });
-                objProfile.AllStreamKeyUrlInfo.StreamKeyList.AddRange(new[] { "key-a", "" });
-                STREAM_PARAM objStream = new STREAM_PARAM { strDisplayName = UVC, strFileName = "live", objUserProfile = objProfile, objMultiStreamProfileList = new List<CREG_USER_PROFILE> { objProfile } };
-                Assert.True(objDevice.StartStreamMode(objStream));
+                Assert.True(StartStream(objDevice, false, new[] { "rtmp://localhost/live", "rtmp://localhost/backup" }, new[] { "key-a", "" }));
 
                 dynamic objSent = ((dynamic)Graph<SingleControl>(UVC).SubGraphParams((uint)AVGraphMode.GRAPH_STREAM).Single()).streamParam;
                 Assert.Equal("rtmp://localhost/live][rtmp://localhost/backup", (string)objSent.bstrStreamURL);
@@ -113,10 +112,7 @@ namespace Controllayer.Tests
             CCapDevice objDevice = Device(PIP);
             try
             {
-                PREVIEW_PARAM objPreview = Preview(PIP, "1280x720", 30);
-                objPreview.bIsTimeShiftMode = true;
-                objPreview.unBufferTime = 600;
-                Assert.True(m_objCtrl.StartPIPPreview(objPreview));
+                Assert.True(m_objCtrl.StartPIPPreview(Timeshift(GARVIDEX_PROFILE_RECORD_FORMAT.PROFILE_RECORD_FORMAT_H264)));
 
                 SinkControl objGraph = Graph<SinkControl>(PIP);
                 dynamic objTimeshift = ((dynamic)objGraph.GraphParam).tsParam;
@@ -162,6 +158,114 @@ namespace Controllayer.Tests
             }
             finally
             {
+                Blank(objDevice);
+            }
+        }
+
+        [Fact]
+        public void RecordWritesTheMicrophoneAndTheSideFilesAsMp3BesideTheRecord()
+        {
+            CCapDevice objDevice = Device(UVC);
+            // the microphone the app samples for its meter; the device's own audio saved as a side file
+            object objMic = new Dictionary<string, int> { { MIC, 0 } };
+            Assert.True(m_objCtrl.GetCommand(CTRL_CMD.GET_SAMPLE_STRENGTH, ref objMic));
+            Assert.True(m_objCtrl.SetAudioSaveMp3(UVC, true));
+            try
+            {
+                Assert.True(m_objCtrl.StartUvcTestPreview(Preview(UVC, "1280x720", 30)));
+                CREG_USER_PROFILE objProfile = Profile("1280x720", 30);
+                objProfile.eFormat = GARVIDEX_PROFILE_RECORD_FORMAT.PROFILE_RECORD_FORMAT_TS;
+                objProfile.nAudioBitrate = 192;
+                Assert.True(objDevice.StartRecordMode(new RECORD_PARAM { strDisplayName = UVC, strPath = m_strSaveFolder, strFileName = "night_run", bIsRecordMP3 = true, objUserProfile = objProfile }));
+
+                Assert.Equal(m_strSaveFolder + "\\night_run.mp3", SourceControl.Mp3Records[MIC]);
+                dynamic objSide = ((dynamic)Graph<SingleControl>(UVC).SubGraphParams((uint)GraphManagerLib.AVER_GRAPH_TYPE.AV_MP3_RECORD).Single()).recParam;
+                Assert.Equal(m_strSaveFolder + "\\night_run_Stand-in UVC Capture.mp3", (string)objSide.bstrFileName);
+                Assert.Equal(192u, (uint)objSide.mp3.nAudio_BitRate);
+
+                // the microphone stops with the record
+                Assert.True(objDevice.ChangeState(DeviceState.PREVIEW_STATE, null, true));
+                Assert.False(SourceControl.Mp3Records.ContainsKey(MIC));
+            }
+            finally
+            {
+                m_objCtrl.SetAudioSaveMp3(UVC, false);
+                Blank(objDevice);
+            }
+        }
+
+        [Fact]
+        public void StoppingAnFtlStreamClosesItsSubGraph()
+        {
+            CCapDevice objDevice = Device(UVC);
+            try
+            {
+                Assert.True(StartStream(objDevice, true, new[] { "rtmp://localhost/live" }, new[] { "key-a" }));
+                Assert.True(Graph<SingleControl>(UVC).HasSubGraph((uint)AVGraphMode.GRAPH_FTL_STREAM));
+
+                Assert.True(objDevice.ChangeState(DeviceState.PREVIEW_STATE, null, true));
+
+                Assert.False(Graph<SingleControl>(UVC).HasSubGraph((uint)AVGraphMode.GRAPH_FTL_STREAM));
+            }
+            finally
+            {
+                Blank(objDevice);
+            }
+        }
+
+        [Fact]
+        public void TimeshiftRecordWritesTheFileTheRecordParamNames()
+        {
+            CCapDevice objDevice = Device(PIP);
+            try
+            {
+                PREVIEW_PARAM objPreview = Timeshift(GARVIDEX_PROFILE_RECORD_FORMAT.PROFILE_RECORD_FORMAT_TS);
+                Assert.True(m_objCtrl.StartPIPPreview(objPreview));
+
+                Assert.True(objDevice.StartRecordMode(new RECORD_PARAM { strDisplayName = PIP, strPath = m_strSaveFolder, strFileName = "replay", bIsTimeShiftMode = true, objUserProfile = objPreview.objUserProfile }));
+
+                Assert.Equal(m_strSaveFolder + "\\replay.ts", Graph<SinkControl>(PIP).TsRecordFile);
+                Assert.Equal(DeviceState.TIMESHIFT_RECORD_STATE, objDevice.DeviceState);
+            }
+            finally
+            {
+                Blank(objDevice);
+            }
+        }
+
+        [Fact]
+        public void LiveEditingReportsTheRingBufferLengthThatWasSet()
+        {
+            CCapDevice objDevice = Device(UVC);
+            ConcurrentQueue<TIMESHIFT_EVENT_INFO> queueInfo = new ConcurrentQueue<TIMESHIFT_EVENT_INFO>();
+            EventHandler objHandler = (s, e) =>
+            {
+                TIMESHIFT_EVENT_INFO objInfo = ((CtrlArgs)e).CtrlCode as TIMESHIFT_EVENT_INFO;
+                if (objInfo != null && objInfo.strDisplayName == UVC)
+                {
+                    queueInfo.Enqueue(objInfo);
+                }
+            };
+            m_objCtrl.RegEvent(CTRL_EVENT_ID.TIMESHIFT_INFO, objHandler);
+            try
+            {
+                PREVIEW_PARAM objPreview = Preview(UVC, "1280x720", 30);
+                objPreview.bIsLiveEditMode = true;
+                Assert.True(m_objCtrl.StartUvcTestPreview(objPreview));
+
+                // 90 s, in 100 ns
+                Assert.True(m_objCtrl.SetCommand(CTRL_CMD.SET_SBE_CALLBACK, new Dictionary<bool, long> { { true, 900000000L } }));
+
+                TIMESHIFT_EVENT_INFO objLast;
+                while (queueInfo.TryDequeue(out objLast)) { }
+                Assert.True(SpinWait.SpinUntil(() => queueInfo.Count >= 2, 3000));
+                objLast = queueInfo.Last();
+                Assert.True(objLast.bIsRingBuffer);
+                Assert.Equal(900000000L, objLast.lDuration);
+            }
+            finally
+            {
+                m_objCtrl.UnRegEvent(CTRL_EVENT_ID.TIMESHIFT_INFO, objHandler);
                 Blank(objDevice);
             }
         }
@@ -261,16 +365,7 @@ namespace Controllayer.Tests
         {
             CCapDevice objDevice = Device(DESKTOP);
             ConcurrentBag<uint> bagCode = new ConcurrentBag<uint>();
-            EventHandler objHandler = (s, e) =>
-            {
-                Dictionary<string, uint> dictInfo = ((CtrlArgs)e).CtrlCode as Dictionary<string, uint>;
-                uint unCode;
-                if (dictInfo != null && dictInfo.TryGetValue(DESKTOP, out unCode))
-                {
-                    bagCode.Add(unCode);
-                }
-            };
-            m_objCtrl.RegEvent(CTRL_EVENT_ID.GRAPH_INFO, objHandler);
+            EventHandler objHandler = RegGraphInfo(DESKTOP, bagCode);
             try
             {
                 PREVIEW_PARAM objPreview = Preview(DESKTOP, "1280x720", 30);
@@ -288,7 +383,52 @@ namespace Controllayer.Tests
             }
         }
 
+        [Fact]
+        public void CoppFailureOfTheSourceGraphRaisesTheCoppFlag()
+        {
+            // a device whose COPP no earlier job started: the device keeps a started session
+            CCapDevice objDevice = Device(HDMI);
+            ConcurrentBag<uint> bagFlag = new ConcurrentBag<uint>();
+            EventHandler objHandler = RegGraphInfo(HDMI, bagFlag);
+            try
+            {
+                PREVIEW_PARAM objPreview = Preview(HDMI, "1280x720", 60);
+                Assert.True(objDevice.StartPreviewMode(objPreview));
+                // the device's first check has run; live editing brings the source graph, which stops before the next
+                Assert.True(SpinWait.SpinUntil(() => !bagFlag.IsEmpty, 3000));
+                objDevice.PauseCheckGraphTimer(true);
+                CTIMESHIFT_STATE_PARAM objTimeshift;
+                Assert.True(objDevice.SetTimeShiftParam(objPreview, out objTimeshift));
+                Assert.True(objDevice.ChangeState(DeviceState.LIVE_EDITING_STATE, objTimeshift, true));
+                Assert.True(objDevice.ChangeAction(DeviceAction.STOP));
+                objDevice.PauseCheckGraphTimer(false);
+
+                Assert.True(SpinWait.SpinUntil(() => bagFlag.Any(f => (f & (1u << (int)CALLBACK_BIT_FLAG.BIT_FLAG_COPP)) != 0), 5000));
+            }
+            finally
+            {
+                m_objCtrl.UnRegEvent(CTRL_EVENT_ID.GRAPH_INFO, objHandler);
+                Blank(objDevice);
+            }
+        }
+
         #endregion
+
+        // collects the GRAPH_INFO codes of a device until the handler is unregistered
+        private EventHandler RegGraphInfo(string strDisplayName, ConcurrentBag<uint> bagCode)
+        {
+            EventHandler objHandler = (s, e) =>
+            {
+                Dictionary<string, uint> dictInfo = ((CtrlArgs)e).CtrlCode as Dictionary<string, uint>;
+                uint unCode;
+                if (dictInfo != null && dictInfo.TryGetValue(strDisplayName, out unCode))
+                {
+                    bagCode.Add(unCode);
+                }
+            };
+            m_objCtrl.RegEvent(CTRL_EVENT_ID.GRAPH_INFO, objHandler);
+            return objHandler;
+        }
 
         private CCapDevice Device(string strDisplayName)
         {
@@ -300,6 +440,27 @@ namespace Controllayer.Tests
         private PREVIEW_PARAM Preview(string strDisplayName, string strResolution, int nFPS)
         {
             return new PREVIEW_PARAM { strDisplayName = strDisplayName, strPath = m_strSaveFolder, strFileName = "capture", objUserProfile = Profile(strResolution, nFPS) };
+        }
+
+        // previews the UVC device, then streams it to the URLs with their keys
+        private bool StartStream(CCapDevice objDevice, bool bFtlMode, string[] arrUrl, string[] arrKey)
+        {
+            Assert.True(m_objCtrl.StartUvcTestPreview(Preview(UVC, "1280x720", 30)));
+            CREG_USER_PROFILE objProfile = Profile("1280x720", 30);
+            objProfile.bFtlMode = bFtlMode;
+            objProfile.AllStreamKeyUrlInfo.StreamUrlList.AddRange(arrUrl);
+            objProfile.AllStreamKeyUrlInfo.StreamKeyList.AddRange(arrKey);
+            return objDevice.StartStreamMode(new STREAM_PARAM { strDisplayName = UVC, strFileName = "live", objUserProfile = objProfile, objMultiStreamProfileList = new List<CREG_USER_PROFILE> { objProfile } });
+        }
+
+        // a timeshift of the PIP device, buffering 600 s
+        private PREVIEW_PARAM Timeshift(GARVIDEX_PROFILE_RECORD_FORMAT eFormat)
+        {
+            PREVIEW_PARAM objPreview = Preview(PIP, "1280x720", 30);
+            objPreview.bIsTimeShiftMode = true;
+            objPreview.unBufferTime = 600;
+            objPreview.objUserProfile.eFormat = eFormat;
+            return objPreview;
         }
 
         private static CREG_USER_PROFILE Profile(string strResolution, int nFPS)

@@ -99,6 +99,18 @@ namespace Controllayer.Tests
             Assert.Equal(4500, objQuality.nVideoBitrate);
             Assert.Equal(128, objQuality.nAudioBitrate);
         }
+
+        [Fact]
+        public void YouTubeStreamBitrateIsTheServiceBitrateForTheResolution()
+        {
+            object objParam = new STREAM_VIDEO_BITRATE_INFO { strDisplayName = UVC, eService = STREAM_SERVICE.SERVICE_YOUTUBE, bIs4KResolution = true };
+            Assert.True(m_objCtrl.GetCommand(CTRL_CMD.GET_STREAM_VIDEO_BITRATE, ref objParam));
+            Assert.Equal(20000, ((STREAM_VIDEO_BITRATE_INFO)objParam).nVideoBitrate);
+
+            objParam = new STREAM_VIDEO_BITRATE_INFO { strDisplayName = UVC, eService = STREAM_SERVICE.SERVICE_YOUTUBE };
+            Assert.True(m_objCtrl.GetCommand(CTRL_CMD.GET_STREAM_VIDEO_BITRATE, ref objParam));
+            Assert.Equal(4500, ((STREAM_VIDEO_BITRATE_INFO)objParam).nVideoBitrate);
+        }
     }
 
     // The support report (CControllayer.oUserReportApi) posts its form to the UserReportUrl setting,

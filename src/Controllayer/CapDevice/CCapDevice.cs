@@ -435,7 +435,7 @@ namespace Controllayer.CapDevice
             objState.RingBuffer = bIsRingBuffer;
             if (bIsRingBuffer)
             {
-                objState.Duration = lDuration;
+                objState.RingBufferDuration = lDuration;
             }
             CAVerDebug.Log("DisplayName = {0}, RingBuffer = {1}, Duration = {2}", DisplayName, bIsRingBuffer, lDuration);
             return true;

@@ -3207,7 +3207,7 @@ namespace Controllayer.CapDevice
         public bool StartSubGraphMp3Record(string strFileName, uint nAudio_BitRate, uint nAudio_Channel)
         {
             bool isSuccess = false;
-            string strOutFilePath = strFileName.Substring(0, strFileName.Length - 4) + "_" + DeviceName + ".mp3";
+            string strOutFilePath = System.IO.Path.ChangeExtension(strFileName, null) + "_" + DeviceName + ".mp3";
 
             AVGraphParam objParam = new AVGraphParam();
             objParam.recParam.bstrFileName = strOutFilePath;

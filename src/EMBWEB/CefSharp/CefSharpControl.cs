@@ -142,6 +142,7 @@ namespace Controllayer.EMBWEB.CefSharp
                 browserClient.FrameLoadEnd += this.OnFrameLoadEnd;
                 browserClient.LifeSpanHandler = LifeSpanHandler;
                 browserClient.RenderHandler = RenderHandler;
+                browserClient.LoadHandler = Load;
                 browserClient.BrowserInitialized += (sender, args) =>
                 {
                     browserClient.Load(wInfo.strURL);

@@ -224,19 +224,19 @@ namespace Controllayer
                     switch (m_eQuality)
                     {
                         case GARVIDEX_DEVICE_QUALITY.PROFILE_QUALITY_BEST:
-                            m_objSupportParam.dicVideoBitRateSupport.Add(string.Empty, 20000);
-                            m_objSupportParam.dicVideoBitRateSupport.Add(string.Empty, 4500);
+                            m_objSupportParam.dicVideoBitRateSupport.Add("20 Mbps", 20000);
+                            m_objSupportParam.dicVideoBitRateSupport.Add("4.5 Mbps", 4500);
                             break;
                         case GARVIDEX_DEVICE_QUALITY.PROFILE_QUALITY_MEDIUM:
-                            m_objSupportParam.dicVideoBitRateSupport.Add(string.Empty, 3000);
+                            m_objSupportParam.dicVideoBitRateSupport.Add("3 Mbps", 3000);
                             break;
                         case GARVIDEX_DEVICE_QUALITY.PROFILE_QUALITY_LOW:
-                            m_objSupportParam.dicVideoBitRateSupport.Add(string.Empty, 1000);
+                            m_objSupportParam.dicVideoBitRateSupport.Add("1 Mbps", 1000);
                             break;
                         default:
-                            m_objSupportParam.dicVideoBitRateSupport.Add(string.Empty, 9000);
-                            m_objSupportParam.dicVideoBitRateSupport.Add(string.Empty, 2000);
-                            m_objSupportParam.dicVideoBitRateSupport.Add(string.Empty, 1000);
+                            m_objSupportParam.dicVideoBitRateSupport.Add("9 Mbps", 9000);
+                            m_objSupportParam.dicVideoBitRateSupport.Add("2 Mbps", 2000);
+                            m_objSupportParam.dicVideoBitRateSupport.Add("1 Mbps", 1000);
                             break;
                     }
                     break;
@@ -245,18 +245,18 @@ namespace Controllayer
                     switch (m_eQuality)
                     {
                         case GARVIDEX_DEVICE_QUALITY.PROFILE_QUALITY_BEST:
-                            m_objSupportParam.dicVideoBitRateSupport.Add(string.Empty, 4500);
+                            m_objSupportParam.dicVideoBitRateSupport.Add("4.5 Mbps", 4500);
                             break;
                         case GARVIDEX_DEVICE_QUALITY.PROFILE_QUALITY_MEDIUM:
-                            m_objSupportParam.dicVideoBitRateSupport.Add(string.Empty, 2000);
+                            m_objSupportParam.dicVideoBitRateSupport.Add("2 Mbps", 2000);
                             break;
                         case GARVIDEX_DEVICE_QUALITY.PROFILE_QUALITY_LOW:
-                            m_objSupportParam.dicVideoBitRateSupport.Add(string.Empty, 1000);
+                            m_objSupportParam.dicVideoBitRateSupport.Add("1 Mbps", 1000);
                             break;
                         default:
-                            m_objSupportParam.dicVideoBitRateSupport.Add(string.Empty, 4500);
-                            m_objSupportParam.dicVideoBitRateSupport.Add(string.Empty, 2000);
-                            m_objSupportParam.dicVideoBitRateSupport.Add(string.Empty, 1000);
+                            m_objSupportParam.dicVideoBitRateSupport.Add("4.5 Mbps", 4500);
+                            m_objSupportParam.dicVideoBitRateSupport.Add("2 Mbps", 2000);
+                            m_objSupportParam.dicVideoBitRateSupport.Add("1 Mbps", 1000);
                             break;
                     }
                     break;
@@ -264,18 +264,18 @@ namespace Controllayer
                     switch (m_eQuality)
                     {
                         case GARVIDEX_DEVICE_QUALITY.PROFILE_QUALITY_BEST:
-                            m_objSupportParam.dicVideoBitRateSupport.Add(string.Empty, 6000);
+                            m_objSupportParam.dicVideoBitRateSupport.Add("6 Mbps", 6000);
                             break;
                         case GARVIDEX_DEVICE_QUALITY.PROFILE_QUALITY_MEDIUM:
-                            m_objSupportParam.dicVideoBitRateSupport.Add(string.Empty, 4000);
+                            m_objSupportParam.dicVideoBitRateSupport.Add("4 Mbps", 4000);
                             break;
                         case GARVIDEX_DEVICE_QUALITY.PROFILE_QUALITY_LOW:
-                            m_objSupportParam.dicVideoBitRateSupport.Add(string.Empty, 2000);
+                            m_objSupportParam.dicVideoBitRateSupport.Add("2 Mbps", 2000);
                             break;
                         default:
-                            m_objSupportParam.dicVideoBitRateSupport.Add(string.Empty, 8000);
-                            m_objSupportParam.dicVideoBitRateSupport.Add(string.Empty, 4000);
-                            m_objSupportParam.dicVideoBitRateSupport.Add(string.Empty, 2000);
+                            m_objSupportParam.dicVideoBitRateSupport.Add("8 Mbps", 8000);
+                            m_objSupportParam.dicVideoBitRateSupport.Add("4 Mbps", 4000);
+                            m_objSupportParam.dicVideoBitRateSupport.Add("2 Mbps", 2000);
                             break;
                     }
                     break;
@@ -283,18 +283,18 @@ namespace Controllayer
                     switch (m_eQuality)
                     {
                         case GARVIDEX_DEVICE_QUALITY.PROFILE_QUALITY_BEST:
-                            m_objSupportParam.dicVideoBitRateSupport.Add(string.Empty, 6000);
+                            m_objSupportParam.dicVideoBitRateSupport.Add("6 Mbps", 6000);
                             break;
                         case GARVIDEX_DEVICE_QUALITY.PROFILE_QUALITY_MEDIUM:
-                            m_objSupportParam.dicVideoBitRateSupport.Add(string.Empty, 4000);
+                            m_objSupportParam.dicVideoBitRateSupport.Add("4 Mbps", 4000);
                             break;
                         case GARVIDEX_DEVICE_QUALITY.PROFILE_QUALITY_LOW:
-                            m_objSupportParam.dicVideoBitRateSupport.Add(string.Empty, 2000);
+                            m_objSupportParam.dicVideoBitRateSupport.Add("2 Mbps", 2000);
                             break;
                         default:
-                            m_objSupportParam.dicVideoBitRateSupport.Add(string.Empty, 8000);
-                            m_objSupportParam.dicVideoBitRateSupport.Add(string.Empty, 4000);
-                            m_objSupportParam.dicVideoBitRateSupport.Add(string.Empty, 2000);
+                            m_objSupportParam.dicVideoBitRateSupport.Add("8 Mbps", 8000);
+                            m_objSupportParam.dicVideoBitRateSupport.Add("4 Mbps", 4000);
+                            m_objSupportParam.dicVideoBitRateSupport.Add("2 Mbps", 2000);
                             break;
                     }
                     break;
@@ -303,18 +303,18 @@ namespace Controllayer
                     switch (m_eQuality)
                     {
                         case GARVIDEX_DEVICE_QUALITY.PROFILE_QUALITY_BEST:
-                            m_objSupportParam.dicVideoBitRateSupport.Add(string.Empty, 4500);
+                            m_objSupportParam.dicVideoBitRateSupport.Add("4.5 Mbps", 4500);
                             break;
                         case GARVIDEX_DEVICE_QUALITY.PROFILE_QUALITY_MEDIUM:
-                            m_objSupportParam.dicVideoBitRateSupport.Add(string.Empty, 2000);
+                            m_objSupportParam.dicVideoBitRateSupport.Add("2 Mbps", 2000);
                             break;
                         case GARVIDEX_DEVICE_QUALITY.PROFILE_QUALITY_LOW:
-                            m_objSupportParam.dicVideoBitRateSupport.Add(string.Empty, 1000);
+                            m_objSupportParam.dicVideoBitRateSupport.Add("1 Mbps", 1000);
                             break;
                         default:
-                            m_objSupportParam.dicVideoBitRateSupport.Add(string.Empty, 9000);
-                            m_objSupportParam.dicVideoBitRateSupport.Add(string.Empty, 2000);
-                            m_objSupportParam.dicVideoBitRateSupport.Add(string.Empty, 1000);
+                            m_objSupportParam.dicVideoBitRateSupport.Add("9 Mbps", 9000);
+                            m_objSupportParam.dicVideoBitRateSupport.Add("2 Mbps", 2000);
+                            m_objSupportParam.dicVideoBitRateSupport.Add("1 Mbps", 1000);
                             break;
                     }
                     break;
@@ -327,8 +327,8 @@ namespace Controllayer
                             m_objSupportParam.dicVideoBitRateSupport.Add("0.3 Mbps", 300);
                             break;
                         default:
-                            m_objSupportParam.dicVideoBitRateSupport.Add(string.Empty, 2000);
-                            m_objSupportParam.dicVideoBitRateSupport.Add(string.Empty, 1000);
+                            m_objSupportParam.dicVideoBitRateSupport.Add("2 Mbps", 2000);
+                            m_objSupportParam.dicVideoBitRateSupport.Add("1 Mbps", 1000);
                             m_objSupportParam.dicVideoBitRateSupport.Add("0.3 Mbps", 300);
                             break;
                     }
@@ -337,18 +337,18 @@ namespace Controllayer
                     switch (m_eQuality)
                     {
                         case GARVIDEX_DEVICE_QUALITY.PROFILE_QUALITY_BEST:
-                            m_objSupportParam.dicVideoBitRateSupport.Add(string.Empty, 3500);
+                            m_objSupportParam.dicVideoBitRateSupport.Add("3.5 Mbps", 3500);
                             break;
                         case GARVIDEX_DEVICE_QUALITY.PROFILE_QUALITY_MEDIUM:
-                            m_objSupportParam.dicVideoBitRateSupport.Add(string.Empty, 2000);
+                            m_objSupportParam.dicVideoBitRateSupport.Add("2 Mbps", 2000);
                             break;
                         case GARVIDEX_DEVICE_QUALITY.PROFILE_QUALITY_LOW:
-                            m_objSupportParam.dicVideoBitRateSupport.Add(string.Empty, 1000);
+                            m_objSupportParam.dicVideoBitRateSupport.Add("1 Mbps", 1000);
                             break;
                         default:
-                            m_objSupportParam.dicVideoBitRateSupport.Add(string.Empty, 3500);
-                            m_objSupportParam.dicVideoBitRateSupport.Add(string.Empty, 2000);
-                            m_objSupportParam.dicVideoBitRateSupport.Add(string.Empty, 1000);
+                            m_objSupportParam.dicVideoBitRateSupport.Add("3.5 Mbps", 3500);
+                            m_objSupportParam.dicVideoBitRateSupport.Add("2 Mbps", 2000);
+                            m_objSupportParam.dicVideoBitRateSupport.Add("1 Mbps", 1000);
                             break;
                     }
                     break;

@@ -944,7 +944,11 @@ namespace Controllayer.CapDevice
                             long lStopTime = -1;
                             IntPtr pCallBackWnd = IntPtr.Zero;
 
-                            LIVE_EDIT_PARAM obj = (LIVE_EDIT_PARAM)objGraphParam;
+                            LIVE_EDIT_PARAM obj = new LIVE_EDIT_PARAM();
+                            if (objGraphParam is LIVE_EDIT_PARAM)
+                            {
+                                obj = (LIVE_EDIT_PARAM)objGraphParam;
+                            }
                             pCallBackWnd = obj.pCallBackWnd;
                             if (obj.lStopTime <= 0)
                             {
@@ -960,7 +964,7 @@ namespace Controllayer.CapDevice
                                 lStopTime = obj.lStopTime;
                                 pCallBackWnd = obj.pCallBackWnd;
                             }
-                            bReturn = objState.ChangeActionToTimeShiftRecordorStopRecord(lStartTime, lStopTime, pCallBackWnd.ToInt32());
+                            bReturn = objState.ChangeActionToTimeShiftRecordorStopRecord(lStartTime, lStopTime, pCallBackWnd.ToInt32(), objGraphParam as CTIMESHIFT_STATE_PARAM);
                         }
                     }
                     bReturn = true;

@@ -103,6 +103,8 @@ namespace Controllayer.CapDevice
 
             objRecordStateParam.objRecordMP3Param.strFileName = objRecordParam.strPath + @"\" +
                                                                 objRecordParam.strFileName + GraphManagerParam.REC_TYPE.REC_MP3.GetDescription();
+            objRecordStateParam.objRecordMP3Param.unAudioBitRate = (uint)objCurProfile.nAudioBitrate;
+            objRecordStateParam.objRecordMP3Param.unAuidoChannel = (uint)objCurProfile.nAudioChannel;
 
             objRecordStateParam.objRecParam.h264.nVideo_RcAverageBitrate = (uint)objCurProfile.nVideoBitrate;
             objRecordStateParam.objRecParam.h264.nAudio_EncodeValue = (uint)objCurProfile.nAudioBitrate;

@@ -344,6 +344,7 @@ namespace Controllayer.CapDevice.State
             if (m_objSinkCtrl != null)
             {
                 ok = m_objSinkCtrl.CloseSubGraphRecord((int)GraphMode.GRAPH_STREAM, nPreCaptureSecond);
+                ok = m_objSinkCtrl.CloseSubGraphRecord((int)GraphMode.GRAPH_STREAM_FTL, nPreCaptureSecond);
                 ok = m_objSinkCtrl.CloseSubGraphRecord((int)GraphMode.GRAPH_RECORDING, 1);
 
 
@@ -356,6 +357,7 @@ namespace Controllayer.CapDevice.State
             if (m_objSingleCtrl != null)
             {
                 ok = m_objSingleCtrl.CloseSubGraphRecord((int)GraphMode.GRAPH_STREAM, nPreCaptureSecond);
+                ok = m_objSingleCtrl.CloseSubGraphRecord((int)GraphMode.GRAPH_STREAM_FTL, nPreCaptureSecond);
                 ok = m_objSingleCtrl.CloseSubGraphRecord((int)GraphMode.GRAPH_RECORDING, 1);
 
 

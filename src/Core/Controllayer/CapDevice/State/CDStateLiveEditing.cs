@@ -24,9 +24,21 @@ namespace Controllayer.CapDevice.State
             set { this.m_bIsLive = value; }
         }
 
+        // the graph's duration; a ring buffer keeps the length that was set for it
         public long Duration
         {
             get { return this.m_objTimeInfo.m_lDuration; }
+            set
+            {
+                if (!this.m_objTimeInfo.m_bIsRingBuffer)
+                {
+                    this.m_objTimeInfo.m_lDuration = value;
+                }
+            }
+        }
+
+        public long RingBufferDuration
+        {
             set { this.m_objTimeInfo.m_lDuration = value; }
         }
 

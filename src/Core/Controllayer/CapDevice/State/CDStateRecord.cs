@@ -80,7 +80,12 @@ namespace Controllayer.CapDevice.State
 
             m_objProfile = objStateParam;
             m_eState = DeviceState.RECORD_STATE;
-            CControllayer.Singleton.StartAllSingleGraphMp3Record(objGraphParam.recParam.bstrFileName, objGraphParam.recParam.h264.nAudio_EncodeValue, objGraphParam.recParam.h264.nAudio_Channel);
+            CControllayer.Singleton.StartAllSingleGraphMp3Record(objGraphParam.recParam.bstrFileName, objStateParam.objRecordMP3Param.unAudioBitRate, objStateParam.objRecordMP3Param.unAuidoChannel);
+            m_bIsRecordMP3 = objStateParam.bIsRecordMP3;
+            if (m_bIsRecordMP3)
+            {
+                StartOrStopMP3Graph(true, objStateParam.objRecordMP3Param);
+            }
 
             return bRet;
         }
@@ -253,6 +258,10 @@ namespace Controllayer.CapDevice.State
             bool bRet = false;
 
             CControllayer.Singleton.StopAllSingleGraphMp3Record();
+            if (m_bIsRecordMP3)
+            {
+                StartOrStopMP3Graph(false);
+            }
 
             if (null != m_objSinkCtrl)
             {

@@ -113,7 +113,7 @@ namespace Controllayer.CapDevice.State
 			return ChangeActionToTimeShiftRecordorStopRecord(-1, -1, 0);
 		}
 
-		public bool ChangeActionToTimeShiftRecordorStopRecord(long lSartTime, long lStopTime, int lhwnd)
+		public bool ChangeActionToTimeShiftRecordorStopRecord(long lSartTime, long lStopTime, int lhwnd, CTIMESHIFT_STATE_PARAM objRecordParam = null)
 		{
 			bool bRes = false;
 			if (m_objProfile == null)
@@ -177,6 +177,10 @@ namespace Controllayer.CapDevice.State
 						}
 						m_objTimeInfo.m_lStartSbeRecordTime = 0;
 					}
+					if (m_bIsRecordMP3)
+					{
+						StartOrStopMP3Graph(false);
+					}
 
 					m_eState = DeviceState.TIMESHIFT_STATE;
 					break;
@@ -204,8 +208,8 @@ namespace Controllayer.CapDevice.State
 						objProfile.objMP4TimeShiftParam.pMergeSegmentsList = pMergeSegmentsList;
 						DateTime CurrentTime = DateTime.Now;
 						string strDateTime = CurrentTime.ToString("yyyyMMddHHmmss");
-						objProfile.objMP4TimeShiftParam.bstrFileName = objProfile.strFilePath + "\\" + objProfile.strFileName + "_" + strDateTime + EnumHelper.GetDescription(REC_TYPE.REC_H264);
-						objProfile.objRecordMP3Param.strFileName = objProfile.strFilePath + "\\" + objProfile.strFileName + "_" + strDateTime + EnumHelper.GetDescription(REC_TYPE.REC_MP3);
+						objProfile.objMP4TimeShiftParam.bstrFileName = (objRecordParam != null) ? objRecordParam.objMP4TimeShiftParam.bstrFileName : objProfile.strFilePath + "\\" + objProfile.strFileName + "_" + strDateTime + EnumHelper.GetDescription(REC_TYPE.REC_H264);
+						objProfile.objRecordMP3Param.strFileName = (objRecordParam != null) ? objRecordParam.objRecordMP3Param.strFileName : objProfile.strFilePath + "\\" + objProfile.strFileName + "_" + strDateTime + EnumHelper.GetDescription(REC_TYPE.REC_MP3);
 						bRes = m_objSrcCtrl.StartSbeMp4Record(DeviceName, objProfile.objMP4TimeShiftParam, lhwnd);
 						if (!bRes)
 						{
@@ -228,8 +232,8 @@ namespace Controllayer.CapDevice.State
 
 						DateTime CurrentTime = DateTime.Now;
 						string strDateTime = CurrentTime.ToString("yyyyMMddHHmmss");
-						string strFullFileName = objProfile.strFilePath + "\\" + objProfile.strFileName + "_" + strDateTime + EnumHelper.GetDescription(REC_TYPE.REC_TS);
-						objProfile.objRecordMP3Param.strFileName = objProfile.strFilePath + "\\" + objProfile.strFileName + "_" + strDateTime + EnumHelper.GetDescription(REC_TYPE.REC_MP3);
+						string strFullFileName = (objRecordParam != null) ? objRecordParam.strFileName : objProfile.strFilePath + "\\" + objProfile.strFileName + "_" + strDateTime + EnumHelper.GetDescription(REC_TYPE.REC_TS);
+						objProfile.objRecordMP3Param.strFileName = (objRecordParam != null) ? objRecordParam.objRecordMP3Param.strFileName : objProfile.strFilePath + "\\" + objProfile.strFileName + "_" + strDateTime + EnumHelper.GetDescription(REC_TYPE.REC_MP3);
 						if (objProfile.objTSTimeShiftParam.llStartTime == -1 && objProfile.objTSTimeShiftParam.llStopTime == -1)
 						{
 							m_objTimeInfo.m_lStartSbeRecordTime = objProfile.objTSTimeShiftParam.llStartTime;
@@ -284,6 +288,10 @@ namespace Controllayer.CapDevice.State
 
 							m_eState = DeviceState.TIMESHIFT_RECORD_STATE;
 						}
+					}
+					if (m_bIsRecordMP3)
+					{
+						StartOrStopMP3Graph(true, objProfile.objRecordMP3Param);
 					}
 					break;
 			}

@@ -756,8 +756,33 @@ namespace Controllayer.CapDevice
 
         #region COPP
 
+        // COPP of the source graph the device state has: initialised once, its session started once
         protected virtual ENUM_CHECK_COPP_ERR_CODE CheckCopp()
         {
+            CSourceMaster objSrcCtrl = (m_objState != null) ? m_objState.PipeSourceCtrl : null;
+            if (objSrcCtrl == null)
+            {
+                return ENUM_CHECK_COPP_ERR_CODE.COPP_OK;
+            }
+
+            if (!m_objCoppParam.bIsCoppInitialized)
+            {
+                m_objCoppParam.bIsCoppInitialized = objSrcCtrl.InitializeCopp();
+                if (!m_objCoppParam.bIsCoppInitialized)
+                {
+                    return ENUM_CHECK_COPP_ERR_CODE.COPP_INITIALIZE_FAILED;
+                }
+            }
+
+            if (!m_objCoppParam.bIsCoppSessionStarted)
+            {
+                m_objCoppParam.bIsCoppSessionStarted = objSrcCtrl.StartCoppSession();
+                if (!m_objCoppParam.bIsCoppSessionStarted)
+                {
+                    return ENUM_CHECK_COPP_ERR_CODE.COPP_SESSION_FAILED;
+                }
+            }
+
             return ENUM_CHECK_COPP_ERR_CODE.COPP_OK;
         }
 
