@@ -42,6 +42,7 @@ namespace GraphServer
         private GCHandle m_hMixer;
 
         public AVMSBE_TSFILE_INFO TsRecordInfo { get { return m_objTsRecordInfo; } }
+        public string TsRecordFile { get { return m_strTsRecordFile; } }
 
         #region ISinkGraph
 
