@@ -123,18 +123,13 @@ namespace Controllayer.Tests
             m_objCtrl.RegEvent(CTRL_EVENT_ID.STREAM_INFO, objHandler);
             try
             {
-                Assert.True(m_objCtrl.StartUvcTestPreview(Preview(UVC, "1280x720", 30)));
-                CREG_USER_PROFILE objProfile = Profile("1280x720", 30);
-                objProfile.nVideoBitrate = 3000;
-                objProfile.nAudioBitrate = 128;
-                objProfile.AllStreamKeyUrlInfo.StreamUrlList.Add("rtmp://localhost/live");
-                objProfile.AllStreamKeyUrlInfo.StreamKeyList.Add("key-a");
-                Assert.True(objDevice.StartStreamMode(new STREAM_PARAM { strDisplayName = UVC, strFileName = "live", objUserProfile = objProfile, objMultiStreamProfileList = new List<CREG_USER_PROFILE> { objProfile } }));
+                // the profile's bitrates: 12000 kbps video, 128 kbps audio
+                Assert.True(StartStream(objDevice, false, new[] { "rtmp://localhost/live" }, new[] { "key-a" }));
 
                 Assert.True(SpinWait.SpinUntil(() => queueInfo.Count >= 2, 4000));
                 dynamic objLast = queueInfo.Last();
-                Assert.Equal(new[] { 3128.0, 3128.0, 3000.0 }, new double[] { objLast.fSendBitrate, objLast.fReceiveBitrate, objLast.fVideoBitrate });
-                Assert.InRange((int)objLast.nBufferSize, 3128 * 1000 / 8 / 2, 3128 * 1000 / 8 * 5);
+                Assert.Equal(new[] { 12128.0, 12128.0, 12000.0 }, new double[] { objLast.fSendBitrate, objLast.fReceiveBitrate, objLast.fVideoBitrate });
+                Assert.InRange((int)objLast.nBufferSize, 12128 * 1000 / 8 / 2, 12128 * 1000 / 8 * 5);
             }
             finally
             {
