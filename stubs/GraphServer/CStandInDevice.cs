@@ -42,15 +42,18 @@ namespace GraphServer
 
         public static string DeviceFilePath
         {
-            get
+            get { return SettingsFilePath(ENV_DEVICE_FILE, DEFAULT_DEVICE_FILE); }
+        }
+
+        // a settings file of the stand-in server: the one the environment variable names, else the default beside the assembly
+        public static string SettingsFilePath(string strEnvironment, string strDefaultFile)
+        {
+            string strPath = Environment.GetEnvironmentVariable(strEnvironment);
+            if (string.IsNullOrEmpty(strPath))
             {
-                string strPath = Environment.GetEnvironmentVariable(ENV_DEVICE_FILE);
-                if (string.IsNullOrEmpty(strPath))
-                {
-                    strPath = Path.Combine(Path.GetDirectoryName(typeof(CStandInDevice).Assembly.Location), DEFAULT_DEVICE_FILE);
-                }
-                return strPath;
+                strPath = Path.Combine(Path.GetDirectoryName(typeof(CStandInDevice).Assembly.Location), strDefaultFile);
             }
+            return strPath;
         }
 
         public static List<CStandInDevice> ReadDevices()

@@ -616,12 +616,7 @@ namespace GraphServer
         // the lines of one kind (Source, Mic, Speaker) of the desktop settings file, split into their fields
         private static List<string[]> DesktopEntries(string strKind)
         {
-            string strPath = Environment.GetEnvironmentVariable(ENV_DESKTOP_FILE);
-            if (string.IsNullOrEmpty(strPath))
-            {
-                strPath = Path.Combine(Path.GetDirectoryName(typeof(SinkControl).Assembly.Location), DEFAULT_DESKTOP_FILE);
-            }
-            return File.ReadAllLines(strPath).Select(s => s.Split('|').Select(f => f.Trim()).ToArray()).Where(arr => arr[0] == strKind).ToList();
+            return File.ReadAllLines(CStandInDevice.SettingsFilePath(ENV_DESKTOP_FILE, DEFAULT_DESKTOP_FILE)).Select(s => s.Split('|').Select(f => f.Trim()).ToArray()).Where(arr => arr[0] == strKind).ToList();
         }
 
         private static string[] DesktopEntry(string strKind, uint unIndex)
