@@ -28,6 +28,10 @@ namespace Example
                 Console.WriteLine("  {0} (HWInfo 0x{1:X8}, screen capture: {2})", objInfo.strDeviceName, objInfo.unHWInfo, objInfo.bIsScreenCapture);
             }
 
+            if (listDevice.Count == 0)
+            {
+                return 1;
+            }
             PREVIEW_PARAM objPreview = new PREVIEW_PARAM();
             objPreview.strDisplayName = listDevice[0].strDisplayName;
             Console.WriteLine("Preview of {0}: {1}", listDevice[0].strDeviceName, objCtrl.StartUvcTestPreview(objPreview));
