@@ -151,6 +151,7 @@ namespace Controllayer.DTV_LIB.TEST
             bool bRes = false;
             try
             {
+                this.Rect = Rect;
                 objInfo.rcMixPosition.lleft = Rect.Left;
                 objInfo.rcMixPosition.ltop = Rect.Top;
                 objInfo.rcMixPosition.lright = Rect.Right;
