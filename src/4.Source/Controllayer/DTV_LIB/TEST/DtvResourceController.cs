@@ -169,6 +169,7 @@ namespace Controllayer.DTV_LIB.TEST
 
                             res = dNode.Start();
                             if (!res) return false;
+                            return true;
                         }
                     }
                 }
