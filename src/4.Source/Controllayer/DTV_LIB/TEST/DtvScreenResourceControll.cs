@@ -194,6 +194,7 @@ namespace Controllayer.DTV_LIB
 
                     ScreenNode.m_bCanMerge = m_bCanMerge;
                     ScreenNode.UserList.Add(UserNode);
+                    return true;
                 }
             }
             catch (Exception ex)
@@ -221,6 +222,7 @@ namespace Controllayer.DTV_LIB
                     {
                         ScreenNode.UserList[id_index].SetRect(UserNode.objInfo.rcMixPosition);
                     }
+                    return true;
                 }
             }
             catch (Exception ex)
@@ -248,6 +250,7 @@ namespace Controllayer.DTV_LIB
                     {
                         ScreenNode.UserList[id_index].SetVisibility((uint)UserNode.objInfo.dwTransparency);
                     }
+                    return true;
                 }
             }
             catch (Exception ex)
@@ -282,6 +285,7 @@ namespace Controllayer.DTV_LIB
                         }
                         GarbageCollect(UserNode);
                     }
+                    return true;
                 }
             }
             catch (Exception ex)
