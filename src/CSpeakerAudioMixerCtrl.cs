@@ -31,7 +31,7 @@ namespace Controllayer
             {
                 try
                 {
-                    m_Mixers = new Mixer(MixerType.Recording);
+                    m_Mixers = new Mixer(MixerType.PlaybackDevice);
                 }
                 catch (Exception)
                 {
