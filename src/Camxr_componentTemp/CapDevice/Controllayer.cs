@@ -401,6 +401,10 @@ namespace Controllayer
             objRet.dicGOPSupport = this.dicGOPSupport.ToDictionary(entry => entry.Key, entry => entry.Value);
             objRet.dicAudioFormatSupport = this.dicAudioFormatSupport.ToDictionary(entry => entry.Key, entry => entry.Value);
             objRet.dicH264Quality = this.dicH264Quality.ToDictionary(entry => entry.Key, entry => entry.Value);
+            objRet.dicNvidiaQuality = this.dicNvidiaQuality.ToDictionary(entry => entry.Key, entry => entry.Value);
+            objRet.dicHwEncodeSupport = this.dicHwEncodeSupport.ToDictionary(entry => entry.Key, entry => entry.Value);
+            objRet.dicHwEncodeCodecSupport = this.dicHwEncodeCodecSupport.ToDictionary(entry => entry.Key, entry => entry.Value);
+            objRet.dicHwEncodeBitDepthSupport = this.dicHwEncodeBitDepthSupport.ToDictionary(entry => entry.Key, entry => entry.Value);
 
             objRet.ResolutionFpsSupportList = new List<sResolutionFps>();
 
