@@ -25,6 +25,7 @@ namespace Controllayer.CapDevice
             {
                 m_iLEDControler = new CAVerREC_LEDControler(strDisplayName);
                 bRet = m_iLEDControler.CoCreateInstance(strUnID);
+                if (!bRet) { m_iLEDControler = null; }
             }
 
             CAVerDebug.Log("- bRet");
@@ -55,6 +56,7 @@ namespace Controllayer.CapDevice
             if (m_iLEDControler != null)
             {
                 bRet = m_iLEDControler.SetADeviceLEDStat(status);
+                if (bRet) { m_eNowStatus = status; }
             }
 
             CAVerDebug.Log("-");
