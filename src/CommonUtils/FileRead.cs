@@ -48,11 +48,11 @@ namespace Controllayer
             catch (System.Exception)
             {
                 byteReturnVal = new byte[1];
+                bSuccess = false;
             }
             finally
             {
                 fs.Close();
-                bSuccess = true;
             }
             return bSuccess;
         }
