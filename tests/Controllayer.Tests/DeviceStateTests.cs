@@ -202,6 +202,8 @@ namespace Controllayer.Tests
             object objMic = new Dictionary<string, int> { { MIC, 0 } };
             Assert.True(m_objCtrl.GetCommand(CTRL_CMD.GET_SAMPLE_STRENGTH, ref objMic));
             Assert.True(m_objCtrl.SetAudioSaveMp3(UVC, true));
+            // the PIP device has no side file of its own
+            Assert.False(m_objCtrl.SetAudioSaveMp3(PIP, true));
             try
             {
                 Assert.True(m_objCtrl.StartUvcTestPreview(Preview(UVC, "1280x720", 30)));

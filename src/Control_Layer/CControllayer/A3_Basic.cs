@@ -29,6 +29,7 @@ namespace Controllayer
             }
 
             CCapSingleGraphDevice singlegaraph = device as CCapSingleGraphDevice;
+            if (singlegaraph == null) { return false; }
             if (nMixerType == MIXEROUTPUTTYPE.WAVEOUT)
             {
                 bRetCode = singlegaraph.EnableOutputToDesktopMixer(bEnable);
@@ -54,6 +55,7 @@ namespace Controllayer
 
             CCapSingleGraphDevice singlegaraph = device as CCapSingleGraphDevice;
 
+            if (singlegaraph == null) { return false; }
             bRetCode = singlegaraph.SetAudioDelayTime(nDelayTime);
             return bRetCode;
 
@@ -72,6 +74,7 @@ namespace Controllayer
 
             CCapSingleGraphDevice singlegaraph = device as CCapSingleGraphDevice;
 
+            if (singlegaraph == null) { return false; }
             bRetCode = singlegaraph.SetAudioCallbackVol(nAudioVol);
             return bRetCode;
         }
@@ -128,6 +131,7 @@ namespace Controllayer
             }
 
             CCapSingleGraphDevice singlegaraph = device as CCapSingleGraphDevice;
+            if (singlegaraph == null) { return false; }
             singlegaraph.bRecordMp3 = bEnable;
 
             return true;
@@ -378,7 +382,7 @@ namespace Controllayer
                             else
                             {
                                 uint nCurrentLatency = singlegaraph.GetCurrentDeviceLatency();
-                                if (nCurrentLatency == 0)
+                                if (nCurrentLatency == 0 || nCurrentLatency > nMaxLatency)
                                 {
                                     singlegaraph.SetSyncDelayTime(0);
                                     CAVerDebug.Log("SetSyncDelayTime : {0} = 0", singlegaraph.DisplayName);
