@@ -257,7 +257,7 @@ namespace Controllayer
                         if (null != mixer)
                         {
                             CAVerDebug.Log("MixerName = {0}, Id = {1}", mixer.MixerName, mixer.DeviceId);
-                            if (!string.IsNullOrEmpty(mixer.MixerName) && mixer.MixerName.Contains(strDeviceName))
+                            if (!string.IsNullOrEmpty(mixer.MixerName) && mixer.MixerName.Contains(strDeviceName) && !deviceDict.ContainsKey(mixer.MixerName))
                             {
                                 deviceDict.Add(mixer.MixerName, mixer.DeviceId);
                             }
