@@ -171,7 +171,7 @@ namespace Controllayer.ComInterop
                 isUSBCAMERA = Convert.ToBoolean(nDeviceInfo.dwHWInfo & 0x00200000u);
                 isHDUSBCAMERA = Convert.ToBoolean(nDeviceInfo.dwHWInfo & 0x01000000u);
 
-                if (isUSBCAMERA || isHDUSBCAMERA)
+                if (isUSBCAMERA || isHDUSBCAMERA || Convert.ToBoolean(nDeviceInfo.dwHWInfo & 0x00002000u))
                 {
                     if (nDeviceInfo.nVideoOutPinCount > 1)
                     {
