@@ -316,7 +316,7 @@ namespace Controllayer.ComInterop
             try
             {
                 int nExStyles = WS_CHILD | WS_CLIPCHILDREN;
-                m_iSourceGraph.SetSnapParentWindow(nHwnd, 1, nExStyles);
+                m_iSourceGraph.SetSnapParentWindow(nHwnd, Convert.ToInt32(bVisible), nExStyles);
                 ret = true;
             }
             catch (Exception e)

@@ -580,7 +580,7 @@ namespace Controllayer.ComInterop {
         {
           int style = WS_CHILD | WS_CLIPCHILDREN;
 
-          m_iSourceGraph.SetSnapParentWindow(nHwnd, 1, style);
+          m_iSourceGraph.SetSnapParentWindow(nHwnd, Convert.ToInt32(bVisible), style);
           bResult = true;
         }
         catch (Exception exception)
