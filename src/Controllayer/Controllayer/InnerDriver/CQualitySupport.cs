@@ -1086,7 +1086,11 @@ namespace Controllayer
                 }
                 List<int> nFpsList = m_objStreamSupportParam.ResolutionFpsSupportList.Find(
                     x => String.Format("{0}x{1}", x.unWidth, x.unHeight).
-                        Equals(strSupportResolution, StringComparison.InvariantCultureIgnoreCase)).nFpsList;
+                        Equals(strSupportResolution, StringComparison.InvariantCultureIgnoreCase))?.nFpsList;
+                if (nFpsList == null)  //resolution not in device list
+                {
+                    return m_objVideoInfo.lFrameRate > 0 ? m_objVideoInfo.lFrameRate : 30;
+                }
 
                 if (m_objSvrSupportParam.bIsHighestFps)
                 {
