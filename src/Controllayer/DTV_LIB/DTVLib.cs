@@ -6,7 +6,7 @@ namespace DTVLIB
 {
     public class DtvLib
     {
-        [System.Runtime.InteropServices.DllImport("kernel32.dll", EntryPoint = "CopyMemory")]
+        [System.Runtime.InteropServices.DllImport("kernel32.dll", EntryPoint = "RtlMoveMemory")]
         public static extern void CopyMemory(IntPtr dest, IntPtr src, uint count);
 
         [DllImport("DTVLib.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true,

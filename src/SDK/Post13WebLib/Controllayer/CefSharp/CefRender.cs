@@ -17,7 +17,7 @@ namespace Controllayer.EMBWEB.CefSharp
 {
     class CefRender : IRenderHandler
     {
-        [DllImport("kernel32.dll", EntryPoint = "CopyMemory")]
+        [DllImport("kernel32.dll", EntryPoint = "RtlMoveMemory")]
         public static extern void CopyMemory(IntPtr dest, IntPtr src, uint count);
         public bool bCanMerge = false;
         public int nWindowHeight;

@@ -87,7 +87,7 @@ namespace Controllayer.EMBWEB
         private double lastTime = 0;
         public System.Drawing.Point pLastPoint;
 
-        [DllImport("kernel32.dll", EntryPoint = "CopyMemory")]
+        [DllImport("kernel32.dll", EntryPoint = "RtlMoveMemory")]
         public static extern void CopyMemory(IntPtr dest, IntPtr src, uint count);
         #endregion
 
