@@ -60,6 +60,7 @@ namespace Controllayer.DTV_LIB
             catch (Exception e)
             {
                 CAVerDebug.Log("Error occur: " + e.Message);
+                return false;
             }
 
             return true;
@@ -151,6 +152,7 @@ namespace Controllayer.DTV_LIB
             catch (Exception e)
             {
                 CAVerDebug.Log("Error occur: " + e.Message);
+                return false;
             }
 
             return true;
@@ -171,6 +173,7 @@ namespace Controllayer.DTV_LIB
             catch (Exception e)
             {
                 CAVerDebug.Log("Error occur: " + e.Message);
+                return false;
             }
 
             return true;
@@ -202,6 +205,7 @@ namespace Controllayer.DTV_LIB
             catch (Exception e)
             {
                 CAVerDebug.Log("Error occur: " + e.Message);
+                return false;
             }
 
             return true;

@@ -51,6 +51,7 @@ namespace Controllayer.DTV_LIB.TEST
             catch (Exception ex)
             {
                 CAVerDebug.Log("Error occur: " + ex.Message);
+                return false;
             } // catch
 
             return true;
@@ -186,6 +187,7 @@ namespace Controllayer.DTV_LIB.TEST
             catch (Exception ex)
             {
                 CAVerDebug.Log("Error occur: " + ex.Message);
+                return false;
             } // catch
 
             return true;
@@ -207,6 +209,7 @@ namespace Controllayer.DTV_LIB.TEST
             catch (Exception ex)
             {
                 CAVerDebug.Log("Error occur: " + ex.Message);
+                return false;
             } // catch
 
             return true;
@@ -238,6 +241,7 @@ namespace Controllayer.DTV_LIB.TEST
             catch (Exception ex)
             {
                 CAVerDebug.Log("Error occur: " + ex.Message);
+                return false;
             } // catch
 
             return true;
