@@ -730,25 +730,31 @@ namespace Controllayer.EMBWEB
                 WindowlessRenderingEnabled = false
             };
 
+            CefRuntime.Initialize(mainArgs, cefSetting, app, windowsSandboxInfo);
+
             #region test
 
-            CefWindowInfo info = CefWindowInfo.Create();
-            CefBrowserSettings setting = new CefBrowserSettings()
+            CefRuntime.PostTask(CefThreadId.UI, BrowserTask.Create(() =>
             {
-                ApplicationCache = CefState.Enabled,
-            };
-            string url = "www.Google.com";
-            CefBrowser _browser = CefBrowserHost.CreateBrowserSync(info, new BrowserClient(), setting, url, CefRequestContext.CreateContext(new CefRequestContextSettings(), null));
+                CefWindowInfo info = CefWindowInfo.Create();
+                CefBrowserSettings setting = new CefBrowserSettings()
+                {
+                    ApplicationCache = CefState.Enabled,
+                };
+                string url = "www.Google.com";
+                CefBrowser _browser = CefBrowserHost.CreateBrowserSync(info, new BrowserClient(), setting, url, CefRequestContext.CreateContext(new CefRequestContextSettings(), null));
+            }));
             #endregion test
-
-            CefRuntime.Initialize(mainArgs, cefSetting, app, windowsSandboxInfo);
 
 
             th = new Thread(new ThreadStart(() =>
             {
                 while (true)
                 {
-                    CefRuntime.DoMessageLoopWork();
+                    if (!cefSetting.MultiThreadedMessageLoop)
+                    {
+                        CefRuntime.DoMessageLoopWork();
+                    }
                     Thread.Sleep(30);
                 }
             }));
