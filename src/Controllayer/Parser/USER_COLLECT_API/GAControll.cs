@@ -1909,7 +1909,7 @@ namespace Controllayer.USER_COLLECT_API
                     GALibrary.GAHeader.SetcScreenName(strPageName);
                 }
 
-                if (GALibrary.bIsAccesstoUse == true || string.IsNullOrWhiteSpace(strPageName))
+                if (GALibrary.bIsAccesstoUse == true)
                 {
                     EventTracking oEvent = new EventTracking();
                     string strLabel = GetEnumDescription(EventType.FUNCTION_ACTION);
