@@ -166,7 +166,7 @@ namespace Controllayer.Tests
                 strBody = objReader.ReadToEnd();
             }
             dicForm = strBody.Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries)
-                .Select(s => s.Split(new[] { '=' }, 2)).ToDictionary(a => a[0], a => a[1]);
+                .Select(s => s.Split(new[] { '=' }, 2)).ToDictionary(a => a[0], a => WebUtility.UrlDecode(a[1]));
             using (StreamWriter objWriter = new StreamWriter(objContext.Response.OutputStream))
             {
                 objWriter.Write(strReply);
@@ -179,7 +179,7 @@ namespace Controllayer.Tests
         [Fact]
         public void ProblemReportPostsTheUserTheProductAndTheDescription()
         {
-            UserInfo objInfo = new UserInfo { eType = ReportType.PROBLEM_REPORT, strProductName = "RECentral", strDeviceName = "Stand-in UVC Capture", strDescription = "no picture", strReporter = "bob", strEmail = "bob@example.com" };
+            UserInfo objInfo = new UserInfo { eType = ReportType.PROBLEM_REPORT, strProductName = "RECentral", strDeviceName = "Stand-in UVC Capture", strDescription = "no picture & no sound", strReporter = "bob", strEmail = "bob@example.com" };
             Dictionary<string, string> dicForm;
             Assert.True(Send(objInfo, "success", out dicForm));
 
@@ -190,7 +190,7 @@ namespace Controllayer.Tests
             Assert.Equal("Japan", dicForm["country"]);
             // the region of the culture first, then the user's text
             Assert.StartsWith("Japan(", dicForm["description"]);
-            Assert.EndsWith(")    no picture", dicForm["description"]);
+            Assert.EndsWith(")    no picture & no sound", dicForm["description"]);
         }
 
         [Fact]

@@ -199,10 +199,10 @@ namespace Controllayer.USER_COLLECT_API.CybeRa
         private string TransferData()
         {
             string strReturn = "";
-            strReturn = strReturn + "name=" + this.RequiredInfo.strUserName + "&";
+            strReturn = strReturn + "name=" + HttpUtility.UrlEncode(this.RequiredInfo.strUserName) + "&";
             strReturn = strReturn + "country=" + this.RequiredInfo.strCountry + "&";
-            strReturn = strReturn + "description=" + this.RequiredInfo.strDescription + this.ExtensionInfo.strUSBInfo + this.ExtensionInfo.strPCIEInfo + "&";
-            strReturn = strReturn + "email=" + this.RequiredInfo.strEmail + "&";
+            strReturn = strReturn + "description=" + HttpUtility.UrlEncode(this.RequiredInfo.strDescription) + this.ExtensionInfo.strUSBInfo + this.ExtensionInfo.strPCIEInfo + "&";
+            strReturn = strReturn + "email=" + HttpUtility.UrlEncode(this.RequiredInfo.strEmail) + "&";
             strReturn = strReturn + "product=" + this.RequiredInfo.strProduct + "&";
             strReturn = strReturn + "product_model=" + this.RequiredInfo.strProductModel + "&";
             strReturn = strReturn + "where_buy=" + this.RequiredInfo.strTargetEmailGroup + "&";
