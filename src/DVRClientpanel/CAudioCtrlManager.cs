@@ -81,7 +81,11 @@ namespace Controllayer
         {
             lock (this)
             {
-                CAudioCtrlManager.UnInitialize(m_pDllInstance);
+                if (IntPtr.Zero != m_pDllInstance)
+                {
+                    CAudioCtrlManager.UnInitialize(m_pDllInstance);
+                    m_pDllInstance = IntPtr.Zero;
+                }
             }
         }
 
