@@ -117,15 +117,16 @@ namespace Controllayer.StreamPlug
                 for (int i = 0; i < m_listServerInfos.Count; i++)
                 {
                     int nTaskIdx = i;
+                    CancellationToken token = tokenCancel.Token;
                     Task<bool> taskCheck = Task<bool>.Factory.StartNew(() =>
                     {
                         while (true)
                         {
                             bool bResult = PingServerHandler(nTaskIdx);
-                            tokenCancel.Token.ThrowIfCancellationRequested();
+                            token.ThrowIfCancellationRequested();
                             if (!bResult)
                             {
-                                tokenCancel.Token.WaitHandle.WaitOne(TimeSpan.FromMilliseconds(200));
+                                token.WaitHandle.WaitOne(TimeSpan.FromMilliseconds(200));
                             }
                         }
                     }, tokenCancel.Token);
