@@ -74,8 +74,8 @@ namespace Controllayer.CapDevice
                     return bRet;
                 }
 
-                bRet = m_objSinkCtrl.OpenWebcamOutputProp(pWndHandle);
-                if (bRet)
+                bool bPropRet = m_objSinkCtrl.OpenWebcamOutputProp(pWndHandle);
+                if (null != m_objSrcCtrl)
                 {
                     SOURCE_PARAM stSrcParam = new SOURCE_PARAM();
                     stSrcParam.nPipeId = m_unPipeID;
@@ -94,6 +94,7 @@ namespace Controllayer.CapDevice
                         CAVerDebug.Log("Run Source Graph Failed!", new object[] { });
                         return bRet;
                     }
+                    bRet = bPropRet;
                 }
             }
 
