@@ -276,6 +276,7 @@ namespace Controllayer.REGISTRY.STRUCTURE
                 nAudioChannel = nAudioChannel,
                 nBitDepth = nBitDepth,
                 nCodecType = nCodecType,
+                nResolutionMode = nResolutionMode,
                 nFPS = nFPS,
                 nStreamQualityIndex = nStreamQualityIndex,
                 nVideoBitrate = nVideoBitrate,
@@ -296,6 +297,7 @@ namespace Controllayer.REGISTRY.STRUCTURE
                 strStreamType = strStreamType,
                 strTargetUrl = strTargetUrl,
                 strUserAccountCode = strUserAccountCode,
+                strUserBrocastID = strUserBrocastID,
                 strUserID = strUserID,
                 strUserPW = strUserPW,
                 strUserTargetCode = strUserTargetCode
