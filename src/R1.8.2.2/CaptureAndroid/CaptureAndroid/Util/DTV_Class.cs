@@ -174,6 +174,7 @@ namespace Controllayer.DTV_LIB
                 objInfo.rcMixPosition.ltop = Rect.Top;
                 objInfo.rcMixPosition.lright = Rect.Right;
                 objInfo.rcMixPosition.lbottom = Rect.Bottom;
+                bRes = true;
             }
             catch (Exception e)
             {
