@@ -717,7 +717,7 @@ namespace Controllayer.CapDevice
                 }
                 else
                 {
-                    nReaminTime = (int)((unFreeMB-500)*ControllayerConstance.DISK_BASE / (fByreOfSecFileSizeMB));
+                    nReaminTime = (int)(((long)unFreeMB-500)*ControllayerConstance.DISK_BASE / (fByreOfSecFileSizeMB));
                 }
 
                 CAVerDebug.Log("Remain Time = {0}",nReaminTime.ToString());
