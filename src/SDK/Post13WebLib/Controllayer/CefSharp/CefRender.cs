@@ -482,8 +482,8 @@ namespace Controllayer.EMBWEB.CefSharp
                         {
                             return;
                         }
-                        int width1 = dirtyRect.Width - dirtyRect.Width % 16;
-                        int height1 = dirtyRect.Height - dirtyRect.Height % 16;
+                        int width1 = width - width % 16;
+                        int height1 = height - height % 16;
 
                         uint uiStreamId;
                         objInfoPop.bEnableMix = objInfo.bEnableMix;
@@ -493,8 +493,8 @@ namespace Controllayer.EMBWEB.CefSharp
 
                         objInfoPop.dwWidth = (uint)width1;
                         objInfoPop.dwHeight = (uint)height1;
-                        objInfoPop.dwStride = (uint)(dirtyRect.Width * 4);
-                        objInfoPop.lLength = dirtyRect.Width * dirtyRect.Height * 4;
+                        objInfoPop.dwStride = (uint)(width * 4);
+                        objInfoPop.lLength = width * height * 4;
 
                         objInfoPop.dwTransparency = objInfo.dwTransparency;
                         objInfoPop.dwPixelFormat = objInfo.dwPixelFormat;
