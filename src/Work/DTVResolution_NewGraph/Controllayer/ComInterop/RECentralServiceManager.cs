@@ -171,6 +171,7 @@ namespace Controllayer
             if (FCreateCon(m_nPort, pDllhandler) == false)
             {
                 CAVerDebug.Log("FAILED Opening port " + m_nPort + "\n");
+                return false;
             }
 
             CAVerDebug.Log("-");
