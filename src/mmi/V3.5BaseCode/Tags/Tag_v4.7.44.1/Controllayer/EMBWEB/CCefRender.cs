@@ -145,8 +145,8 @@ namespace Controllayer.EMBWEB
                         {
                             if (rect.Width == 0 || rect.Height == 0)
                                 continue;
-                            int nPopWidth = rect.Width - rect.Width % 16;
-                            int nPopHeight = rect.Height - rect.Height % 16;
+                            int nPopWidth = width - width % 16;
+                            int nPopHeight = height - height % 16;
                             uint priority = 0;
                             //#4884
                             
@@ -155,8 +155,8 @@ namespace Controllayer.EMBWEB
                             objInfoPop.dwWidth = (uint)nPopWidth;
                             objInfoPop.dwHeight = (uint)nPopHeight;
 
-                            objInfoPop.dwStride = (uint)(rect.Width * 4);
-                            objInfoPop.lLength = rect.Width * rect.Height * 4;
+                            objInfoPop.dwStride = (uint)(width * 4);
+                            objInfoPop.lLength = width * height * 4;
                             objInfoPop.dwTransparency = objInfo.dwTransparency;
                             objInfoPop.dwPixelFormat = objInfo.dwPixelFormat;
 
