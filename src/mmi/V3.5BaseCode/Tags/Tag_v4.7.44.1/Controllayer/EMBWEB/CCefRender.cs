@@ -148,7 +148,6 @@ namespace Controllayer.EMBWEB
                             int nPopWidth = width - width % 16;
                             int nPopHeight = height - height % 16;
                             uint priority = 0;
-                            //#4884
                             
                             objInfoPop.bEnableMix = objInfo.bEnableMix;
                             objInfoPop.dwStreamID = objInfo.dwStreamID - 1;
@@ -497,7 +496,6 @@ namespace Controllayer.EMBWEB
             return true;
         }
         /// <summary>
-        /// #4494
         /// Repaint Sometimes lose location
         /// </summary>
         public bool RePaintRectandLocation()
