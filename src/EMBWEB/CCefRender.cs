@@ -159,15 +159,15 @@ namespace Controllayer.EMBWEB
                             objInfoPop.dwTransparency = objInfo.dwTransparency;
                             objInfoPop.dwPixelFormat = objInfo.dwPixelFormat;
 
-                            double t = (objInfo.rcMixPosition.lright - objInfo.rcMixPosition.lleft) / (double)nWindowWidthAfter;
-                            double x = (objInfo.rcMixPosition.lbottom - objInfo.rcMixPosition.ltop) / (double)nWindowHeightAfter;
+                            double widthTimes = (objInfo.rcMixPosition.lright - objInfo.rcMixPosition.lleft) / (double)nWindowWidthAfter;
+                            double heightTimes = (objInfo.rcMixPosition.lbottom - objInfo.rcMixPosition.ltop) / (double)nWindowHeightAfter;
 
                             objInfoPop.rcMixPosition = new AV_RECT()
                             {
-                                lleft = (int)(objInfo.rcMixPosition.lleft + CefLastRect.X * t),
-                                ltop = (int)(objInfo.rcMixPosition.ltop + CefLastRect.Y * x),
-                                lright = (int)(objInfo.rcMixPosition.lleft + (CefLastRect.X + nPopWidth) * t),
-                                lbottom = (int)(objInfo.rcMixPosition.ltop + (CefLastRect.Y + nPopHeight) * x)
+                                lleft = (int)(objInfo.rcMixPosition.lleft + CefLastRect.X * widthTimes),
+                                ltop = (int)(objInfo.rcMixPosition.ltop + CefLastRect.Y * heightTimes),
+                                lright = (int)(objInfo.rcMixPosition.lleft + (CefLastRect.X + nPopWidth) * widthTimes),
+                                lbottom = (int)(objInfo.rcMixPosition.ltop + (CefLastRect.Y + nPopHeight) * heightTimes)
                             };
 
                             CControllayer.Singleton.MergePIPWebDevice(objInfoPop, false);
