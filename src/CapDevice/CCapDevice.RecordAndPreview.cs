@@ -484,7 +484,6 @@ namespace Controllayer.CapDevice
             // set audio.
             objTimeShiftParam.objTimeShiftParam.nAudio_EncodeValue = (uint)objProfile.nAudioBitrate;
             objTimeShiftParam.objTimeShiftParam.nAudio_Channel = (uint)objProfile.nAudioChannel;
-            objTimeShiftParam.objTimeShiftParam.nVideo_RcAverageBitrate = unVideoBitrate;
 
             objTimeShiftParam.objTimeShiftParam.bNeedAudioResampler = Convert.ToInt32(objPreviewParam.bNeedAudioResampler);
             objTimeShiftParam.objTimeShiftParam.ulGopLength = (uint)(objProfile.nVideoGOP * objProfile.nFPS);
