@@ -75,27 +75,24 @@ namespace Controllayer.CapDevice
                 }
 
                 bool bPropRet = m_objSinkCtrl.OpenWebcamOutputProp(pWndHandle);
-                if (null != m_objSrcCtrl)
+                SOURCE_PARAM stSrcParam = new SOURCE_PARAM();
+                stSrcParam.nPipeId = m_unPipeID;
+                long lError = 0;
+                bRet = m_objSrcCtrl.CreateGraph(AVGraphMode.GRAPH_SW_PIPE_SOURCE, stSrcParam, ref lError);
+                if (!bRet)
                 {
-                    SOURCE_PARAM stSrcParam = new SOURCE_PARAM();
-                    stSrcParam.nPipeId = m_unPipeID;
-                    long lError = 0;
-                    bRet = m_objSrcCtrl.CreateGraph(AVGraphMode.GRAPH_SW_PIPE_SOURCE, stSrcParam, ref lError);
-                    if (!bRet)
-                    {
-                        lOccupiedErrorCode = lError;
-                        CAVerDebug.Log("Create Source Graph Failed!", new object[] { });
-                        return bRet;
-                    }
-                    bRet = m_objSrcCtrl.RunGraph(ref lError);
-                    if (!bRet)
-                    {
-                        lOccupiedErrorCode = lError;
-                        CAVerDebug.Log("Run Source Graph Failed!", new object[] { });
-                        return bRet;
-                    }
-                    bRet = bPropRet;
+                    lOccupiedErrorCode = lError;
+                    CAVerDebug.Log("Create Source Graph Failed!", new object[] { });
+                    return bRet;
                 }
+                bRet = m_objSrcCtrl.RunGraph(ref lError);
+                if (!bRet)
+                {
+                    lOccupiedErrorCode = lError;
+                    CAVerDebug.Log("Run Source Graph Failed!", new object[] { });
+                    return bRet;
+                }
+                bRet = bPropRet;
             }
 
             return bRet;
