@@ -141,7 +141,7 @@ namespace Controllayer.CapDevice.State
 				case DeviceState.TIMESHIFT_RECORD_STATE:
 					if (bIsMP4)
 					{
-                        lStopTime = (long)(uint)(Environment.TickCount - m_objTimeInfo.m_unStartTimeshiftTime) * 10000;
+                        lStopTime = (uint)(Environment.TickCount - m_objTimeInfo.m_unStartTimeshiftTime) * 10000L;
                         bRes = m_objSrcCtrl.StopSbeMp4Record(lStopTime, true);
 						if (!bRes)
 						{
@@ -154,7 +154,7 @@ namespace Controllayer.CapDevice.State
 						//停止錄影似乎會使用上次設定的資訊，所以這邊再次取得最新資訊
 						AVMSBE_TSFILE_INFO objTempTimeShiftFile = new AVMSBE_TSFILE_INFO();
 						objTempTimeShiftFile.llStartTime = m_objTimeInfo.m_lStartSbeRecordTime;
-                        objTempTimeShiftFile.llStopTime = (long)(uint)(Environment.TickCount - m_objTimeInfo.m_unStartTimeshiftTime) * 10000;
+                        objTempTimeShiftFile.llStopTime = (uint)(Environment.TickCount - m_objTimeInfo.m_unStartTimeshiftTime) * 10000L;
 						bRes = m_objSrcCtrl.GetSbeFilePosInfo(ref objTempTimeShiftFile);
 						if (!bRes)
 						{
@@ -191,7 +191,7 @@ namespace Controllayer.CapDevice.State
 					}
 					if (bIsMP4)
 					{
-                        long lHWStopTime = (long)(uint)(Environment.TickCount - m_objTimeInfo.m_unStartTimeshiftTime) * 10000;
+                        long lHWStopTime = (uint)(Environment.TickCount - m_objTimeInfo.m_unStartTimeshiftTime) * 10000L;
 
 						SBE_CUTOFF_POSITION_NODE ObjbeMergeSegmentsList = new SBE_CUTOFF_POSITION_NODE();
 						ObjbeMergeSegmentsList.llStartTime = lSartTime;
@@ -221,7 +221,7 @@ namespace Controllayer.CapDevice.State
 					}
 					else
 					{
-                        long lHWStopTime = (long)(uint)(Environment.TickCount - m_objTimeInfo.m_unStartTimeshiftTime) * 10000;
+                        long lHWStopTime = (uint)(Environment.TickCount - m_objTimeInfo.m_unStartTimeshiftTime) * 10000L;
 						objProfile.objTSTimeShiftParam.llStartTime = lSartTime;
 						objProfile.objTSTimeShiftParam.llStopTime = lStopTime;
 						if (lHWStopTime > m_objTimeInfo.m_lDuration)
