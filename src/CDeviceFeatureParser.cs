@@ -27,7 +27,7 @@ namespace Controllayer
         IntPtr m_pInstance = IntPtr.Zero;
         public CDeviceFeatureParser()
         {
-            string strPath = System.IO.Directory.GetCurrentDirectory();
+            string strPath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
             strPath += "\\DeviceInfoParser.dll";
             if (!System.IO.File.Exists(strPath))
             {
@@ -138,9 +138,13 @@ namespace Controllayer
                     {
                         tempResult = 1;
                     }
-                    else if (DeviceFeature.REDUCE_FPS_WITH_INTERLACE == eFeatureKey || DeviceFeature.DEV_SUPPORT_VIDEO_FORMATS == eFeatureKey)
+                    else if (DeviceFeature.REDUCE_FPS_WITH_INTERLACE == eFeatureKey)
                     {
                         tempResult = 0;
+                    }
+                    else if (DeviceFeature.DEV_SUPPORT_VIDEO_FORMATS == eFeatureKey)
+                    {
+                        tempResult = Convert.ToUInt32("0", 16);
                     }
                     else if (DeviceFeature.NO_UPDATE == eFeatureKey)
                     {
@@ -287,10 +291,8 @@ namespace Controllayer
                         break;
                     case DeviceFeature.DEFAULT_TAB_INDEX:
                     case DeviceFeature.DECODER_DESCRIPTION:
-                    case DeviceFeature.OPEN_BUFFER_SWITCH:
                     case DeviceFeature.USE_ORIGINAL_PROP:
                     case DeviceFeature.DEFAULT_FPS:
-                    case DeviceFeature.RESET_AUDIO_MIXER:
                     case DeviceFeature.FIX_AUDIO_PTS_JUMP:
                     case DeviceFeature.REDUCE_FPS_WITH_INTERLACE:
                     case DeviceFeature.SPEED_TEST_BIT:
@@ -311,6 +313,8 @@ namespace Controllayer
                     case DeviceFeature.FIRST_AUDIO:
                         tempResult = tempResult.ToString();
                         break;
+                    case DeviceFeature.OPEN_BUFFER_SWITCH:
+                    case DeviceFeature.RESET_AUDIO_MIXER:
                     case DeviceFeature.ALLOW_USE_MULTI_AUDIO:
                         tempResult = Convert.ToBoolean(Convert.ToInt32(tempResult));
                         break;

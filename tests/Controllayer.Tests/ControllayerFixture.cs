@@ -12,7 +12,7 @@ namespace Controllayer.Tests
     // that the test project gives the test process, a folder of the run.
     public sealed class ControllayerFixture : IDisposable
     {
-        private readonly string m_strParserFile = Directory.GetCurrentDirectory() + "\\DeviceInfoParser.dll";
+        private readonly string m_strParserFile = Path.GetDirectoryName(typeof(CControllayer).Assembly.Location) + "\\DeviceInfoParser.dll";
 
         public CControllayer Ctrl { get; }
         public bool InitServiceResult { get; }
@@ -25,7 +25,7 @@ namespace Controllayer.Tests
             {
                 throw new InvalidOperationException("HKCU would be the user's own: run the tests with dotnet test on Controllayer.Tests.csproj");
             }
-            // CDeviceFeatureParser looks for <current folder> + "\DeviceInfoParser.dll" before it loads the DLL
+            // CDeviceFeatureParser looks for <library folder> + "\DeviceInfoParser.dll" before it loads the DLL
             // (libDeviceInfoParser.so here): give the check the file it looks for, as the installed app has it.
             File.Create(m_strParserFile).Dispose();
             Ctrl = CControllayer.Singleton;

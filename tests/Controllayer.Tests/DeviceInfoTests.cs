@@ -48,15 +48,19 @@ namespace Controllayer.Tests
         public void FeatureNumbersAreReadInTheirFeaturesBase()
         {
             string strSettings = Path.Combine(Path.GetTempPath(), "svctests-features-" + Guid.NewGuid().ToString("N") + ".ini");
-            File.WriteAllText(strSettings, "[vid_1234&pid_5678]\nDeviceType=USB\nRebuildDueTime=10\nSupportVideoFormat=10\nFixAudioPtsJump=1F\n");
+            File.WriteAllText(strSettings, "[vid_1234&pid_5678]\nDeviceType=USB\nRebuildDueTime=10\nSupportVideoFormat=10\nFixAudioPtsJump=1F\nOpenBufferSwitch=1\nAutoResetAudioMixer=1\n");
             CDeviceFeatureParser objParser;
+            string strCurrentFolder = Directory.GetCurrentDirectory();
             Environment.SetEnvironmentVariable("CONTROLLAYER_DEVICEINFOPARSER_SETTINGS", strSettings);
             try
             {
+                // the app started from another folder (a shortcut, autostart)
+                Directory.SetCurrentDirectory(Path.GetTempPath());
                 objParser = new CDeviceFeatureParser();
             }
             finally
             {
+                Directory.SetCurrentDirectory(strCurrentFolder);
                 Environment.SetEnvironmentVariable("CONTROLLAYER_DEVICEINFOPARSER_SETTINGS", null);
                 File.Delete(strSettings);
             }
@@ -66,6 +70,9 @@ namespace Controllayer.Tests
             Assert.Equal(10u, objParser.GetDeviceInfo<uint>(strDevice, DeviceFeature.REBUILD_DUETIME));
             Assert.Equal(16u, objParser.GetDeviceInfo<uint>(strDevice, DeviceFeature.SUPPORT_VIDEO_FORMAT));
             Assert.Equal(31, objParser.GetDeviceInfo<int>(strDevice, DeviceFeature.FIX_AUDIO_PTS_JUMP));
+            // switches stored as numbers, read as bool as their defaults are
+            Assert.True(objParser.GetDeviceInfo<bool>(strDevice, DeviceFeature.OPEN_BUFFER_SWITCH));
+            Assert.True(objParser.GetDeviceInfo<bool>(strDevice, DeviceFeature.RESET_AUDIO_MIXER));
         }
 
         [Fact]
