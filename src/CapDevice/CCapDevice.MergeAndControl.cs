@@ -910,6 +910,7 @@ namespace Controllayer.CapDevice
                         if (null != objState)
                         {
                             objState.LiveState = true;
+                            bReturn = true;
                         }
                         bIsDevInited = true;
                     }
@@ -967,7 +968,6 @@ namespace Controllayer.CapDevice
                             bReturn = objState.ChangeActionToTimeShiftRecordorStopRecord(lStartTime, lStopTime, pCallBackWnd.ToInt32(), objGraphParam as CTIMESHIFT_STATE_PARAM);
                         }
                     }
-                    bReturn = true;
                     bIsDevInited = true;
                     break;
                 #endregion

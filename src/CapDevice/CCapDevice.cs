@@ -684,6 +684,10 @@ namespace Controllayer.CapDevice
                     fByreOfSecFileSizeMB = (long)(unWidth * unHeight * 16) * nFrameRate / (float)ControllayerConstance.DISK_BASE / 8;
                 }
             }
+            if (fByreOfSecFileSizeMB > 0)
+            {
+                nReaminTime = (int)(((long)unFreeMB-500)*ControllayerConstance.DISK_BASE / (fByreOfSecFileSizeMB));
+            }
             int nBufferTime = 0;
             bool bCalcBuffertime = false;
             if (IsUseSbeGraph())

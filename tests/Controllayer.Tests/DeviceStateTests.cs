@@ -142,6 +142,16 @@ namespace Controllayer.Tests
         public void TimeshiftBuffersTheBufferTimeInTenSecondFilesUnderTheSavePath()
         {
             CCapDevice objDevice = Device(PIP);
+            ConcurrentQueue<KeyValuePair<int, double>> queueInfo = new ConcurrentQueue<KeyValuePair<int, double>>();
+            EventHandler objHandler = (s, e) =>
+            {
+                Dictionary<string, KeyValuePair<int, double>> dictInfo = ((CtrlArgs)e).CtrlCode as Dictionary<string, KeyValuePair<int, double>>;
+                if (dictInfo != null && dictInfo.ContainsKey(PIP))
+                {
+                    queueInfo.Enqueue(dictInfo[PIP]);
+                }
+            };
+            m_objCtrl.RegEvent(CTRL_EVENT_ID.RECORD_INFO, objHandler);
             try
             {
                 Assert.True(m_objCtrl.StartPIPPreview(Timeshift(GARVIDEX_PROFILE_RECORD_FORMAT.PROFILE_RECORD_FORMAT_H264)));
@@ -153,9 +163,15 @@ namespace Controllayer.Tests
                 Assert.Equal(60u, (uint)objTimeshift.dwFileCount);
                 Assert.Equal((uint)AVGraphMode.GRAPH_SBE_SNK, objGraph.GraphMode);
                 Assert.Equal(DeviceState.TIMESHIFT_STATE, objDevice.DeviceState);
+                // the time left to record is the buffer's
+                Assert.True(SpinWait.SpinUntil(() => queueInfo.Count >= 1, 4000));
+                uint unBufferTime;
+                objGraph.GetSbeRemainingTime(out unBufferTime);
+                Assert.InRange(queueInfo.Last().Key, unBufferTime * 0.95, unBufferTime * 1.05);
             }
             finally
             {
+                m_objCtrl.UnRegEvent(CTRL_EVENT_ID.RECORD_INFO, objHandler);
                 Blank(objDevice);
             }
         }
@@ -254,9 +270,15 @@ namespace Controllayer.Tests
             try
             {
                 PREVIEW_PARAM objPreview = Timeshift(GARVIDEX_PROFILE_RECORD_FORMAT.PROFILE_RECORD_FORMAT_TS);
+                RECORD_PARAM objRecord = new RECORD_PARAM { strDisplayName = PIP, strPath = m_strSaveFolder, strFileName = "replay", bIsTimeShiftMode = true, objUserProfile = objPreview.objUserProfile };
+                // a preview has no timeshift buffer to record from
+                Assert.True(m_objCtrl.StartPIPPreview(Preview(PIP, "1280x720", 30)));
+                Assert.False(objDevice.StartRecordMode(objRecord));
+                Blank(objDevice);
                 Assert.True(m_objCtrl.StartPIPPreview(objPreview));
+                Assert.True(objDevice.ChangeState(DeviceState.TIMESHIFT_LIVE_STATE, null, true));
 
-                Assert.True(objDevice.StartRecordMode(new RECORD_PARAM { strDisplayName = PIP, strPath = m_strSaveFolder, strFileName = "replay", bIsTimeShiftMode = true, objUserProfile = objPreview.objUserProfile }));
+                Assert.True(objDevice.StartRecordMode(objRecord));
 
                 Assert.Equal(m_strSaveFolder + "\\replay.ts", Graph<SinkControl>(PIP).TsRecordFile);
                 Assert.Equal(DeviceState.TIMESHIFT_RECORD_STATE, objDevice.DeviceState);
