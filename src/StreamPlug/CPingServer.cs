@@ -255,7 +255,6 @@ namespace Controllayer.StreamPlug
                 {
                     unFastResponse = nResult;
                     m_nFastestIndex = nIdx;
-                    m_listServerInfos[0] = m_listServerInfos[nIdx];
                 }
             }
             catch

@@ -229,7 +229,7 @@ namespace Controllayer.Tests
         }
 
         [Fact]
-        public void TheServerThatAnswersIsPickedAndPutFirst()
+        public void TheServerThatAnswersIsPicked()
         {
             TcpListener objServer = new TcpListener(IPAddress.Loopback, 1935);
             objServer.Start();
@@ -239,8 +239,11 @@ namespace Controllayer.Tests
             {
                 Assert.True(SpinWait.SpinUntil(() => objPing.FastestIndex >= 0, 5000));
 
-                Assert.Equal("rtmp://localhost/app", objPing.GetStreamInfo(0).strUrl);
+                Assert.Equal(1, objPing.FastestIndex);
+                Assert.Equal("rtmp://localhost/app", objPing.GetStreamInfo(1).strUrl);
                 Assert.True(objPing.GetPingResult(1) < 3000);
+                // the other servers keep their places
+                Assert.Equal("", objPing.GetStreamInfo(0).strUrl);
             }
             finally
             {
