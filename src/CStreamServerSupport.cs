@@ -166,6 +166,7 @@ namespace Controllayer
                     }
                     break;
                 case STREAM_SERVICE.SERVICE_TWITCH:                
+                case STREAM_SERVICE.SERVICE_SMASHCAST:
                 case STREAM_SERVICE.SERVICE_MIXER:
                 case STREAM_SERVICE.SERVICE_DOUYU:
                 case STREAM_SERVICE.SERVICE_RTMP:
@@ -190,7 +191,6 @@ namespace Controllayer
                         }
                     }
                     break;
-                case STREAM_SERVICE.SERVICE_SMASHCAST:
                 case STREAM_SERVICE.SERVICE_NICONICO:
                 case STREAM_SERVICE.SERVICE_SOOP:
                 case STREAM_SERVICE.SERVICE_KUAI_SHOU:
