@@ -75,7 +75,6 @@ namespace Controllayer.DTV_LIB.TEST
 
                 VideoOutputSetting.nPixelFormat = 0;
                 VideoOutputSetting.nVersion = 1;
-                VideoOutputSetting.nFramerate = 6000;
 
                 bRes = SetMonitorByName() && (DtvLib.Start(m_DtvHandle) == (int)(DtvLib.SetVideoOutputInfo_ErrorCode.OK));
             }
