@@ -719,10 +719,6 @@ namespace Controllayer.CapDevice
                 {
                     nReaminTime = nBufferTime;
                 }
-                else
-                {
-                    nReaminTime = (int)(((long)unFreeMB-500)*ControllayerConstance.DISK_BASE / (fByreOfSecFileSizeMB));
-                }
 
                 CAVerDebug.Log("Remain Time = {0}",nReaminTime.ToString());
                 nRemianSec = nReaminTime;
